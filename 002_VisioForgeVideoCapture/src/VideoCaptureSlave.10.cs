@@ -14,6 +14,15 @@ namespace VisioForge.VideoCapture
 {
     public sealed partial class VideoCaptureSlave : IDisposable
     {
+        /// <summary>
+        /// Creates the engine. Video is shown in displayControl, which may be null.
+        /// </summary>
+        public VideoCaptureSlave(System.Windows.Forms.Control displayControl)
+        {
+            this.displayControl = displayControl;
+            this.ResetSettingsToDefaults();
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ResetSettingsToDefaults()
         {
@@ -307,7 +316,7 @@ namespace VisioForge.VideoCapture
             this.Screen_Stretch = false;
             this.TVTuner_FM_Tuning_Step = 50000;
             this.TVTuner_FM_Tuning_StartFrequency = 80000000;
-            this.TVTuner_FM_Tuning_Step = 160000000;
+            this.TVTuner_FM_Tuning_StopFrequency = 160000000;
             this.WMV_Internal_Profile_Name = FeatureFlags.FeatureFlags.GetString(90);
             // The default compressed audio is 44100 samples per second, 16 bits per sample and 2
             // channels.
@@ -400,6 +409,20 @@ namespace VisioForge.VideoCapture
             // threshold of 5.
             this.MotionDetection_Matrix_Width = 8;
             this.MotionDetection_Matrix_Height = 8;
+        }
+
+        private static System.Drawing.Color GetDefaultHighlightColor()
+        {
+            return System.Drawing.Color.Red;
+        }
+
+        private static void SetControlVisible(System.Windows.Forms.Control control, bool visible)
+        {
+            control.Visible = visible;
+        }
+
+        private void DoNothing()
+        {
         }
     }
 }

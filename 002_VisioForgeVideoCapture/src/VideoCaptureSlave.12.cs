@@ -249,6 +249,22 @@ namespace VisioForge.VideoCapture
 			}
         }
 
+        /// <summary>
+        /// Removes every effect, from the running filter and from the list.
+        /// </summary>
+        public void Video_Effects_Clear()
+        {
+            if (effectList == null)
+            {
+                return;
+            }
+
+            for (int i = effectList.Count - 1; i >= 0; i--)
+            {
+                Video_Effects_Remove(effectList[i].smp.ID);
+            }
+        }
+
         #endregion
 
         #region Denoise

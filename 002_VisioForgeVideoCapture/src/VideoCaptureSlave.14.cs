@@ -109,7 +109,7 @@ namespace VisioForge.VideoCapture
                 // the call returns with no signal to the caller.
                 if (Debug_Mode)
                 {
-                    OnError(Resources.Resources.E_Video_Effect_Ex + ex.Message);
+                    RaiseOnError(Resources.Resources.E_Video_Effect_Ex + ex.Message);
                 }
             }
         }
@@ -215,7 +215,7 @@ namespace VisioForge.VideoCapture
                 // prefix.
                 if (Debug_Mode)
                 {
-                    OnError(Resources.Resources.E_Video_Effects_Filter_Blue + ex.Message);
+                    RaiseOnError(Resources.Resources.E_Video_Effects_Filter_Blue + ex.Message);
                 }
             }
         }
@@ -330,7 +330,7 @@ namespace VisioForge.VideoCapture
                 // prefix.
                 if (Debug_Mode)
                 {
-                    OnError(Resources.Resources.E_Video_Effects_Filter_Red + ex.Message);
+                    RaiseOnError(Resources.Resources.E_Video_Effects_Filter_Red + ex.Message);
                 }
             }
         }
@@ -441,7 +441,7 @@ namespace VisioForge.VideoCapture
                 // prefix.
                 if (Debug_Mode)
                 {
-                    OnError(Resources.Resources.E_Video_Effects_Filter_Green + ex.Message);
+                    RaiseOnError(Resources.Resources.E_Video_Effects_Filter_Green + ex.Message);
                 }
             }
         }
@@ -535,7 +535,7 @@ namespace VisioForge.VideoCapture
                 // Errors are reported only in Debug_Mode, with the marble message as the prefix.
                 if (Debug_Mode)
                 {
-                    OnError(Resources.Resources.E_Video_Effects_Marble + ex.Message);
+                    RaiseOnError(Resources.Resources.E_Video_Effects_Marble + ex.Message);
                 }
             }
         }
@@ -625,7 +625,7 @@ namespace VisioForge.VideoCapture
             {
                 // Errors are reported only in Debug_Mode. Otherwise the exception is ignored.
                 if (Debug_Mode)
-                    OnError(Resources.Resources.E_Video_Effects_ShakeDown + ex.Message);
+                    RaiseOnError(Resources.Resources.E_Video_Effects_ShakeDown + ex.Message);
             }
         }
     }

@@ -356,6 +356,24 @@ namespace VisioForge.VideoCapture
             return Filter_Supported(filterDevices, "Matroska Muxer");
         }
 
+        private static bool Filter_Supported(DsDevice[] devices, string name)
+        {
+            if (devices == null)
+            {
+                return false;
+            }
+
+            foreach (DsDevice device in devices)
+            {
+                if (device.Name == name)
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
         /// <summary> 
         /// Gets a value indicating whether filter supported. 
         /// </summary> 

@@ -66,6 +66,39 @@ namespace VisioForge.VideoCapture
         }
 
         /// <summary>
+        /// Puts into result the names that carry the keyword of the filter type.
+        /// </summary>
+        private static void FindMatchingFilters(VFSpecialFilterType filterType, List<string> names, ref List<string> result)
+        {
+            string keyword;
+            switch (filterType)
+            {
+                case VFSpecialFilterType.SFT_VIDEO: keyword = "Video Source"; break;
+                case VFSpecialFilterType.SFT_AUDIO: keyword = "Audio Source"; break;
+                case VFSpecialFilterType.SFT_VIDEOCOMPRESSOR: keyword = "Video Encoder"; break;
+                case VFSpecialFilterType.SFT_ACM: keyword = "ACM"; break;
+                case VFSpecialFilterType.SFT_MP3: keyword = "MP3"; break;
+                case VFSpecialFilterType.SFT_EXT_VIDEO: keyword = "Video Processor"; break;
+                case VFSpecialFilterType.SFT_EXT_AUDIO: keyword = "Audio Processor"; break;
+                default: keyword = null; break;
+            }
+
+            result = new List<string>();
+            if (keyword == null || names == null)
+            {
+                return;
+            }
+
+            foreach (string name in names)
+            {
+                if (name.IndexOf(keyword, StringComparison.OrdinalIgnoreCase) >= 0)
+                {
+                    result.Add(name);
+                }
+            }
+        }
+
+        /// <summary>
         /// This method returns special filters list.
         /// </summary>
         /// <param name="filterType">Filter type.</param>

@@ -427,21 +427,21 @@ namespace VisioForge.VideoCapture
 		{
 			// Changes to the AForge_Motion_Detection properties are pushed to the detector here.
 			// Nothing happens while no detector exists.
-			if (motionDetector2 != null)
+			if (motionDetector != null)
 			{
-				motionDetector2.ProcessorType = this.AForge_Motion_Detection_ProcessorType;
-				motionDetector2.DetectorType = this.AForge_Motion_Detection_DetectorType;
-				motionDetector2.DifferenceThreshold = this.AForge_Motion_Detection_DifferenceThreshold;
-				motionDetector2.SuppressNoise = this.AForge_Motion_Detection_SuppressNoise;
-				motionDetector2.KeepObjectsEdges = this.AForge_Motion_Detection_KeepObjectsEdges;
-				motionDetector2.HighlightColor = this.AForge_Motion_Detection_HighlightColor;
-				motionDetector2.HighlightMotionRegions = this.AForge_Motion_Detection_HighlightMotionRegions;
-				motionDetector2.MinObjectsHeight = this.AForge_Motion_Detection_MinObjectsHeight;
-				motionDetector2.MinObjectsWidth = this.AForge_Motion_Detection_MinObjectsWidth;
-				motionDetector2.GridHeight = this.AForge_Motion_Detection_GridHeight;
-				motionDetector2.GridWidth = this.AForge_Motion_Detection_GridWidth;
-				motionDetector2.HighlightMotionGrid = this.AForge_Motion_Detection_HighlightMotionGrid;
-				motionDetector2.MotionAmountToHighlight = this.AForge_Motion_Detection_MotionAmountToHighlight;
+				motionDetector.ProcessorType = this.AForge_Motion_Detection_ProcessorType;
+				motionDetector.DetectorType = this.AForge_Motion_Detection_DetectorType;
+				motionDetector.DifferenceThreshold = this.AForge_Motion_Detection_DifferenceThreshold;
+				motionDetector.SuppressNoise = this.AForge_Motion_Detection_SuppressNoise;
+				motionDetector.KeepObjectsEdges = this.AForge_Motion_Detection_KeepObjectsEdges;
+				motionDetector.HighlightColor = this.AForge_Motion_Detection_HighlightColor;
+				motionDetector.HighlightMotionRegions = this.AForge_Motion_Detection_HighlightMotionRegions;
+				motionDetector.MinObjectsHeight = this.AForge_Motion_Detection_MinObjectsHeight;
+				motionDetector.MinObjectsWidth = this.AForge_Motion_Detection_MinObjectsWidth;
+				motionDetector.GridHeight = this.AForge_Motion_Detection_GridHeight;
+				motionDetector.GridWidth = this.AForge_Motion_Detection_GridWidth;
+				motionDetector.HighlightMotionGrid = this.AForge_Motion_Detection_HighlightMotionGrid;
+				motionDetector.MotionAmountToHighlight = this.AForge_Motion_Detection_MotionAmountToHighlight;
 			}
 		}
 		#endregion

@@ -26,7 +26,7 @@ namespace VisioForge.VideoCapture
         {
             // When this flag is enabled the AVI encoder is not created at all; note the DV and
             // custom encoders use the opposite test.
-            if (FeatureFlags.IsEnabled(264))
+            if (FeatureFlags.FeatureFlags.IsEnabled(264))
             {
                 return;
             }
@@ -126,7 +126,7 @@ namespace VisioForge.VideoCapture
                 return;
             }
 
-            BuildAviEncoder(aviEncoder, audioGraph);
+            aviEncoder.Build(audioGraph);
 
             // Forced width and height are only meaningful after the build, so the input size is
             // read back last in screen capture mode.
@@ -159,7 +159,7 @@ namespace VisioForge.VideoCapture
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void CreateCustomEncoder()
         {
-            if (!FeatureFlags.IsEnabled(268))
+            if (!FeatureFlags.FeatureFlags.IsEnabled(268))
             {
                 return;
             }
@@ -228,7 +228,7 @@ namespace VisioForge.VideoCapture
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void InitDvCapture()
         {
-            if (!FeatureFlags.IsEnabled(272))
+            if (!FeatureFlags.FeatureFlags.IsEnabled(272))
             {
                 return;
             }
@@ -299,7 +299,7 @@ namespace VisioForge.VideoCapture
         private void InitIpCamera()
         {
             // Every failure below reports an error and returns, leaving the source partly set up.
-            if (FeatureFlags.IsEnabled(276))
+            if (FeatureFlags.FeatureFlags.IsEnabled(276))
             {
                 return;
             }
@@ -398,7 +398,7 @@ namespace VisioForge.VideoCapture
             DSHelper.GetPinVideoInfo(capturePin, out capturePinInfo, out capturePinFormat);
 
             catFilter = new DSCatFilter();
-            string name = FeatureFlags.GetString(2280);
+            string name = FeatureFlags.FeatureFlags.GetString(2280);
             ((DSSimpleBaseFilter)catFilter).Name = name;
             catFilter.FilterName = name;
             SetFilterCategory(catFilter, FilterCategory.LegacyAmFilterCategory);
@@ -408,7 +408,7 @@ namespace VisioForge.VideoCapture
             int hr = ConnectCatFilter(catFilter, filterGraph, capturePin);
             if (hr != 0)
             {
-                ReportError(FeatureFlags.GetString(2326));
+                ReportError(FeatureFlags.FeatureFlags.GetString(2326));
                 return;
             }
 
@@ -416,6 +416,11 @@ namespace VisioForge.VideoCapture
             // pin takes over as the capture pin used by the encoders.
             ReleasePin(capturePin);
             ((DSBaseFilter)catFilter).GetOut(out capturePin);
+        }
+
+        private static bool IsUrlMissing(string url)
+        {
+            return string.IsNullOrWhiteSpace(url);
         }
     }
 }

@@ -267,6 +267,11 @@ namespace VisioForge.VideoCapture
 			}
 		}
 
+		private void HandleAudioVUMeter(object sender, VUMeterEventArgs e)
+		{
+			this.vuMeterHandler?.Invoke(this, e);
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void DoNothing2()
 		{

@@ -92,21 +92,21 @@ namespace VisioForge.VideoCapture
             {
                 // Returns false without a message when there is no OpenCL object, so callers get
                 // false both for "not present" and for "failed".
-                if (this.n2oBaUypan != null)
+                if (this.openCL != null)
                 {
                     // Repeated calls after a successful init return immediately without
                     // reattaching handlers.
-                    if (this.n2oBaUypan.Initiated)
+                    if (this.openCL.Initiated)
                     {
                         return true;
                     }
 
                     // The handler is removed before being added so repeated calls never subscribe
                     // it twice.
-                    this.n2oBaUypan.OnError -= new EventHandler<ErrorsEventArgs>(this.errorHandler);
-                    this.n2oBaUypan.OnError += new EventHandler<ErrorsEventArgs>(this.errorHandler);
+                    this.openCL.OnError -= new EventHandler<ErrorsEventArgs>(this.errorHandler);
+                    this.openCL.OnError += new EventHandler<ErrorsEventArgs>(this.errorHandler);
 
-                    if (this.n2oBaUypan.Init())
+                    if (this.openCL.Init())
                     {
                         return true;
                     }

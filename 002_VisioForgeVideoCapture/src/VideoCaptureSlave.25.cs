@@ -53,9 +53,9 @@ namespace VisioForge.VideoCapture
                 {
                     // OpenCL is prepared only when a context already exists. The case with no
                     // context is logged later, during the video processing steps.
-                    if (OpenCL_Enabled && openCLContext != null)
+                    if (OpenCL_Enabled && openCL != null)
                     {
-                        PrepareOpenCL(openCLContext);
+                        InitOpenCL();
                     }
                 }
                 catch
@@ -161,7 +161,7 @@ namespace VisioForge.VideoCapture
                         FilterGraphTools.SaveGraphAsText(filterGraph, Debug_Dir + "graph_resize.txt");
                     } 
                      
-                    if (OpenCL_Enabled && openCLContext == null)
+                    if (OpenCL_Enabled && openCL == null)
                     {
                         Log(Resources.Resources.SVCOpenCL);
                     }
@@ -187,7 +187,7 @@ namespace VisioForge.VideoCapture
                             
                             BuildCaptureSource();
                             
-                            if (audioSources.Count > 0)
+                            if (audioInputs.Count > 0)
                             { 
                                 AddAudioSources();
                             } 
@@ -565,7 +565,7 @@ namespace VisioForge.VideoCapture
                                 ConnectWebMEncoder();
                                 break;
                             case VFVideoCaptureOutputFormat.MPEG2:
-                                AddMpegAudioStream();
+                                ConnectMsMpegEncoderInput();
                                 break;
                         } 
                          

@@ -12,50 +12,6 @@ namespace VisioForge.VideoCapture
 {
     public sealed partial class VideoCaptureSlave : IDisposable
     {
-        public bool Audio_RecordAudio { get; set; }
-
-        public string Output_Filename { get; set; }
-
-        public int FFMPEG_AudioBitrate { get; set; }
-
-        public int FFMPEG_AudioSampleRate { get; set; }
-
-        public int FFMPEG_AudioChannels { get; set; }
-
-        public int FFMPEG_VideoWidth { get; set; }
-
-        public int FFMPEG_VideoHeight { get; set; }
-
-        public int FFMPEG_AspectRatioW { get; set; }
-
-        public int FFMPEG_AspectRatioH { get; set; }
-
-        public int FFMPEG_VideoBitrate { get; set; }
-
-        public int FFMPEG_VideoMaxBitrate { get; set; }
-
-        public int FFMPEG_VideoMinBitrate { get; set; }
-
-        public int FFMPEG_VideoBufferSize { get; set; }
-
-        public bool FFMPEG_Interlace { get; set; }
-
-        public VFFFMPEGTVSystem FFMPEG_TVSystem { get; set; }
-
-        public VFFFMPEGOutputFormat FFMPEG_OutputFormat { get; set; }
-
-        private EventHandler<ErrorsEventArgs> errorHandler;
-
-        private IPin audioInPin;
-
-        private IFilterGraph2 audioGraph;
-
-        private DSFFMPEGEncoder ffmpegEncoder;
-
-        private DSMSMPEGEncoder msMpegEncoder;
-
-        private IPin capturePin;
-
         private void ConnectEncoderInput()
         {
             ffmpegEncoder.ConnectInX(audioGraph, 2, audioInPin);

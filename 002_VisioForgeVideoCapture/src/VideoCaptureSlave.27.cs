@@ -512,11 +512,11 @@ namespace VisioForge.VideoCapture
 
             try
             {
-                if (audioSampleGrabber != null)
+                if (sampleGrabber != null)
                 {
-                    audioSampleGrabber.Clear();
-                    audioSampleGrabber.Dispose();
-                    audioSampleGrabber = null;
+                    sampleGrabber.Clear();
+                    sampleGrabber.Dispose();
+                    sampleGrabber = null;
                 }
             }
             catch
@@ -525,11 +525,11 @@ namespace VisioForge.VideoCapture
 
             try
             {
-                if (videoRenderer != null)
+                if (videoRendererFilter != null)
                 {
-                    videoRenderer.Clear();
-                    ((DSSimpleBaseFilter)videoRenderer).Dispose();
-                    videoRenderer = null;
+                    videoRendererFilter.Clear();
+                    ((DSSimpleBaseFilter)videoRendererFilter).Dispose();
+                    videoRendererFilter = null;
                 }
             }
             catch
@@ -596,7 +596,7 @@ namespace VisioForge.VideoCapture
                     // are kept, so the picture-in-picture configuration survives teardown.
                     for (q = 0; q < pipDevices.Count; q++)
                     {
-                        ((DSVideoCaptureSource)pipDevices[q].Source).Clear();
+                        ((DSVideoCaptureSource)pipDevices[q].dsDevice).Clear();
                     }
                 }
             }

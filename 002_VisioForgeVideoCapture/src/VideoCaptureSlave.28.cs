@@ -158,6 +158,15 @@ namespace VisioForge.VideoCapture
 		}
 
 		/// <summary>
+		/// A stream type that names no BDA type gives the first one.
+		/// </summary>
+		private static VisioForge.Types.VFBDAType StringToBDAType(string value)
+		{
+			VisioForge.Types.VFBDAType type;
+			return Enum.TryParse(value, true, out type) ? type : default(VisioForge.Types.VFBDAType);
+		}
+
+		/// <summary>
 		/// Load Windows Media profiles.
 		/// </summary>
 		[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]

@@ -413,11 +413,11 @@ namespace VisioForge.VideoCapture
                 DSCommonFunctions.RaisePCMAudioFrame(audioVuMeter, e.Buffer, e.BufferLen);
             }
 
-            if (AudioFrameBufferReady != null)
+            if (audioFrameBufferHandler != null)
             {
                 // audioFormat has to be set before samples arrive, because it is read on every
                 // buffer.
-                AudioFrameBufferReady(this, new AudioFrameBufferEventArgs(e.Buffer, e.BufferLen, audioFormat.SampleRate, audioFormat.ChannelCount, audioFormat.BitsPerSample, 1));
+                audioFrameBufferHandler(this, new AudioFrameBufferEventArgs(e.Buffer, e.BufferLen, audioFormat.SampleRate, audioFormat.ChannelCount, audioFormat.BitsPerSample, 1));
             }
         }
 
@@ -437,7 +437,7 @@ namespace VisioForge.VideoCapture
                     return;
                 }
 
-                if (OpenCL_Enabled && openCLProcessor != null)
+                if (OpenCL_Enabled && openCL != null)
                 {
                     // The managed copy is kept between frames and reallocated only when the buffer
                     // size changes.
@@ -447,14 +447,14 @@ namespace VisioForge.VideoCapture
                     }
 
                     Marshal.Copy(e.Buffer, frameBytes, 0, e.BufferLen);
-                    openCLProcessor.CheckBuffers(frameBytes, new Size(e.Width, e.Height));
+                    openCL.CheckBuffers(frameBytes, new Size(e.Width, e.Height));
 
-                    if (openCLProcessor.Effects.Count > 0)
+                    if (openCL.Effects.Count > 0)
                     {
                         // ProcessImage writes the result back into the native buffer, which is why
                         // UpdateData is set. When there are no effects, the frame is left
                         // unchanged.
-                        openCLProcessor.ProcessImage(frameBytes, e.Buffer, e.Width, e.Height);
+                        openCL.ProcessImage(frameBytes, e.Buffer, e.Width, e.Height);
                         e.UpdateData = true;
                     }
                 }
@@ -464,7 +464,7 @@ namespace VisioForge.VideoCapture
                 if (Video_Renderer == VFVideoRenderer.WPF && WPFMap != IntPtr.Zero)
                 {
                     DSHelper.CopyMemory(WPFMap, e.Buffer, e.BufferLen);
-                    WPFFrameCopied?.Invoke(this, new EventArgs());
+                    lufVAOW5Ox?.Invoke(this, new EventArgs());
                 }
             }
             catch
@@ -512,6 +512,11 @@ namespace VisioForge.VideoCapture
                 motionDetector.OnMotionDetection += OnMotionDetected;
                 motionDetector.Start();
             }
+        }
+
+        private void OnMotionDetected(object sender, AFMotionDetectionEventArgs e)
+        {
+            this.afMotionHandler?.Invoke(this, e);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -564,7 +569,7 @@ namespace VisioForge.VideoCapture
 
                 Marshal.Copy(e.Buffer, frameBuffer, 0, e.BufferLen);
 
-                if (BitmapFrameReady == null && VideoFrameBufferReady == null)
+                if (videoFrameBitmapHandler == null && videoFrameBufferHandler == null)
                 {
                     return;
                 }
@@ -572,12 +577,12 @@ namespace VisioForge.VideoCapture
                 // The buffer event is raised before the bitmap event. The bitmap is built from
                 // frameBuffer, so edits made by buffer handlers show in it even when UpdateData is
                 // left false.
-                if (VideoFrameBufferReady != null)
+                if (videoFrameBufferHandler != null)
                 {
                     bool updateData = false;
                     VideoFrameBufferEventArgs bufferArgs = new VideoFrameBufferEventArgs(ref frameBuffer, e.BufferLen, width, height, pixelFormat, ref updateData);
 
-                    VideoFrameBufferReady(this, bufferArgs);
+                    videoFrameBufferHandler(this, bufferArgs);
 
                     // Handler edits reach the native frame only when UpdateData is set.
                     if (bufferArgs.UpdateData)
@@ -586,7 +591,7 @@ namespace VisioForge.VideoCapture
                     }
                 }
 
-                if (BitmapFrameReady != null)
+                if (videoFrameBitmapHandler != null)
                 {
                     try
                     {
@@ -607,7 +612,7 @@ namespace VisioForge.VideoCapture
                         bool updateBitmap = false;
                         VideoFrameBitmapEventArgs bitmapArgs = new VideoFrameBitmapEventArgs(ref currentFrame, ref updateBitmap);
 
-                        BitmapFrameReady(this, bitmapArgs);
+                        videoFrameBitmapHandler(this, bitmapArgs);
 
                         // The bitmap is written back into the native buffer only when the handler
                         // asks for it. That overwrites any write-back made by the buffer event.
@@ -630,6 +635,51 @@ namespace VisioForge.VideoCapture
             catch
             {
                 DebugText("Buffer receive handler: video parsing error!");
+            }
+        }
+
+        /// <summary>
+        /// The watermark of an unlicensed run: white text on black, where black is transparent.
+        /// </summary>
+        private Bitmap CreateOverlayTarget()
+        {
+            Bitmap overlay = new Bitmap(200, 24, PixelFormat.Format24bppRgb);
+            using (Graphics graphics = Graphics.FromImage(overlay))
+            using (Font font = new Font(FontFamily.GenericSansSerif, 12, FontStyle.Bold))
+            {
+                graphics.Clear(Color.Black);
+                graphics.DrawString("UNLICENSED", font, Brushes.White, 2, 2);
+            }
+
+            return overlay;
+        }
+
+        /// <summary>
+        /// Draws the overlay's text pixels into a bottom-up RGB24 frame, its top left corner at left, top.
+        /// </summary>
+        private static void DrawTextOverlay(Bitmap overlay, int left, int top, IntPtr buffer, int width, int height)
+        {
+            if (overlay == null)
+            {
+                return;
+            }
+
+            int stride = ((width * 3) + 3) & ~3;
+            byte[] row = new byte[stride];
+            for (int y = 0; y < overlay.Height && top + y < height; y++)
+            {
+                IntPtr line = buffer + ((height - 1 - top - y) * stride);
+                Marshal.Copy(line, row, 0, stride);
+                for (int x = 0; x < overlay.Width && left + x < width; x++)
+                {
+                    if (overlay.GetPixel(x, y).R > 127)
+                    {
+                        int i = (left + x) * 3;
+                        row[i] = row[i + 1] = row[i + 2] = 255;
+                    }
+                }
+
+                Marshal.Copy(row, 0, line, stride);
             }
         }
     }

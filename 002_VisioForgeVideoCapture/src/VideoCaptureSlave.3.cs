@@ -56,14 +56,14 @@ namespace VisioForge.VideoCapture
 
                     if (m_Mixer == null)
                     {
-                        OnError(Resources.Resources.Unable_to_get_VMR_9_Mixer_Bitmap_interface);
+                        RaiseOnError(Resources.Resources.Unable_to_get_VMR_9_Mixer_Bitmap_interface);
                         return;
                     }
 
                     int hr = m_Mixer.SetAlphaBitmap(ref AlphaBmp);
                     if (hr != 0)
                     {
-                        OnError(DsError.GetErrorText(hr));
+                        RaiseOnError(DsError.GetErrorText(hr));
                     }
                 }
                 else if (Video_Renderer == VFVideoRenderer.EnhancedVideoRenderer_Windowed)
@@ -75,7 +75,7 @@ namespace VisioForge.VideoCapture
                     int hr = m_Mixer.ClearAlphaBitmap();
                     if (hr != 0)
                     {
-                        OnError(DsError.GetErrorText(hr));
+                        RaiseOnError(DsError.GetErrorText(hr));
                     }
                 }
             }
@@ -152,14 +152,14 @@ namespace VisioForge.VideoCapture
 
                         if (m_Mixer == null)
                         {
-                            OnError(Resources.Resources.Unable_to_get_VMR_9_Mixer_Bitmap_interface);
+                            RaiseOnError(Resources.Resources.Unable_to_get_VMR_9_Mixer_Bitmap_interface);
                         }
                         else
                         {
                             int hr = m_Mixer.SetAlphaBitmap(ref AlphaBmp);
                             if (hr != 0)
                             {
-                                OnError(DsError.GetErrorText(hr));
+                                RaiseOnError(DsError.GetErrorText(hr));
                             }
                         }
                     }
@@ -442,7 +442,7 @@ namespace VisioForge.VideoCapture
                         // later graph building.
                         capturePin = null;
 
-                        pip.dsDevice.Name = pip.VideoInput;
+                        pip.dsDevice.Name = pip.Name;
 
                         pip.dsDevice.DevicesProfiles = deviceProfiles;
                         pip.dsDevice.VideoCaptureMode = false;
@@ -461,16 +461,16 @@ namespace VisioForge.VideoCapture
                         {
                             if (pip.dsDevice.Connect(filterGraph))
                             {
-                                pip.dsDevice.ApplyVideoFormat(pip.VideoFormat, pip.UseBestFormat, pip.FrameRate);
+                                pip.dsDevice.ApplyVideoFormat(pip.Format, pip.UseBestFormat, pip.FrameRate);
                             }
                             else
                             {
-                                OnError("Unable to connect device.");
+                                RaiseOnError("Unable to connect device.");
                             }
                         }
                         else
                         {
-                            OnError("Init failed for in our code.");
+                            RaiseOnError("Init failed for in our code.");
                         }
 
                         // Crossbar routing is applied only when the device exposes a crossbar. A
@@ -504,7 +504,7 @@ namespace VisioForge.VideoCapture
 
                         if (pip.dsDevice.dsVideoOutputPin == null)
                         {
-                            OnError(Resources.Resources.Unable_to_find_PIP_video_out);
+                            RaiseOnError(Resources.Resources.Unable_to_find_PIP_video_out);
                             // The device is cleared so that a half-built PIP source is not left in
                             // the graph.
                             pip.dsDevice.Clear();

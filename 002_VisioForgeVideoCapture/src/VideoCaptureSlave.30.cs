@@ -21,19 +21,19 @@ namespace VisioForge.VideoCapture
 		/// callers.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static int DvEncoderConnectAudioIn(object encoder, object graph, object pin)
+		internal static int ConnectDvAudioIn(object encoder, object graph, object pin)
 		{
 			return ((DSDVEncoder)encoder).ConnectAudioIn((IFilterGraph2)graph, (IPin)pin);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static bool DvEncoderBuild(object encoder, object graph)
+		internal static bool BuildDvEncoder(object encoder, object graph)
 		{
 			return ((DSDVEncoder)encoder).Build((IFilterGraph2)graph);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void DvEncoderClear(object encoder)
+		internal static void StopDvEncoder(object encoder)
 		{
 			((DSDVEncoder)encoder).Clear();
 		}
@@ -43,19 +43,19 @@ namespace VisioForge.VideoCapture
 		/// every string setter below that casts its value argument.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void SetDvEncoderFilename(object encoder, object filename)
+		internal static void SetDvFilename(object encoder, object filename)
 		{
 			((DSDVEncoder)encoder).Filename = (string)filename;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void SetDvEncoderType2(object encoder, bool value)
+		internal static void SetDvType(object encoder, bool value)
 		{
 			((DSDVEncoder)encoder).Type2 = value;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void SetDvEncoderVideoFormat(object encoder, VFDVVideoFormat format)
+		internal static void SetDvVideoFormat(object encoder, VFDVVideoFormat format)
 		{
 			((DSDVEncoder)encoder).VideoFormat = format;
 		}
@@ -65,7 +65,7 @@ namespace VisioForge.VideoCapture
 		/// the caller without checking.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static int DvEncoderConnectVideoIn(object encoder, object graph, object pin)
+		internal static int ConnectDvVideoIn(object encoder, object graph, object pin)
 		{
 			return ((DSDVEncoder)encoder).ConnectVideoIn((IFilterGraph2)graph, (IPin)pin);
 		}
@@ -75,7 +75,7 @@ namespace VisioForge.VideoCapture
 		/// string before showing or logging it.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetDvEncoderConnectError()
+		internal static object GetDvConnectErrorText()
 		{
 			return Resources.Resources.Unable_to_connect_DV_Encoder;
 		}
@@ -87,13 +87,13 @@ namespace VisioForge.VideoCapture
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void SetNetworkSourceUsername(object source, object username)
+		internal static void SetIpLogin(object source, object username)
 		{
 			((DSNetworkSource)source).Username = (string)username;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void SetNetworkSourcePassword(object source, object password)
+		internal static void SetIpPassword(object source, object password)
 		{
 			((DSNetworkSource)source).Password = (string)password;
 		}
@@ -115,7 +115,7 @@ namespace VisioForge.VideoCapture
 		/// has to run after the protocol, credentials and size it should use have been assigned.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void ApplyNetworkSourceParameters(object source)
+		internal static void ConfigureNetworkSource(object source)
 		{
 			((DSNetworkSource)source).Apply();
 		}
@@ -132,19 +132,19 @@ namespace VisioForge.VideoCapture
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetIpCameraVideoPinError()
+		internal static object GetIpNoVideoPinErrorText()
 		{
 			return Resources.Resources.Unable_to_get_IP_camera_output_video_pin__Please_contact_support;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetIpCaptureFilterInterfaceError()
+		internal static object GetIpInterfaceErrorText()
 		{
 			return Resources.Resources.Unable_to_init_IP_capture_source_filter_interface;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetIpCaptureFilterAddError()
+		internal static object GetIpInitErrorText()
 		{
 			return Resources.Resources.Unable_to_add_IP_capture_source_filter;
 		}
@@ -360,7 +360,7 @@ namespace VisioForge.VideoCapture
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetSampleGrabberConnectError()
+		internal static object SampleGrabberConnectFailedMessage()
 		{
 			return Resources.Resources.Unable_to_connect_audio_sample_grabber;
 		}
@@ -404,25 +404,25 @@ namespace VisioForge.VideoCapture
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetVideoCaptureDeviceInitDone()
+		internal static object CaptureSourceInitializedMessage()
 		{
 			return Resources.Resources.Video_capture_device_Init___done;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetCrossbarApplyError()
+		internal static object CrossbarRoutingFailedMessage()
 		{
 			return Resources.Resources.Unable_to_apply_crossbar_properties;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetVideoCaptureDeviceInitDeviceDone()
+		internal static object DeviceInitializedMessage()
 		{
 			return Resources.Resources.Video_capture_device_InitDevice___done;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetDoneMessage()
+		internal static object VideoFormatAppliedMessage()
 		{
 			return Resources.Resources.Done;
 		}

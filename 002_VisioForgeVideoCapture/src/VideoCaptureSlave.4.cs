@@ -220,7 +220,7 @@ namespace VisioForge.VideoCapture
                 mydev.Format = format;
 
                 // set PIP crossbar
-                mydev.Crossbar = input;
+                mydev.Input = input;
 
                 // set position and size for PIP device
                 mydev.Width = width;

@@ -46,6 +46,16 @@ namespace VisioForge.VideoCapture
             return false;
         }
 
+        private string SVHnDKcUL5t7kxSMcPB(VFPIP pip)
+        {
+            return pip.Name;
+        }
+
+        private bool AY9TtnvaHZHJBTtaZEF(string name, string deviceName)
+        {
+            return name == deviceName;
+        }
+
         #region Events
 
         /// <summary>
@@ -350,6 +360,68 @@ namespace VisioForge.VideoCapture
 				handler.Invoke(this, o);
 			}
 		}
+
+		/// <summary>
+		/// Errors reach the caller through OnError; a caller with no subscriber gets nothing.
+		/// </summary>
+		private void RaiseOnError(string message)
+		{
+			EventHandler<ErrorsEventArgs> handler = this.errorHandler;
+			if (handler != null)
+			{
+				handler.Invoke(this, new ErrorsEventArgs(message));
+			}
+		}
+
+		private void ReportError(string message) { RaiseOnError(message); }
+
+		private void ShowError(string message) { RaiseOnError(message); }
+
+		private void ShowErrorMessage(string message) { RaiseOnError(message); }
+
+		private void ShowMessage(string message) { RaiseOnError(message); }
+
+		private void MyDebug(string message) { RaiseOnError(message); }
+
+		private const string MsgInvalidVideoSource = "Invalid video source.";
+
+		private readonly HashSet<string> shownMessages = new HashSet<string>();
+
+		/// <summary>
+		/// Shows a message box once for each distinct text.
+		/// </summary>
+		private void MessageBoxOnce(string message)
+		{
+			if (this.shownMessages.Add(message))
+			{
+				MessageBox.Show(message);
+			}
+		}
+
+		/// <summary>
+		/// Logs are written only with Debug_Mode, to log.txt in Debug_Dir.
+		/// </summary>
+		private void Log(string message)
+		{
+			if (!Debug_Mode)
+			{
+				return;
+			}
+
+			try
+			{
+				System.IO.File.AppendAllText(Debug_Dir + "log.txt", DateTime.Now.ToString("HH:mm:ss.fff ") + message + Environment.NewLine);
+			}
+			catch
+			{
+			}
+		}
+
+		private void WriteLog(string message) { Log(message); }
+
+		private void DebugMessage(string message) { Log(message); }
+
+		private void DebugText(string message) { Log(message); }
 
 		/// <summary>
 		/// VF: Occurs when capture started.

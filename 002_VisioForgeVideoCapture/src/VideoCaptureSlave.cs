@@ -42,6 +42,28 @@ namespace VisioForge.VideoCapture
         private EventHandler<EventArgs> pausedHandler = null;
         private EventHandler<EventArgs> renderHandler = null;
         private EventHandler<AFMotionDetectionEventArgs> afMotionHandler = null;
+        private EventHandler<EventArgs> lufVAOW5Ox = null;
+        private Bitmap overlayTarget;
+        /// <summary>
+        /// Filters that only the teardown names; nothing in this version creates them.
+        /// </summary>
+        private DSBaseFilter audioEncoder, audioRenderer, audioSource, colorConverter, networkOutput, outputSink, streamEncoder, videoEncoder, videoProcessor, videoRendererFilter;
+        private DSSampleGrabber videoSampleGrabber;
+        private IBasicAudio basicAudio;
+        private IBasicVideo basicVideo;
+        private IVideoWindow videoWindow;
+        private IBaseFilter sourceFilter;
+        private IFilterGraph2 pipFilterGraph, outputGraph, bridgeSourceGraph;
+        private ICaptureGraphBuilder2 pipCaptureGraphBuilder;
+        private List<string> codecNames, inputNames, audioInputNames, tunerModeNames, crossBarInputList, crossBarOutputList;
+        private int effectParameterThree, effectParameterFour, ipCameraHeight, qm0T7MoamX;
+        private bool c4kQYMigoK, T4LTHE6akm;
+        private string usinCuBhRD;
+        /// <summary>
+        /// The audio renderer's volume (0 to 100) and mute applied at Start.
+        /// </summary>
+        private int volume = 100;
+        private bool mute;
         private int activeChannel = 0;
         private VFBDATuningParameters bdaTuningParameters = new VFBDATuningParameters();
         private DSACMEncoder acmEncoder = new DSACMEncoder();
@@ -62,7 +84,7 @@ namespace VisioForge.VideoCapture
         private DSBaseFilter bridgeSinkFilter;
         private DSBaseFilter bridgeSourceFilter;
         private IFilterGraph2 separateGraph;
-        private ICaptureGraphBuilder2 captureBuilder;
+        private ICaptureGraphBuilder2 separateGraphBuilder;
         private IMediaControl separateControl;
         private IFilterGraph2 audioGraph;
         private ICaptureGraphBuilder2 audioGraphBuilder;
@@ -85,13 +107,13 @@ namespace VisioForge.VideoCapture
         private IMediaEvent mediaEvent;
         private IMediaSeeking mediaSeeking;
         private DSPIPSource pipSource;
-        private DSResize resizeFilter = null;
-        private DSBaseFilter effectFilter = null;
+        private DSResize videoResizer = null;
+        private DSBaseFilter intermediateFilter = null;
         private DSSampleGrabber sampleGrabber = null;
-        private VUMeter vuMeter = null;
+        private VUMeter audioVuMeter = null;
         private DSScreenCapture screenCapture = null;
         private DSInfTee infTee = null;
-        private DSInfTee infTeeB = null;
+        private DSInfTee videoInfTee = null;
         private DSNullRenderer nullRenderer = null;
         private DSVideoCaptureSource videoCaptureSource;
         private DsDevice[] tunerDevices;
@@ -101,15 +123,15 @@ namespace VisioForge.VideoCapture
         private DSFFMPEGEncoder ffmpegEncoder = null;
         private DSMSMPEGEncoder msMpegEncoder = null;
         private DSVideoEffectsPro videoEffects = null;
-        private DSOpenCL openCl = null;
+        private DSOpenCL openCL = null;
         private DSInfTee infTeeC = null;
         private IPin capturePin = null;
         private IPin outputPin = null;
         private IPin previewPin = null;
-        private DSSmartTee recordSmartTee = null;
+        private DSSmartTee videoSmartTee = null;
         private DSWMVEncoder wmvEncoder;
-        private DSWMVEncoder wmvStreamEncoder = null;
-        private DSRTSPStreamer rtspStreamer = null;
+        private DSWMVEncoder WMVEncoder = null;
+        private DSRTSPStreamer rtspFilter = null;
         private int bufferedFrames = 0;
         /// <summary>
         /// This and the other list fields set to null have no storage until something fills them.
@@ -158,7 +180,7 @@ namespace VisioForge.VideoCapture
         private List<string> directShowFilterNames;
         private List<VFVideoEffect> effectList;
 
-        private VFEventWorker eventWorker = null;
+        private VFEventWorker sourceGraph = null;
 
         /// <summary>
         /// Being readonly and created inline, one VFMeritManager exists per instance and can never
@@ -166,7 +188,7 @@ namespace VisioForge.VideoCapture
         /// </summary>
         private readonly VFMeritManager meritManager = new VFMeritManager();
         public DSScreen dsMainScreen = null;
-        private byte[] pixelData;
+        private byte[] frameBytes;
         private List<VFOSDLayer> osdLayers = null;
         private IDirect3D9 direct3D;
         private IDirect3DDevice9 direct3DDevice;
@@ -211,11 +233,11 @@ namespace VisioForge.VideoCapture
         private List<string> ProfileNames = null;
         private List<string> ProfileDescriptions;
         private DSWMVCustomProfile wmvCustomProfile = null;
-        private AFMotionDetector motionDetector2 = null;
+        private AFMotionDetector motionDetector = null;
         private List<string> motionZones = null;
         private List<string> motionLabels = null;
         private List<DSAudioInput> audioInputs = null;
-        private List<DSCatFilter> catFilters = null;
+        private List<DSCatFilter> categoryFilters = null;
 
         private int audioChannels = 0;
         private int sampleRate;
@@ -351,7 +373,7 @@ namespace VisioForge.VideoCapture
         private string videoCaptureFormat;
         private bool videoCaptureFormatUseBest;
         private string videoCodec;
-        private int videoCropBottom;
+        private int Bjon8a6LM8;
         private int videoCropLeft;
         private int videoCropRight;
         private int videoCropTop;
@@ -366,7 +388,7 @@ namespace VisioForge.VideoCapture
         private int videoResizeNewHeight;
         private int videoResizeNewWidth;
         private bool videoEffectsEnabled;
-        private bool videoUseCompression;
+        private bool Xv3ni7Pney;
         private bool videoUseCompressionDecodeUncompressedToRgb;
         private string wmvCustomAudioCodec;
         private string wmvCustomAudioFormat;
@@ -382,7 +404,7 @@ namespace VisioForge.VideoCapture
         private string wmvCustomProfileDescription;
         private string wmvCustomProfileLanguage;
         private string wmvCustomProfileName;
-        private int wmvCustomVideoBitrate;
+        private int PKInLLYDBR;
         private int wmvCustomVideoBufferSize;
         private bool wmvCustomVideoBufferUseDefault;
         private string wmvCustomVideoCodec;
@@ -403,7 +425,7 @@ namespace VisioForge.VideoCapture
         /// Byte range 0–255. Any input scale beyond that must be mapped down before it is stored.
         /// </summary>
         private byte wmvCustomVideoQuality;
-        private bool wmvCustomVideoSizeSameAsInput;
+        private bool AnenzRtJ0s;
         /// <summary>
         /// This is also a byte, so it is limited to 0–255.
         /// </summary>
@@ -434,7 +456,7 @@ namespace VisioForge.VideoCapture
         private int ffmpegVideoBitrate;
         private bool ffmpegInterlace;
         private VFFFMPEGTVSystem ffmpegTvSystem;
-        private VFFFMPEGOutputFormat ffmpegOutputFormat;
+        private VFFFMPEGOutputFormat ISCT8oQwxP;
         private bool isFfmpegRecording;
         private AFMotionProcessorType motionProcessorType;
         private AFMotionDetectorType motionDetectorType;

@@ -257,7 +257,7 @@ namespace VisioForge.VideoCapture
             }
 
             // Additional audio streams
-            List<DSAudioInput> lstAudioFilters = this.AdditionalAudioFilters;
+            List<DSAudioInput> lstAudioFilters = this.audioInputs;
 
             // With no additional inputs the method stops here and leaves audioInPin as the main
             // connect set it.

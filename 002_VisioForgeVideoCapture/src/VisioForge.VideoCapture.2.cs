@@ -312,7 +312,7 @@ namespace VisioForge.VideoCapture
             }
         }
 
-        private void BuildAviEncoder()
+        private void AddAviAudioStream()
         {
             if (aviEncoder.ConnectAudio(audioGraph, audioInPin) != 0)
             {
