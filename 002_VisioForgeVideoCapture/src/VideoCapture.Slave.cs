@@ -11,6 +11,19 @@ namespace VisioForge.VideoCapture
     public sealed partial class VideoCaptureSlave : IDisposable
     {
         /// <summary>
+        /// Gives a new effect the defaults of its settings.
+        /// </summary>
+        private static void Add_Video_Effects_Default_Values(ref VFVideoEffect effect)
+        {
+            effect.InitStruct();
+        }
+
+        private void InitVideoEffect(ref VFVideoEffect effect)
+        {
+            Add_Video_Effects_Default_Values(ref effect);
+        }
+
+        /// <summary>
         /// Deinterlace using Blend algorithm.
         /// </summary>
         /// <param name="id">The unique effect identifier.</param>

@@ -363,7 +363,7 @@ namespace VisioForge.VideoCapture
             // VMR9 is chosen only when the filter check passes. Otherwise the renderer falls back
             // to the enum's default value, so the capture never selects a renderer that is not
             // supported.
-            if (this.Filter_Supported_VMR9())
+            if (Filter_Supported_VMR9())
             {
                 this.Video_Renderer = VFVideoRenderer.VMR9;
             }

@@ -5,18 +5,14 @@ namespace VisioForge.VideoCapture
 	using System.Runtime.CompilerServices;
 	using System.Windows.Forms;
 
-	using Filters;
 	using MediaFramework.Classes;
 
 	using MediaFramework.VisioForge;
 
 	using Resources;
 
-	using Tools;
-
 	using Types;
 
-	using Video;
 
 	public sealed partial class VideoCaptureSlave : IDisposable
 	{

@@ -340,14 +340,14 @@ namespace VisioForge.VideoCapture
                 {
                     bridgeController.BridgeGraphs(null, null);
                     separateControl.Stop();
-                    Marshal.ReleaseComObject(separateControl);
+                    DSHelper.ReleaseCOM(separateControl);
                 }
 
                 try
                 {
                     if (audioEffects != null)
                     {
-                        DSFreeInstance(audioEffects);
+                        DSHelper.FreeDSLibrary(audioEffects);
                     }
                 }
                 catch { }
@@ -370,6 +370,26 @@ namespace VisioForge.VideoCapture
             {
                 stoppedHandler(this, new EventArgs());
             }
+        }
+
+        private static object GetFirstCallbackTarget(DSVideoEffectsPro effects)
+        {
+            return effects.MainIntf;
+        }
+
+        private static object GetSecondCallbackTarget(DSVideoEffectsPro effects)
+        {
+            return effects.MainIntf;
+        }
+
+        private static void ResetFirstCallback(object target, VFFrameCallback callback)
+        {
+            ((IVFVideoEffectsPro)target).set_sg_callback_24(callback);
+        }
+
+        private static void ResetSecondCallback(object target, VFFrameCallback callback)
+        {
+            ((IVFVideoEffectsPro)target).set_sg_callback_32(callback);
         }
         
         /// <summary>
@@ -503,6 +523,25 @@ namespace VisioForge.VideoCapture
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Routes the output to the input, which must be one the output can take; the route
+        /// reaches the device at Start.
+        /// </summary>
+        private static void ConnectCrossBarPins(VFCrossBarOutputPin output, int inputIndex)
+        {
+            if (!output.InputPins.Exists(pin => pin.InputIndex == inputIndex))
+            {
+                throw new ArgumentOutOfRangeException(nameof(inputIndex));
+            }
+
+            output.RoutedTo = inputIndex;
+        }
+
+        private static int GetConnectedInputIndex(VFCrossBarOutputPin output)
+        {
+            return output.RoutedTo;
         }
 
         /// <summary>

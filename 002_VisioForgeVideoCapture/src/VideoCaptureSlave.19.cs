@@ -258,6 +258,48 @@ namespace VisioForge.VideoCapture
                 MediaFramework.DS.DSHelper.ReleaseCOM(tmpGraph);
             }
         }
+
+        /// <summary>
+        /// A DV stream on an output pin means DV, an MPEG-2 transport stream HDV, an MPEG-2 program
+        /// stream MPEG; anything else, or no device, is an ordinary device (0).
+        /// </summary>
+        private static Types.VFDeviceType GetDeviceType(DirectShowLib.IBaseFilter device, string name)
+        {
+            if (device == null)
+            {
+                return 0;
+            }
+
+            foreach (DirectShowLib.IPin pin in MediaFramework.DS.DSHelper.GetPins(device, DirectShowLib.PinDirection.Output))
+            {
+                DirectShowLib.IEnumMediaTypes types;
+                if (pin.EnumMediaTypes(out types) != 0)
+                {
+                    continue;
+                }
+
+                DirectShowLib.AMMediaType[] mediaTypes = new DirectShowLib.AMMediaType[1];
+                while (types.Next(1, mediaTypes, IntPtr.Zero) == 0)
+                {
+                    if (mediaTypes[0].majorType == DirectShowLib.MediaType.Interleaved || mediaTypes[0].subType == DirectShowLib.MediaSubType.DVSD)
+                    {
+                        return Types.VFDeviceType.DV;
+                    }
+
+                    if (mediaTypes[0].subType == DirectShowLib.MediaSubType.MPEG2_TRANSPORT)
+                    {
+                        return Types.VFDeviceType.HDV;
+                    }
+
+                    if (mediaTypes[0].subType == DirectShowLib.MediaSubType.MPEG2_PROGRAM)
+                    {
+                        return Types.VFDeviceType.MPEG;
+                    }
+                }
+            }
+
+            return 0;
+        }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Video_CaptureDevice_Formats_Fill()
         {
@@ -439,7 +481,7 @@ namespace VisioForge.VideoCapture
 
                     VisioForge.MediaFramework.DS.VFPinList pinlist = new MediaFramework.DS.VFPinList(pBaseFilter);
                     VisioForge.MediaFramework.DS.VFEnumMediaType pinmt = new MediaFramework.DS.VFEnumMediaType();
-                    for (int i = 0; i < pinlist.Count(); i++)
+                    for (int i = 0; i < pinlist.Count; i++)
                     {
                         // Only output pins can carry audio from the device, so input pins are
                         // skipped.

@@ -149,7 +149,7 @@ namespace VisioForge.VideoCapture
             ConnectCustomAudioIn(customEncoder, audioGraph, audioInPin);
             DSHelper.ReleaseCOM(audioInPin);
             audioInPin = null;
-            customEncoder.Build(outputGraph);
+            customEncoder.Build(audioGraph);
         }
 
         /// <summary>
@@ -204,7 +204,7 @@ namespace VisioForge.VideoCapture
 
             if (!Audio_RecordAudio)
             {
-                customEncoder.Build(outputGraph);
+                customEncoder.Build(audioGraph);
             }
         }
 

@@ -405,5 +405,18 @@ namespace VisioForge.VideoCapture
 				capturePin = ((DSBaseFilter)captureSource.dsVideoIn).GetFreePinByMediaType(PinDirection.Output, MediaType.Video);
 			}
 		}
+
+		/// <summary>
+		/// Points a source at the selected device, with the profiles and decoders it may need.
+		/// </summary>
+		private void ConfigureVideoSource(ref DSVideoCaptureSource source)
+		{
+			source.DevicesProfiles = deviceProfiles;
+			source.Device = Video_CaptureDevice;
+			source.DevicePath = Video_CaptureDevice_Path;
+			source.DV_Decoder_Video_Resolution = DV_Decoder_Video_Resolution;
+			source.MPEGAudioDecoder = MPEG_Audio_Decoder;
+			source.MPEGVideoDecoder = MPEG_Video_Decoder;
+		}
 	}
 }

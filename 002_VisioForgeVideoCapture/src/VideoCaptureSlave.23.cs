@@ -103,8 +103,8 @@ namespace VisioForge.VideoCapture
 
                     // The handler is removed before being added so repeated calls never subscribe
                     // it twice.
-                    this.openCL.OnError -= new EventHandler<ErrorsEventArgs>(this.errorHandler);
-                    this.openCL.OnError += new EventHandler<ErrorsEventArgs>(this.errorHandler);
+                    this.openCL.OnError -= this.errorHandler;
+                    this.openCL.OnError += this.errorHandler;
 
                     if (this.openCL.Init())
                     {
@@ -135,7 +135,7 @@ namespace VisioForge.VideoCapture
             bool shouldflip;
 
             this.videoEffects = new DSVideoEffectsPro();
-            this.videoEffects.OnError += new EventHandler<ErrorsEventArgs>(this.errorHandler);
+            this.videoEffects.OnError += this.errorHandler;
 
             // On failure the effects filter is skipped, and capturePin still points at the
             // previous stage, so the chain continues without effects.
@@ -223,6 +223,16 @@ namespace VisioForge.VideoCapture
             this.videoEffects.ChromaKeyImageFilename = this.ChromaKey_ImageFilename;
 
             this.videoEffects.ApplyParameters();
+        }
+
+        private void HandleMotionEvent(object sender, MotionDetectionInternalEventArgs e)
+        {
+            this.motionDetectedHandler?.Invoke(this, new MotionDetectionEventArgs(e.Level));
+        }
+
+        private static void AddVideoEffect(global::VisioForge.MediaFramework.VisioForge.IVFEffects45 effects, global::VisioForge.MediaFramework.VisioForge.VFVideoEffect.Settings settings)
+        {
+            effects.effect += settings;
         }
 
         /// <summary>

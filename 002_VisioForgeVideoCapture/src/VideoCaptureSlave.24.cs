@@ -45,6 +45,17 @@ namespace VisioForge.VideoCapture
             }
         }
 
+        /// <summary>
+        /// Releases a renderer left from an earlier graph, so the screen is set up afresh.
+        /// </summary>
+        private void PrepareScreen()
+        {
+            if (dsMainScreen != null && dsMainScreen.Filter != null)
+            {
+                dsMainScreen.Clear();
+            }
+        }
+
         private void ApplyScreenSettings()
         {
             if (dsMainScreen == null)

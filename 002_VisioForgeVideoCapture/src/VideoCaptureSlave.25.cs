@@ -786,5 +786,110 @@ namespace VisioForge.VideoCapture
                 Stop();
             } 
         } 
+
+        private static void RenderToScreen(DSScreen screen, IFilterGraph2 graph, IPin pin)
+        {
+            screen.ConnectIn(graph, pin);
+        }
+
+        /// <summary>
+        /// With additional screens, the video goes through an infinite tee to the main screen and
+        /// to a renderer for each additional screen.
+        /// </summary>
+        private void ConnectMainRenderer(IPin pin)
+        {
+            IPin output;
+            infTee = new DSInfTee();
+            infTee.Init(filterGraph);
+            infTee.ConnectIn(filterGraph, pin);
+            infTee.FindOutput(out output);
+            RenderToScreen(dsMainScreen, filterGraph, output);
+            DSHelper.ReleaseCOM(output);
+
+            foreach (DSScreen screen in additionalScreens)
+            {
+                screen.Init_Lib(Video_Renderer);
+                screen.VideoInWidth = VideoInWidth;
+                screen.VideoInHeight = VideoInHeight;
+                screen.SetWindow(null, filterGraph, 0);
+                infTee.FindOutput(out output);
+                RenderToScreen(screen, filterGraph, output);
+                DSHelper.ReleaseCOM(output);
+                screen.Update_Renderer(filterGraph);
+            }
+        }
+
+        /// <summary>
+        /// Connects the audio renderer to the playback branch: output 2 of the audio smart tee
+        /// when audio is also recorded, otherwise the audio pin itself.
+        /// </summary>
+        private void ConnectTeeOutputs()
+        {
+            IPin pin = null;
+            if (smartTee != null && smartTee.Created)
+            {
+                smartTee.GetOutPin(2, out pin);
+            }
+            else if (previewTee != null && previewTee.Created)
+            {
+                previewTee.FindOutput(out pin);
+            }
+            else
+            {
+                pin = audioInPin;
+                audioInPin = null;
+            }
+
+            if (audioOutput.ConnectIn(filterGraph, pin) != 0)
+            {
+                Log("Unable to connect audio renderer.");
+            }
+
+            DSHelper.ReleaseCOM(pin);
+        }
+
+        /// <summary>
+        /// Adds the additional audio inputs to the graph that records the audio.
+        /// </summary>
+        private void AddAudioSources()
+        {
+            foreach (DSAudioInput input in audioInputs)
+            {
+                input.Init(audioGraph);
+            }
+        }
+
+        /// <summary>
+        /// Puts the audio effects filter after the audio pin; its settings were added to it before.
+        /// </summary>
+        private void ConfigureAudioEffects()
+        {
+            if (!audioEffects.Init(filterGraph) || audioEffects.ConnectIn(filterGraph, audioInPin) != 0)
+            {
+                Log("Unable to add audio effects filter.");
+                return;
+            }
+
+            DSHelper.ReleaseCOM(audioInPin);
+            audioEffects.GetOut(out audioInPin);
+        }
+
+        private static IPin GetAudioOutputPin(DSVideoCaptureSource source)
+        {
+            return DSHelper.GetFreePinWithMediaType(source.Filter, PinDirection.Output, MediaType.Audio);
+        }
+
+        private static bool InitBasicAudio(DSAudioOutput output, IFilterGraph2 graph)
+        {
+            return output.Filter is IBasicAudio;
+        }
+
+        private static void SetMute(DSAudioOutput output, bool mute)
+        {
+            if (mute)
+            {
+                output.SetVolume(0);
+            }
+        }
     } 
 }

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using VisioForge.MediaFramework.Classes;
-using VisioForge.MediaFramework.Controls;
 using VisioForge.MediaFramework.DS;
 using VisioForge.Types;
 using VisioForge.Types.VideoCapture;

@@ -158,6 +158,18 @@ namespace VisioForge.VideoCapture
 		}
 
 		/// <summary>
+		/// The device profiles ship with the engine as the resource DeviceProfiles.xml.
+		/// </summary>
+		private static string GetDeviceProfilesXml()
+		{
+			using (var stream = typeof(VideoCaptureSlave).Assembly.GetManifestResourceStream("VisioForge.VideoCapture.Resources.DeviceProfiles.xml"))
+			using (var reader = new System.IO.StreamReader(stream))
+			{
+				return reader.ReadToEnd();
+			}
+		}
+
+		/// <summary>
 		/// A stream type that names no BDA type gives the first one.
 		/// </summary>
 		private static VisioForge.Types.VFBDAType StringToBDAType(string value)

@@ -10,7 +10,6 @@ using MediaFoundation.EVR;
 using VisioForge.MediaFramework;
 using VisioForge.MediaFramework.Classes;
 using VisioForge.MediaFramework.DS;
-using VisioForge.MediaFramework.Using_DirectShowNET;
 using VisioForge.Types;
 
 namespace VisioForge.VideoCapture

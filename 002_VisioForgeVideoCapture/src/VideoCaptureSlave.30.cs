@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using VisioForge.MediaFramework;
 using VisioForge.MediaFramework.Classes;
+using VisioForge.MediaFramework.DS;
 using VisioForge.MediaFramework.OpenCL;
 using VisioForge.MediaFramework.VisioForge;
 using VisioForge.Types;
@@ -78,6 +79,210 @@ namespace VisioForge.VideoCapture
 		internal static object GetDvConnectErrorText()
 		{
 			return Resources.Resources.Unable_to_connect_DV_Encoder;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetAviAudioEnabled(object encoder, bool value)
+		{
+			((DSAVIEncoder)encoder).AudioEnabled = value;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetAviAudioChannels(object encoder, int channels)
+		{
+			((DSAVIEncoder)encoder).AudioChannels = channels;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetAviLameCbrBitrate(object encoder, int bitrate)
+		{
+			((DSAVIEncoder)encoder).AudioLameCBRBitrate = bitrate;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetAviLameCopyright(object encoder, bool value)
+		{
+			((DSAVIEncoder)encoder).AudioLameCopyright = value;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetAviLameCrcProtected(object encoder, bool value)
+		{
+			((DSAVIEncoder)encoder).AudioLameCRCProtected = value;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetAviLameDisableShortBlocks(object encoder, bool value)
+		{
+			((DSAVIEncoder)encoder).AudioLameDisableShortBlocks = value;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetAviLameForceMono(object encoder, bool value)
+		{
+			((DSAVIEncoder)encoder).AudioLameForceMono = value;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetAviLameModeFixed(object encoder, bool value)
+		{
+			((DSAVIEncoder)encoder).AudioLameModeFixed = value;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetAviLameOriginal(object encoder, bool value)
+		{
+			((DSAVIEncoder)encoder).AudioLameOriginal = value;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetAviLameStrictlyEnforceVbrMinBitrate(object encoder, bool value)
+		{
+			((DSAVIEncoder)encoder).AudioLameStrictlyEnforceVBRMinBitrate = value;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetAviLameVbrMode(object encoder, bool value)
+		{
+			((DSAVIEncoder)encoder).AudioLameVBRMode = value;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static bool InitAviEncoder(object encoder, object graph)
+		{
+			return ((DSAVIEncoder)encoder).Init((IFilterGraph2)graph);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void PrepareAviEncoder(object encoder)
+		{
+			((DSAVIEncoder)encoder).InitIntf();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static int ConnectAviVideoIn(object encoder, object graph, object pin)
+		{
+			return ((DSAVIEncoder)encoder).ConnectVideoIn((IFilterGraph2)graph, (IPin)pin);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static int GetAviForcedVideoWidth(object encoder)
+		{
+			return ((DSAVIEncoder)encoder).ForcedVideoWidth;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static int GetAviForcedVideoHeight(object encoder)
+		{
+			return ((DSAVIEncoder)encoder).ForcedVideoHeight;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static object GetAviConnectErrorText()
+		{
+			return "Unable to connect AVI encoder video input.";
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetCustomAudioEnabled(object encoder, bool value)
+		{
+			((DSCustomEncoder)encoder).AudioEnabled = value;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetCustomAudioChannels(object encoder, int channels)
+		{
+			((DSCustomEncoder)encoder).AudioChannels = channels;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetCustomAudioSampleRate(object encoder, int sampleRate)
+		{
+			((DSCustomEncoder)encoder).AudioSampleRate = sampleRate;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetCustomAudioCodec(object encoder, object codec)
+		{
+			((DSCustomEncoder)encoder).AudioCodec = (string)codec;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetCustomVideoCodec(object encoder, object codec)
+		{
+			((DSCustomEncoder)encoder).VideoCodec = (string)codec;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetCustomAudioCodecUseFiltersCategory(object encoder, bool value)
+		{
+			((DSCustomEncoder)encoder).AudioCodecUseFiltersCategory = value;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetCustomVideoCodecUseFiltersCategory(object encoder, bool value)
+		{
+			((DSCustomEncoder)encoder).VideoCodecUseFiltersCategory = value;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void InitCustomEncoder(object encoder, object graph)
+		{
+			((DSCustomEncoder)encoder).Init((IFilterGraph2)graph);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static int ConnectCustomAudioIn(object encoder, object graph, object pin)
+		{
+			return ((DSCustomEncoder)encoder).ConnectAudioIn((IFilterGraph2)graph, (IPin)pin);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void StopFilter(object filter)
+		{
+			((DSSimpleBaseFilter)filter).Clear();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void DisposeFilter(object filter)
+		{
+			((DSSimpleBaseFilter)filter).Dispose();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static bool BuildFilter(object filter, object graph)
+		{
+			return ((DSBaseFilter)filter).Init((IFilterGraph2)graph);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void PrepareEncoder(object encoder)
+		{
+			((DSBaseFilter)encoder).InitIntf();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void FinishEncoderGraph(object encoder, object graph)
+		{
+			((DSMSMPEGEncoder)encoder).Build((IFilterGraph2)graph);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void ReleasePin(object pin)
+		{
+			DSHelper.ReleaseCOM(pin);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetFilterCategory(object filter, Guid category)
+		{
+			((DSCatFilter)filter).Category = category;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static int ConnectCatFilter(object filter, object graph, object pin)
+		{
+			return ((DSCatFilter)filter).ConnectIn((IFilterGraph2)graph, (IPin)pin);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

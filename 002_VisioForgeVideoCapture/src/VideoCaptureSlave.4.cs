@@ -332,6 +332,65 @@ namespace VisioForge.VideoCapture
         }
 
         /// <summary>
+        /// Reads the crossbar of the named device into the lists, in a graph of its own: the
+        /// outputs with the inputs each can take, their names, and the inputs. False when the
+        /// device has no crossbar.
+        /// </summary>
+        private bool TryLoadCrossbar(string deviceName, List<VFCrossBarOutputPin> outputs, List<string> outputNames, List<VFCrossBarInputPin> inputs, List<VFCrossBarConnections> connections)
+        {
+            IFilterGraph2 graph = (IFilterGraph2)new FilterGraph();
+            ICaptureGraphBuilder2 builder = (ICaptureGraphBuilder2)new CaptureGraphBuilder2();
+            DSVideoCaptureSource source = new DSVideoCaptureSource { DevicesProfiles = deviceProfiles, Device = deviceName, TempMode = true };
+            IAMCrossbar crossbar = null;
+            try
+            {
+                builder.SetFiltergraph(graph);
+                source.Init(graph, builder, out crossbar);
+                if (crossbar == null)
+                {
+                    return false;
+                }
+
+                outputs.Clear();
+                outputNames.Clear();
+                inputs.Clear();
+                connections.Clear();
+
+                int outputCount, inputCount, related, routedTo;
+                PhysicalConnectorType type;
+                crossbar.get_PinCounts(out outputCount, out inputCount);
+                for (int i = 0; i < inputCount; i++)
+                {
+                    crossbar.get_CrossbarPinInfo(true, i, out related, out type);
+                    inputs.Add(new VFCrossBarInputPin { InputIndex = i, RelatedPinIndex = related, Name = DSHelper.Crossbar_GetPhysicalPinName(type), Available = true });
+                }
+
+                for (int o = 0; o < outputCount; o++)
+                {
+                    crossbar.get_CrossbarPinInfo(false, o, out related, out type);
+                    crossbar.get_IsRoutedTo(o, out routedTo);
+                    VFCrossBarOutputPin output = new VFCrossBarOutputPin { PinIndex = o, RelatedPinIndex = related, RoutedTo = routedTo, Name = DSHelper.Crossbar_GetPhysicalPinName(type) };
+                    output.InputPins.AddRange(inputs.FindAll(input => crossbar.CanRoute(o, input.InputIndex) == 0));
+                    outputs.Add(output);
+                    outputNames.Add(output.ToString());
+                }
+
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+            finally
+            {
+                source.Clear();
+                DSHelper.ReleaseCOM(crossbar);
+                DSHelper.ReleaseCOM(builder);
+                DSHelper.ReleaseCOM(graph);
+            }
+        }
+
+        /// <summary>
         /// Method returns crossbar inputs of the PIP device.
         /// </summary>
         /// <returns>List of crossbar inputs.</returns>

@@ -459,6 +459,14 @@ namespace VisioForge.VideoCapture
             {
             }
         }
+
+		/// <summary>
+		/// The message shown instead of the PIP layout reaches the caller through OnError.
+		/// </summary>
+		private void Overlay(string message)
+		{
+			RaiseOnError(message);
+		}
 		#endregion
 
 		#region Video parameters

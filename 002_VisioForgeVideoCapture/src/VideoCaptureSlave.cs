@@ -53,8 +53,16 @@ namespace VisioForge.VideoCapture
         private IBasicVideo basicVideo;
         private IVideoWindow videoWindow;
         private IBaseFilter sourceFilter;
-        private IFilterGraph2 pipFilterGraph, outputGraph, bridgeSourceGraph;
+        private IFilterGraph2 pipFilterGraph;
         private ICaptureGraphBuilder2 pipCaptureGraphBuilder;
+        private DSWMNetworkSink WMNSink;
+        private VideoInfoHeader capturePinInfo;
+        private AMMediaType capturePinFormat;
+
+        /// <summary>
+        /// The grabbed audio format is the one the audio sample grabber reports.
+        /// </summary>
+        private DSSampleGrabber audioFormat => this.sampleGrabber;
         private List<string> codecNames, inputNames, audioInputNames, tunerModeNames, crossBarInputList, crossBarOutputList;
         private int effectParameterThree, effectParameterFour, ipCameraHeight, qm0T7MoamX;
         private bool c4kQYMigoK, T4LTHE6akm;
@@ -228,7 +236,7 @@ namespace VisioForge.VideoCapture
         private List<string> deviceNames = null;
         private int bitrate;
         private int keyframeInterval;
-        private List<string> profileFiles = null;
+        private List<string> profileFiles = new List<string>();
         private List<DSWMV8Profile> WmvProfiles = null;
         private List<string> ProfileNames = null;
         private List<string> ProfileDescriptions;

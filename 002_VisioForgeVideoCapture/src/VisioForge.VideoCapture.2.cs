@@ -297,9 +297,9 @@ namespace VisioForge.VideoCapture
                 bridgeSourceFilter = new DSBaseFilter();
 
                 int hr;
-                // The source filter is created in bridgeSourceGraph and tied to the sink inserted
+                // The source filter is created in separateGraph and tied to the sink inserted
                 // earlier, so InitializeGMFBridge must run first.
-                hr = bridgeController.InsertSourceFilter(bridgeSinkFilter.Filter, (IGraphBuilder)bridgeSourceGraph, out bridgeSourceFilter.Filter);
+                hr = bridgeController.InsertSourceFilter(bridgeSinkFilter.Filter, (IGraphBuilder)separateGraph, out bridgeSourceFilter.Filter);
 
                 if (hr != 0)
                 {

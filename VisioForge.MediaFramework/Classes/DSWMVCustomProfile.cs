@@ -1,0 +1,6 @@
+namespace VisioForge.MediaFramework.Classes
+{
+    public class DSWMVCustomProfile
+    {
+    }
+}

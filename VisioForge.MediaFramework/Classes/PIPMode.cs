@@ -1,0 +1,9 @@
+namespace VisioForge.MediaFramework.Classes
+{
+    public enum PIPMode
+    {
+        Static,
+        Dynamic,
+        Transparent
+    }
+}

@@ -1,0 +1,9 @@
+namespace VisioForge.MediaFramework.Classes
+{
+    public enum VFSampleGrabberMediaType
+    {
+        MajorType,
+        Subtype,
+        Full
+    }
+}

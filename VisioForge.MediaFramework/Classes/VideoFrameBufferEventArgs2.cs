@@ -1,0 +1,36 @@
+using System;
+using System.Drawing.Imaging;
+
+namespace VisioForge.MediaFramework.Classes
+{
+    // A video frame in native memory (bottom-up RGB). A handler that writes into Buffer sets UpdateData so the change
+    // goes downstream.
+    public class VideoFrameBufferEventArgs2 : EventArgs
+    {
+        public VideoFrameBufferEventArgs2(IntPtr buffer, int bufferLen, int width, int height, PixelFormat pixelFormat, long timestamp)
+        {
+            Buffer = buffer;
+            BufferLen = bufferLen;
+            Width = width;
+            Height = height;
+            PixelFormat = pixelFormat;
+            Timestamp = timestamp;
+        }
+
+        public IntPtr Buffer { get; }
+
+        public int BufferLen { get; }
+
+        public int Width { get; }
+
+        public int Height { get; }
+
+        public PixelFormat PixelFormat { get; }
+
+        public int Stride => BufferLen / Math.Max(1, Height);
+
+        public long Timestamp { get; }
+
+        public bool UpdateData { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace VisioForge.MediaFramework.OpenCL
+{
+    public enum DSOpenCLEffect
+    {
+        Grayscale,
+        Invert,
+        Sepia,
+        Blur
+    }
+}

@@ -1,0 +1,247 @@
+// Stands in for the DirectShow Capture Graph Builder 2 (qcap.dll): finds pins and interfaces, renders streams through the
+// filters it is given, adds upstream crossbar/tuner filters of WDM devices and creates AVI mux + file writer.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using DirectShowLib.StandIn;
+
+namespace DirectShowLib
+{
+    public interface IUpstreamProvider
+    {
+        void AddUpstream(IFilterGraph2 graph);
+    }
+
+    [Guid("BF87B6E1-8C27-11d0-B3F0-00AA003761C5")]
+    public class CaptureGraphBuilder2 : ICaptureGraphBuilder2
+    {
+        private IGraphBuilder graph;
+
+        public int SetFiltergraph(IGraphBuilder pfg)
+        {
+            graph = pfg;
+            return 0;
+        }
+
+        public int GetFiltergraph(out IGraphBuilder ppfg)
+        {
+            ppfg = graph ?? (graph = new FilterGraph());
+            return 0;
+        }
+
+        public int SetOutputFileName(Guid pType, string lpstrFile, out IBaseFilter ppbf, out IFileSinkFilter ppSink)
+        {
+            GetFiltergraph(out var g);
+            ppbf = null;
+            ppSink = null;
+            if (pType == MediaSubType.Asf)
+            {
+                var asf = new WMAsfWriter();
+                g.AddFilter(asf, "WM ASF Writer");
+                asf.SetFileName(lpstrFile, null);
+                ppbf = asf;
+                ppSink = asf;
+                return 0;
+            }
+
+            var mux = (pType == MediaSubType.Avi ? new AviDest() : ComRegistry.CreateInstance(pType)) as IBaseFilter;
+            if (mux == null)
+            {
+                return HResult.E_INVALIDARG;
+            }
+
+            var writer = new FileWriter();
+            g.AddFilter(mux, pType == MediaSubType.Avi ? "AVI Mux" : null);
+            g.AddFilter(writer, "File writer");
+            writer.SetFileName(lpstrFile, null);
+            int hr = g.ConnectDirect(DsFindPin.ByDirection(mux, PinDirection.Output, 0), writer.Input, null);
+            ppbf = mux;
+            ppSink = writer;
+            return hr;
+        }
+
+        private static bool HasInterface(object o, Guid riid) => o != null && o.GetType().GetInterfaces().Any(i => i.GUID == riid);
+
+        private static IBaseFilter Neighbour(IPin pin)
+        {
+            return pin.ConnectedTo(out var other) == 0 && other.QueryPinInfo(out var info) == 0 ? info.filter : null;
+        }
+
+        private static IEnumerable<IBaseFilter> Walk(IBaseFilter start, PinDirection dir)
+        {
+            var seen = new HashSet<IBaseFilter> { start };
+            var queue = new Queue<IBaseFilter>();
+            queue.Enqueue(start);
+            while (queue.Count > 0)
+            {
+                foreach (var pin in DsFindPin.Pins(queue.Dequeue()))
+                {
+                    var n = pin.QueryDirection(out var d) == 0 && d == dir ? Neighbour(pin) : null;
+                    if (n != null && seen.Add(n))
+                    {
+                        queue.Enqueue(n);
+                        yield return n;
+                    }
+                }
+            }
+        }
+
+        private static bool PinMatches(IPin pin, Guid category, Guid type)
+        {
+            return (category == Guid.Empty || DsUtils.GetPinCategory(pin) == category)
+                && (type == Guid.Empty || DsUtils.PinMajorTypes(pin).Contains(type));
+        }
+
+        private void AddUpstream(IBaseFilter filter)
+        {
+            var provider = filter as IUpstreamProvider;
+            GetFiltergraph(out var g);
+            if (provider != null && g is IFilterGraph2)
+            {
+                provider.AddUpstream((IFilterGraph2)g);
+            }
+        }
+
+        public int FindInterface(DsGuid pCategory, DsGuid pType, IBaseFilter pbf, Guid riid, out object ppint)
+        {
+            ppint = null;
+            if (pbf == null)
+            {
+                return HResult.E_POINTER;
+            }
+
+            Guid cat = pCategory, type = pType;
+            AddUpstream(pbf);
+            var candidates = new List<object>();
+            var pins = DsFindPin.Pins(pbf).Where(p => PinMatches(p, cat, type)).Cast<object>().ToList();
+            if (cat != Guid.Empty)
+            {
+                candidates.AddRange(pins);
+                candidates.Add(pbf);
+            }
+            else
+            {
+                candidates.Add(pbf);
+                candidates.AddRange(pins);
+            }
+
+            foreach (var f in Walk(pbf, PinDirection.Input).Concat(Walk(pbf, PinDirection.Output)))
+            {
+                candidates.Add(f);
+                candidates.AddRange(DsFindPin.Pins(f));
+            }
+
+            ppint = candidates.FirstOrDefault(o => HasInterface(o, riid));
+            return ppint != null ? 0 : HResult.E_NOINTERFACE;
+        }
+
+        public int FindPin(object pSource, PinDirection pindir, DsGuid PinCategory, DsGuid MediaType, bool fUnconnected, int ZeroBasedIndex, out IPin ppPin)
+        {
+            Guid cat = PinCategory, type = MediaType;
+            var filter = pSource as IBaseFilter ?? ((pSource as IPin)?.QueryPinInfo(out var info) == 0 ? info.filter : null);
+            ppPin = DsFindPin.Pins(filter)
+                .Where(p => p.QueryDirection(out var d) == 0 && d == pindir && PinMatches(p, cat, type) && (!fUnconnected || p.ConnectedTo(out _) != 0))
+                .Skip(ZeroBasedIndex).FirstOrDefault();
+            return ppPin != null ? 0 : HResult.E_FAIL;
+        }
+
+        private static IPin FreeOutput(IBaseFilter f, Guid type)
+        {
+            return DsFindPin.Pins(f).FirstOrDefault(p => p.QueryDirection(out var d) == 0 && d == PinDirection.Output && p.ConnectedTo(out _) != 0
+                && (type == Guid.Empty || DsUtils.PinMajorTypes(p).Contains(type)));
+        }
+
+        private int ConnectToFilter(IGraphBuilder g, IPin output, IBaseFilter target)
+        {
+            int hr = HResult.VFW_E_CANNOT_CONNECT;
+            foreach (var input in DsFindPin.Pins(target).Where(p => p.QueryDirection(out var d) == 0 && d == PinDirection.Input && p.ConnectedTo(out _) != 0))
+            {
+                hr = g.Connect(output, input);
+                if (hr == 0)
+                {
+                    return 0;
+                }
+            }
+
+            return hr;
+        }
+
+        public int RenderStream(DsGuid PinCategory, DsGuid MediaType, object pSource, IBaseFilter pfCompressor, IBaseFilter pfRenderer)
+        {
+            GetFiltergraph(out var g);
+            Guid cat = PinCategory, type = MediaType;
+            var pin = pSource as IPin;
+            var source = pSource as IBaseFilter;
+            if (pin == null)
+            {
+                if (source == null)
+                {
+                    return HResult.E_POINTER;
+                }
+
+                AddUpstream(source);
+                FindPin(source, PinDirection.Output, cat, type, true, 0, out pin);
+                if (pin == null && cat == DirectShowLib.PinCategory.Preview)
+                {
+                    FindPin(source, PinDirection.Output, DirectShowLib.PinCategory.Capture, type, true, 0, out var capture);
+                    if (capture != null)
+                    {
+                        var tee = new SmartTee();
+                        g.AddFilter(tee, "Smart Tee");
+                        if (g.Connect(capture, tee.Input) == 0)
+                        {
+                            pin = tee.PreviewPin;
+                        }
+                    }
+                }
+
+                if (pin == null && cat == Guid.Empty)
+                {
+                    pin = FreeOutput(source, type);
+                }
+            }
+
+            if (pin == null)
+            {
+                return HResult.E_FAIL;
+            }
+
+            if (pfCompressor != null)
+            {
+                int hr = ConnectToFilter(g, pin, pfCompressor);
+                if (hr != 0)
+                {
+                    return hr;
+                }
+
+                pin = FreeOutput(pfCompressor, Guid.Empty);
+                if (pin == null)
+                {
+                    return HResult.E_FAIL;
+                }
+            }
+
+            return pfRenderer != null ? ConnectToFilter(g, pin, pfRenderer) : g.Render(pin);
+        }
+
+        public int ControlStream(DsGuid PinCategory, DsGuid MediaType, IBaseFilter pFilter, DsLong pstart, DsLong pstop, short wStartCookie, short wStopCookie) => 0;
+
+        public int AllocCapFile(string lpstrFile, long dwlSize) => 0;
+
+        public int CopyCaptureFile(string lpwstrOld, string lpwstrNew, bool fAllowEscAbort, IAMCopyCaptureFileProgress pFilter)
+        {
+            try
+            {
+                File.Copy(lpwstrOld, lpwstrNew, true);
+                pFilter?.Progress(100);
+                return 0;
+            }
+            catch (IOException)
+            {
+                return HResult.E_FAIL;
+            }
+        }
+    }
+}

@@ -1,0 +1,347 @@
+// Stands in for the installed codecs and third-party legacy filters: video and audio compressors (VfW/ACM wrappers,
+// DV encoder), simple sources and processors, DMO video effects. They keep their settings, relabel the media type and
+// pass the sample bytes on unchanged; nothing is encoded.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
+using DirectShowLib.StandIn;
+
+namespace DirectShowLib
+{
+    public enum DVDecoderResolution { Full = 1000, Half = 1001, Quarter = 1002, DC = 1003 }
+
+    [Guid("b8e8bd60-0bfe-11d0-af91-00aa00b67a42")]
+    public interface IIPDVDec
+    {
+        int get_IPDisplay(out DVDecoderResolution displayPix);
+        int put_IPDisplay(DVDecoderResolution displayPix);
+    }
+
+    public abstract class VideoCompressorStandIn : TransformStandIn, IAMVideoCompression, IAMVfwCompressDialogs, ISpecifyPropertyPages
+    {
+        private readonly Guid subType;
+        private int keyFrameRate = 15, pFrames, state;
+        private double quality = 0.75;
+        private long windowSize = 1;
+
+        protected VideoCompressorStandIn(string name, Guid subType) : base(name, MediaType.Video)
+        {
+            this.subType = subType;
+        }
+
+        protected override AMMediaType OutputType(AMMediaType input)
+        {
+            var v = Formats.GetVideoInfo(input);
+            if (v == null)
+            {
+                return input;
+            }
+
+            var mt = Formats.Video(subType, v.BmiHeader.Width, Math.Abs(v.BmiHeader.Height), 24, v.AvgTimePerFrame);
+            mt.temporalCompression = true;
+            mt.fixedSizeSamples = false;
+            return mt;
+        }
+
+        public int put_KeyFrameRate(int KeyFrameRate)
+        {
+            keyFrameRate = KeyFrameRate;
+            return 0;
+        }
+
+        public int get_KeyFrameRate(out int pKeyFrameRate)
+        {
+            pKeyFrameRate = keyFrameRate;
+            return 0;
+        }
+
+        public int put_PFramesPerKeyFrame(int PFramesPerKeyFrame)
+        {
+            pFrames = PFramesPerKeyFrame;
+            return 0;
+        }
+
+        public int get_PFramesPerKeyFrame(out int pPFramesPerKeyFrame)
+        {
+            pPFramesPerKeyFrame = pFrames;
+            return 0;
+        }
+
+        public int put_Quality(double Quality)
+        {
+            if (Quality > 1)
+            {
+                return HResult.E_INVALIDARG;
+            }
+
+            quality = Quality;
+            return 0;
+        }
+
+        public int get_Quality(out double pQuality)
+        {
+            pQuality = quality;
+            return 0;
+        }
+
+        public int put_WindowSize(long WindowSize)
+        {
+            windowSize = WindowSize;
+            return 0;
+        }
+
+        public int get_WindowSize(out long pWindowSize)
+        {
+            pWindowSize = windowSize;
+            return 0;
+        }
+
+        public int GetInfo(StringBuilder pszVersion, ref int pcbVersion, StringBuilder pszDescription, ref int pcbDescription, out int pDefaultKeyFrameRate, out int pDefaultPFramesPerKey, out double pDefaultQuality, out CompressionCaps pCapabilities)
+        {
+            pszVersion?.Append("1.0");
+            pszDescription?.Append(Name);
+            pcbVersion = 8;
+            pcbDescription = (Name.Length + 1) * 2;
+            pDefaultKeyFrameRate = 15;
+            pDefaultPFramesPerKey = 0;
+            pDefaultQuality = 0.75;
+            pCapabilities = CompressionCaps.CanQuality | CompressionCaps.CanKeyFrame;
+            return 0;
+        }
+
+        public int OverrideKeyFrame(int FrameNumber) => 0;
+
+        public int OverrideFrameSize(int FrameNumber, int Size) => 0;
+
+        public int ShowDialog(VfwCompressDialogs iDialog, IntPtr hwnd) => iDialog == VfwCompressDialogs.QueryConfig || iDialog == VfwCompressDialogs.QueryAbout ? 0 : 1;
+
+        public int GetState(IntPtr pState, ref int pcbState)
+        {
+            if (pState != IntPtr.Zero && pcbState >= 4)
+            {
+                Marshal.WriteInt32(pState, state);
+            }
+
+            pcbState = 4;
+            return 0;
+        }
+
+        public int SetState(IntPtr pState, int cbState)
+        {
+            if (pState != IntPtr.Zero && cbState >= 4)
+            {
+                state = Marshal.ReadInt32(pState);
+            }
+
+            return 0;
+        }
+
+        public int SendDriverMessage(int uMsg, long dw1, long dw2) => 0;
+
+        public int GetPages(out DsCAUUID pPages) => PropertyPages.Get(out pPages, ClassId);
+    }
+
+    [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e601")]
+    [StandInFilter("Virtual MJPEG Video Encoder", Cat.VideoCompressor)]
+    public class VirtualMjpegEncoder : VideoCompressorStandIn
+    {
+        public VirtualMjpegEncoder() : base("Virtual MJPEG Video Encoder", MediaSubType.MJPG)
+        {
+        }
+    }
+
+    [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e602")]
+    [StandInFilter("Virtual H.264 Video Encoder", Cat.VideoCompressor)]
+    public class VirtualH264Encoder : VideoCompressorStandIn
+    {
+        public VirtualH264Encoder() : base("Virtual H.264 Video Encoder", MediaSubType.H264)
+        {
+        }
+    }
+
+    [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e603")]
+    [StandInFilter("Virtual Video Encoder", Cat.Legacy)]
+    [StandInFilter("Virtual Video Encoder", Cat.VideoCompressor)]
+    public class VirtualVideoEncoder : VideoCompressorStandIn
+    {
+        public VirtualVideoEncoder() : base("Virtual Video Encoder", new Guid("34363256-0000-0010-8000-00aa00389b71"))
+        {
+        }
+    }
+
+    [Guid("13aa3650-bb6f-11d0-afb9-00aa00b67a42")]
+    [StandInFilter("DV Video Encoder", Cat.VideoCompressor)]
+    [StandInFilter("DV Video Encoder", Cat.Legacy)]
+    public class DVVideoEnc : VideoCompressorStandIn, IDVEnc
+    {
+        private DVEncoderVideoFormat videoFormat = DVEncoderVideoFormat.PAL;
+        private DVEncoderFormat dvFormat = DVEncoderFormat.DVSD;
+        private DVEncoderResolution resolution = DVEncoderResolution.r720x480;
+        private DVInfo info = new DVInfo();
+
+        public DVVideoEnc() : base("DV Video Encoder", MediaSubType.DVSD)
+        {
+        }
+
+        public int get_IFormatResolution(out DVEncoderVideoFormat VideoFormat, out DVEncoderFormat DVFormat, out DVEncoderResolution Resolution, byte fDVInfo, out DVInfo sDVInfo)
+        {
+            VideoFormat = videoFormat;
+            DVFormat = dvFormat;
+            Resolution = resolution;
+            sDVInfo = fDVInfo != 0 ? info : null;
+            return 0;
+        }
+
+        public int put_IFormatResolution(DVEncoderVideoFormat VideoFormat, DVEncoderFormat DVFormat, DVEncoderResolution Resolution, byte fDVInfo, DVInfo sDVInfo)
+        {
+            videoFormat = VideoFormat;
+            dvFormat = DVFormat;
+            resolution = Resolution;
+            if (fDVInfo != 0 && sDVInfo != null)
+            {
+                info = sDVInfo;
+            }
+
+            return 0;
+        }
+    }
+
+    public abstract class AudioCompressorStandIn : TransformStandIn, ISpecifyPropertyPages
+    {
+        private readonly short formatTag;
+
+        protected AudioCompressorStandIn(string name, short formatTag) : base(name, MediaType.Audio)
+        {
+            this.formatTag = formatTag;
+        }
+
+        protected override AMMediaType OutputType(AMMediaType input)
+        {
+            var wf = Formats.GetWaveFormat(input);
+            if (wf == null)
+            {
+                return input;
+            }
+
+            var mt = Formats.Audio(wf.nSamplesPerSec, wf.nChannels, wf.wBitsPerSample);
+            var sub = MediaSubType.PCM.ToByteArray();
+            BitConverter.GetBytes((int)formatTag).CopyTo(sub, 0);
+            mt.subType = new Guid(sub);
+            wf.wFormatTag = formatTag;
+            Formats.SetFormat(mt, wf);
+            return mt;
+        }
+
+        public int GetPages(out DsCAUUID pPages) => PropertyPages.Get(out pPages, ClassId);
+    }
+
+    [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e611")]
+    [StandInFilter("Virtual MP3 Encoder", Cat.AudioCompressor)]
+    [StandInFilter("Virtual MP3 Encoder", Cat.Legacy)]
+    public class VirtualMp3Encoder : AudioCompressorStandIn
+    {
+        public VirtualMp3Encoder() : base("Virtual MP3 Encoder", 0x55)
+        {
+        }
+    }
+
+    [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e612")]
+    [StandInFilter("Virtual ADPCM Audio Encoder", Cat.AudioCompressor)]
+    public class VirtualAdpcmEncoder : AudioCompressorStandIn
+    {
+        public VirtualAdpcmEncoder() : base("Virtual ADPCM Audio Encoder", 2)
+        {
+        }
+    }
+
+    [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e613")]
+    [StandInFilter("Virtual GSM Audio Encoder", Cat.AudioCompressor)]
+    public class VirtualGsmEncoder : AudioCompressorStandIn
+    {
+        public VirtualGsmEncoder() : base("Virtual GSM Audio Encoder", 0x31)
+        {
+        }
+    }
+
+    [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e621")]
+    [StandInFilter("Virtual Video Source Filter", Cat.Legacy)]
+    public class VirtualVideoSource : SourceStandIn
+    {
+        public VirtualVideoSource() : base("Virtual Video Source Filter")
+        {
+            var pin = AddOutputPin("Output", Formats.Video(MediaSubType.RGB24, 640, 480, 24, 333333));
+            pin.MediaTypes.Add(Formats.Video(MediaSubType.RGB32, 640, 480, 32, 333333));
+            pin.Category = PinCategory.Capture;
+        }
+    }
+
+    [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e622")]
+    [StandInFilter("Virtual Audio Source Filter", Cat.Legacy)]
+    public class VirtualAudioSource : SourceStandIn
+    {
+        public VirtualAudioSource() : base("Virtual Audio Source Filter")
+        {
+            AddOutputPin("Output", Formats.Audio(44100, 2, 16)).Category = PinCategory.Capture;
+        }
+    }
+
+    [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e623")]
+    [StandInFilter("Virtual Video Processor", Cat.Legacy)]
+    public class VirtualVideoProcessor : TransformStandIn
+    {
+        public VirtualVideoProcessor() : this("Virtual Video Processor")
+        {
+        }
+
+        protected VirtualVideoProcessor(string name) : base(name, MediaType.Video)
+        {
+        }
+    }
+
+    [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e624")]
+    [StandInFilter("Virtual Audio Processor", Cat.Legacy)]
+    public class VirtualAudioProcessor : TransformStandIn
+    {
+        public VirtualAudioProcessor() : base("Virtual Audio Processor", MediaType.Audio)
+        {
+        }
+    }
+
+    [Guid("9850a290-101c-11cf-9e26-00a0c9223196")]
+    [StandInFilter("Virtual Video Pass-through", null)]
+    public class VirtualVideoPassThrough : VirtualVideoProcessor
+    {
+        public VirtualVideoPassThrough() : base("Virtual Video Pass-through")
+        {
+        }
+    }
+
+    [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e625")]
+    [StandInFilter("string_2280", Cat.Legacy)]
+    public class VirtualIPCameraHelper : VirtualVideoProcessor
+    {
+        public VirtualIPCameraHelper() : base("string_2280")
+        {
+        }
+    }
+
+    [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e631")]
+    [StandInFilter("Virtual DMO Video Effect 1", "d990ee14-776c-4723-be46-3da2f56f10b9")]
+    public class VirtualDmoEffect1 : VirtualVideoProcessor
+    {
+        public VirtualDmoEffect1() : base("Virtual DMO Video Effect 1")
+        {
+        }
+    }
+
+    [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e632")]
+    [StandInFilter("Virtual DMO Video Effect 2", "d990ee14-776c-4723-be46-3da2f56f10b9")]
+    public class VirtualDmoEffect2 : VirtualVideoProcessor
+    {
+        public VirtualDmoEffect2() : base("Virtual DMO Video Effect 2")
+        {
+        }
+    }
+}

@@ -1,0 +1,126 @@
+// Stands in for Direct3D 9 (d3d9.dll): a managed device whose off-screen plain surfaces hold a real System.Drawing bitmap.
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+
+namespace DirectShowLib.DirectX
+{
+    public enum D3DFORMAT { Unknown = 0, R8G8B8 = 20, A8R8G8B8 = 21, X8R8G8B8 = 22, R5G6B5 = 23, X1R5G5B5 = 24, A1R5G5B5 = 25, YUY2 = 0x32595559, UYVY = 0x59565955 }
+
+    public enum D3DPOOL { Default = 0, Managed = 1, SystemMem = 2, Scratch = 3 }
+
+    public enum D3DSWAPEFFECT { Discard = 1, Flip = 2, Copy = 3, Overlay = 4, FlipEx = 5 }
+
+    public enum D3DDEVTYPE { Hal = 1, Ref = 2, Sw = 3, NullRef = 4 }
+
+    [Flags]
+    public enum CreateFlags
+    {
+        None = 0, FpuPreserve = 0x2, MultiThreaded = 0x4, PureDevice = 0x10, SoftwareVertexProcessing = 0x20,
+        HardwareVertexProcessing = 0x40, MixedVertexProcessing = 0x80
+    }
+
+    public struct D3DDISPLAYMODE
+    {
+        public int Width;
+        public int Height;
+        public int RefreshRate;
+        public D3DFORMAT Format;
+    }
+
+    public struct D3DPRESENT_PARAMETERS
+    {
+        public int BackBufferWidth;
+        public int BackBufferHeight;
+        public D3DFORMAT BackBufferFormat;
+        public int BackBufferCount;
+        public int MultiSampleType;
+        public int MultiSampleQuality;
+        public D3DSWAPEFFECT SwapEffect;
+        public IntPtr hDeviceWindow;
+        public bool Windowed;
+        public bool EnableAutoDepthStencil;
+        public D3DFORMAT AutoDepthStencilFormat;
+        public int Flags;
+        public int FullScreen_RefreshRateInHz;
+        public int PresentationInterval;
+    }
+
+    public interface IDirect3DSurface9
+    {
+        Bitmap Bitmap { get; set; }
+    }
+
+    public interface IDirect3DDevice9
+    {
+        int CreateOffscreenPlainSurface(uint Width, uint Height, D3DFORMAT Format, D3DPOOL Pool, out object ppSurface, object pSharedHandle);
+    }
+
+    public interface IDirect3D9 : IDisposable
+    {
+        int GetAdapterCount();
+        int GetAdapterDisplayMode(int Adapter, out D3DDISPLAYMODE pMode);
+        int CreateDevice(int Adapter, D3DDEVTYPE DeviceType, IntPtr hFocusWindow, CreateFlags BehaviorFlags, ref D3DPRESENT_PARAMETERS pPresentationParameters, out object ppReturnedDeviceInterface);
+    }
+
+    public static class Direct3D
+    {
+        public static IDirect3D9 Direct3DCreate9(int SDKVersion) => new Direct3D9();
+
+        public static void FillD3DSurfaceFromBitmap(object surface, ref Bitmap bitmap)
+        {
+            var s = surface as IDirect3DSurface9;
+            if (s == null || bitmap == null)
+            {
+                return;
+            }
+
+            lock (s)
+            {
+                var target = s.Bitmap ?? new Bitmap(bitmap.Width, bitmap.Height, PixelFormat.Format32bppArgb);
+                using (var g = Graphics.FromImage(target))
+                {
+                    g.Clear(Color.Transparent);
+                    g.DrawImage(bitmap, 0, 0, target.Width, target.Height);
+                }
+
+                s.Bitmap = target;
+            }
+        }
+
+        private class Direct3D9 : IDirect3D9
+        {
+            public int GetAdapterCount() => 1;
+
+            public int GetAdapterDisplayMode(int Adapter, out D3DDISPLAYMODE pMode)
+            {
+                pMode = new D3DDISPLAYMODE { Width = 1920, Height = 1080, RefreshRate = 60, Format = D3DFORMAT.X8R8G8B8 };
+                return 0;
+            }
+
+            public int CreateDevice(int Adapter, D3DDEVTYPE DeviceType, IntPtr hFocusWindow, CreateFlags BehaviorFlags, ref D3DPRESENT_PARAMETERS pPresentationParameters, out object ppReturnedDeviceInterface)
+            {
+                ppReturnedDeviceInterface = new Device();
+                return 0;
+            }
+
+            public void Dispose()
+            {
+            }
+        }
+
+        private class Device : IDirect3DDevice9
+        {
+            public int CreateOffscreenPlainSurface(uint Width, uint Height, D3DFORMAT Format, D3DPOOL Pool, out object ppSurface, object pSharedHandle)
+            {
+                ppSurface = new Surface { Bitmap = new Bitmap((int)Math.Max(1, Width), (int)Math.Max(1, Height), PixelFormat.Format32bppArgb) };
+                return 0;
+            }
+        }
+
+        private class Surface : IDirect3DSurface9
+        {
+            public Bitmap Bitmap { get; set; }
+        }
+    }
+}
