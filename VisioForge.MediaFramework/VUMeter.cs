@@ -26,7 +26,7 @@ namespace VisioForge.MediaFramework
             set => AvgBytesPerSec = value;
         }
 
-        public bool Started { get; private set; }
+        private bool started;
 
         public double[] Levels { get; private set; } = new double[0];
 
@@ -34,12 +34,7 @@ namespace VisioForge.MediaFramework
 
         public void Start()
         {
-            Started = true;
-        }
-
-        public void Stop()
-        {
-            Started = false;
+            started = true;
         }
 
         public void ProcessPCM(IntPtr buffer, int length)
@@ -90,7 +85,7 @@ namespace VisioForge.MediaFramework
             }
 
             Levels = peaks;
-            if (Started)
+            if (started)
             {
                 OnAudioVUMeter?.Invoke(this, new VUMeterEventArgs(peaks));
             }

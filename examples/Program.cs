@@ -26,8 +26,12 @@ internal static class Program
             string avi = Path.Combine(Path.GetTempPath(), "capture-example.avi");
             string png = Path.Combine(Path.GetTempPath(), "capture-example.png");
             capture.Video_CaptureDevice = capture.Video_CaptureDevices()[0];
+            capture.Audio_CaptureDevice = capture.Audio_CaptureDevices()[0];
+            capture.Audio_OutputDevice = capture.Audio_OutputDevices()[0];
             capture.Mode = VFVideoCaptureMode.VideoCapture;
             capture.Output_Format = VFVideoCaptureOutputFormat.AVI;
+            capture.Video_Codec = capture.Video_Codecs()[0];
+            capture.Audio_Codec_Name = capture.Audio_Codecs()[0];
             capture.Output_Filename = avi;
 
             capture.Start();

@@ -17,12 +17,12 @@ namespace VisioForge.VideoCapture
         /// Indexed in parallel with CrossbarOutputs: the pin at position i here has the name at
         /// position i there.
         /// </summary>
-        List<VFCrossBarOutputPin> crossBar;
-        List<VFCrossBarConnections> crossBarConnections;
-        List<VFCrossBarInputPin> crossbarInputs;
-        List<string> crossBarTVs;
+        List<VFCrossBarOutputPin> crossBar = new List<VFCrossBarOutputPin>();
+        List<VFCrossBarConnections> crossBarConnections = new List<VFCrossBarConnections>();
+        List<VFCrossBarInputPin> crossbarInputs = new List<VFCrossBarInputPin>();
+        List<string> crossBarTVs = new List<string>();
         
-        DSVideoCaptureSource device;
+        DSVideoCaptureSource device = new DSVideoCaptureSource();
         double frameRate;
         int height;
         int left;

@@ -22,15 +22,15 @@ namespace VisioForge.VideoCapture
 		/// </summary>
 		public string Video_CaptureDevice_TV_Tuner_Name()
 		{
-			// Any exception, a missing device name or a status other than Work yields an empty
-			// string.
+			// Any exception, a missing device name or a live graph yields an empty string, as in
+			// the other fills that build a temporary graph.
 			string result = string.Empty;
 
 			try
 			{
 				if (!string.IsNullOrEmpty(Video_CaptureDevice))
 				{
-					if (Status == VFVideoCaptureStatus.Work)
+					if (Status == VFVideoCaptureStatus.started)
 					{
 						// A temporary graph is built only when the cached source belongs to
 						// another device. Otherwise the cached TVTuner value is returned as is.

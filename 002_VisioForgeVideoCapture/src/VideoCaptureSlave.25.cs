@@ -72,6 +72,7 @@ namespace VisioForge.VideoCapture
                 }
 
                 filterGraph = new FilterGraph() as IFilterGraph2;
+                graphCallbacks.Register(filterGraph);
                 
                 captureGraphBuilder = new CaptureGraphBuilder2() as ICaptureGraphBuilder2;
 

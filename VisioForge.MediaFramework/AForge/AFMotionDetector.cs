@@ -50,8 +50,6 @@ namespace VisioForge.MediaFramework.AForge
 
         public float MotionAmountToHighlight { get; set; } = 0.15f;
 
-        public float MotionLevel { get; private set; }
-
         public event EventHandler<AFMotionDetectionEventArgs> OnMotionDetection;
 
         public void Start()
@@ -67,7 +65,6 @@ namespace VisioForge.MediaFramework.AForge
                 background = null;
                 gray = null;
                 motion = null;
-                MotionLevel = 0;
             }
         }
 
@@ -176,7 +173,6 @@ namespace VisioForge.MediaFramework.AForge
 
         private void Raise(float level)
         {
-            MotionLevel = level;
             OnMotionDetection?.Invoke(this, new AFMotionDetectionEventArgs(level));
         }
 

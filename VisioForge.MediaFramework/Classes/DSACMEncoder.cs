@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using DirectShowLib;
 using VisioForge.MediaFramework.DS;
 
@@ -51,47 +50,10 @@ namespace VisioForge.MediaFramework.Classes
                 }
 
                 Filter = codec;
-                SetFormat(codec);
+                SetAudioFormat(codec, BPS, Channels, SampleRate, CodecName);
             }
 
             return true;
-        }
-
-        private void SetFormat(IBaseFilter filter)
-        {
-            IAMStreamConfig config = FreePin(filter, PinDirection.Output, Guid.Empty) as IAMStreamConfig;
-            if (config == null || Channels <= 0 || SampleRate <= 0)
-            {
-                return;
-            }
-
-            int bits = BPS > 0 ? BPS : 16;
-            WaveFormatEx format = new WaveFormatEx
-            {
-                wFormatTag = 1,
-                nChannels = (short)Channels,
-                nSamplesPerSec = SampleRate,
-                wBitsPerSample = (short)bits,
-                nBlockAlign = (short)(Channels * bits / 8),
-                nAvgBytesPerSec = SampleRate * Channels * bits / 8
-            };
-            AMMediaType type = new AMMediaType
-            {
-                majorType = MediaType.Audio,
-                subType = MediaSubType.PCM,
-                formatType = FormatType.WaveEx,
-                fixedSizeSamples = true,
-                sampleSize = format.nBlockAlign,
-                formatSize = Marshal.SizeOf(format),
-                formatPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(format))
-            };
-            Marshal.StructureToPtr(format, type.formatPtr, false);
-            if (config.SetFormat(type) != 0)
-            {
-                RaiseError("Unable to set audio format of " + CodecName);
-            }
-
-            DsUtils.FreeAMMediaType(type);
         }
 
         public bool Build(IFilterGraph2 graph)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using DirectShowLib;
 using VisioForge.MediaFramework.DS;
 using VisioForge.Types;
@@ -115,6 +116,7 @@ namespace VisioForge.MediaFramework.Classes
             IBaseFilter codec = VideoUseCompression ? AddCodec(graph, VideoCodec, false, true) : null;
             if (VideoUseCompression && codec == null)
             {
+                RaiseError("Unable to add video codec " + VideoCodec);
                 return unchecked((int)0x80004005);
             }
 
@@ -138,9 +140,9 @@ namespace VisioForge.MediaFramework.Classes
 
             if (type.formatType == FormatType.VideoInfo && type.formatPtr != IntPtr.Zero)
             {
-                VideoInfoHeader info = (VideoInfoHeader)System.Runtime.InteropServices.Marshal.PtrToStructure(type.formatPtr, typeof(VideoInfoHeader));
+                VideoInfoHeader info = (VideoInfoHeader)Marshal.PtrToStructure(type.formatPtr, typeof(VideoInfoHeader));
                 info.AvgTimePerFrame = (long)(10000000 / ForcedVideoFrameRate);
-                System.Runtime.InteropServices.Marshal.StructureToPtr(info, type.formatPtr, false);
+                Marshal.StructureToPtr(info, type.formatPtr, false);
                 config.SetFormat(type);
             }
 
@@ -195,9 +197,11 @@ namespace VisioForge.MediaFramework.Classes
             IBaseFilter codec = AudioUseCompression ? AddCodec(graph, AudioCodec, false, false) : null;
             if (AudioUseCompression && codec == null)
             {
+                RaiseError("Unable to add audio codec " + AudioCodec);
                 return unchecked((int)0x80004005);
             }
 
+            SetAudioFormat(codec, AudioBPS, AudioChannels, AudioSampleRate, AudioCodec);
             return ConnectThrough(graph, pin, codec, Filter, MediaType.Audio);
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using DirectShowLib;
 using VisioForge.MediaFramework.DS;
 
@@ -162,6 +163,43 @@ namespace VisioForge.MediaFramework.Classes
             return sink.SetFileName(fileName, null);
         }
 
+        protected void SetAudioFormat(IBaseFilter filter, int bitsPerSample, int channels, int sampleRate, string codecName)
+        {
+            IAMStreamConfig config = FreePin(filter, PinDirection.Output, Guid.Empty) as IAMStreamConfig;
+            if (config == null || channels <= 0 || sampleRate <= 0)
+            {
+                return;
+            }
+
+            int bits = bitsPerSample > 0 ? bitsPerSample : 16;
+            WaveFormatEx format = new WaveFormatEx
+            {
+                wFormatTag = 1,
+                nChannels = (short)channels,
+                nSamplesPerSec = sampleRate,
+                wBitsPerSample = (short)bits,
+                nBlockAlign = (short)(channels * bits / 8),
+                nAvgBytesPerSec = sampleRate * channels * bits / 8
+            };
+            AMMediaType type = new AMMediaType
+            {
+                majorType = MediaType.Audio,
+                subType = MediaSubType.PCM,
+                formatType = FormatType.WaveEx,
+                fixedSizeSamples = true,
+                sampleSize = format.nBlockAlign,
+                formatSize = Marshal.SizeOf(format),
+                formatPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(format))
+            };
+            Marshal.StructureToPtr(format, type.formatPtr, false);
+            if (config.SetFormat(type) != 0)
+            {
+                RaiseError("Unable to set audio format of " + codecName);
+            }
+
+            DsUtils.FreeAMMediaType(type);
+        }
+
         protected static void GetVideoSize(IPin pin, out int width, out int height)
         {
             width = 0;
@@ -174,7 +212,7 @@ namespace VisioForge.MediaFramework.Classes
 
             if (type.formatType == FormatType.VideoInfo && type.formatPtr != IntPtr.Zero)
             {
-                VideoInfoHeader info = (VideoInfoHeader)System.Runtime.InteropServices.Marshal.PtrToStructure(type.formatPtr, typeof(VideoInfoHeader));
+                VideoInfoHeader info = (VideoInfoHeader)Marshal.PtrToStructure(type.formatPtr, typeof(VideoInfoHeader));
                 width = info.BmiHeader.Width;
                 height = Math.Abs(info.BmiHeader.Height);
             }

@@ -74,6 +74,11 @@ namespace VisioForge.MediaFramework.Classes
             IBaseFilter codec = compress && !string.IsNullOrEmpty(codecName)
                 ? AddCodec(graph, codecName, video ? VideoCodecUseFiltersCategory : AudioCodecUseFiltersCategory, video)
                 : null;
+            if (!video)
+            {
+                SetAudioFormat(codec, AudioBPS, AudioChannels, AudioSampleRate, AudioCodec);
+            }
+
             int hr = ConnectThrough(graph, pin, codec, Filter, video ? MediaType.Video : MediaType.Audio);
             if (hr != 0)
             {

@@ -20,6 +20,8 @@ namespace VisioForge.MediaFramework.Classes
 
         private ICaptureGraphBuilder2 builder;
 
+        private IFilterGraph2 builderGraph;
+
         private IPin capturePin;
 
         private IPin audioPin;
@@ -124,12 +126,22 @@ namespace VisioForge.MediaFramework.Classes
 
         private DSDeviceProfile Profile => DevicesProfiles?.Find(p => p != null && (p.CaptureDevice == Name || p.Name == Name));
 
+        private void UseBuilder(ICaptureGraphBuilder2 captureBuilder, IFilterGraph2 graph)
+        {
+            if (captureBuilder != null)
+            {
+                builder = captureBuilder;
+                builderGraph = graph;
+            }
+        }
+
         private ICaptureGraphBuilder2 Builder(IFilterGraph2 graph)
         {
-            if (builder == null && graph != null)
+            if ((builder == null || builderGraph != graph) && graph != null)
             {
                 builder = new CaptureGraphBuilder2() as ICaptureGraphBuilder2;
                 builder?.SetFiltergraph(graph);
+                builderGraph = graph;
             }
 
             return builder;
@@ -220,6 +232,18 @@ namespace VisioForge.MediaFramework.Classes
                 SetSize(DSHelper.GetVideoInfo(mt));
                 DsUtils.FreeAMMediaType(mt);
             }
+
+            foreach (IPin pin in VideoInWidth > 0 ? new List<IPin>() : DSHelper.GetPins(Filter, PinDirection.Output))
+            {
+                using (var types = new VFEnumMediaType())
+                {
+                    types.AcquirePinTypes(pin);
+                    for (int i = 0; i < types.Count && VideoInWidth == 0; i++)
+                    {
+                        SetSize(DSHelper.GetVideoInfo(types.Items(i)));
+                    }
+                }
+            }
         }
 
         private void SetSize(VideoInfoHeader vih)
@@ -267,12 +291,8 @@ namespace VisioForge.MediaFramework.Classes
         public bool Init(IFilterGraph2 graph, ICaptureGraphBuilder2 captureBuilder, out IAMCrossbar crossbar)
         {
             crossbar = null;
-            if (captureBuilder != null)
-            {
-                builder = captureBuilder;
-            }
-
             CreateDevice(graph);
+            UseBuilder(captureBuilder, graph);
             if (Filter == null)
             {
                 return false;
@@ -313,15 +333,12 @@ namespace VisioForge.MediaFramework.Classes
 
         public void GetCrossbarIntf(IFilterGraph2 graph, ICaptureGraphBuilder2 captureBuilder, out IAMCrossbar crossbar)
         {
-            if (captureBuilder != null)
-            {
-                builder = captureBuilder;
-            }
-
             if (Filter == null)
             {
                 CreateDevice(graph);
             }
+
+            UseBuilder(captureBuilder, graph);
 
             crossbar = FindUpstream(typeof(IAMCrossbar).GUID) as IAMCrossbar;
         }
@@ -333,11 +350,7 @@ namespace VisioForge.MediaFramework.Classes
 
         public void GetTVTunerInterfaces(ICaptureGraphBuilder2 captureBuilder, out IAMTVTuner tuner, out IAMTVAudio tvAudio, out IAMAnalogVideoDecoder decoder)
         {
-            if (captureBuilder != null)
-            {
-                builder = captureBuilder;
-            }
-
+            UseBuilder(captureBuilder, Graph);
             tuner = FindUpstream(typeof(IAMTVTuner).GUID) as IAMTVTuner;
             tvAudio = FindUpstream(typeof(IAMTVAudio).GUID) as IAMTVAudio;
             decoder = Filter as IAMAnalogVideoDecoder ?? FindUpstream(typeof(IAMAnalogVideoDecoder).GUID) as IAMAnalogVideoDecoder;
@@ -422,6 +435,8 @@ namespace VisioForge.MediaFramework.Classes
             return list;
         }
 
+        private int DVShift => Math.Max(0, Math.Min(3, (int)DV_Decoder_Video_Resolution));
+
         public void InitDevice(IFilterGraph2 graph, out IAMExtTransport transport, string format)
         {
             CreateDevice(graph);
@@ -429,10 +444,11 @@ namespace VisioForge.MediaFramework.Classes
             DVAvailable = deviceType == VFDeviceType.DV && !DirectStreamDV;
             if (DVAvailable)
             {
-                int shift = Math.Max(0, Math.Min(3, (int)DV_Decoder_Video_Resolution));
+                VideoInWidth = VideoInHeight = 0;
+                ReadCurrentSize();
                 int height = VideoInHeight > 0 ? VideoInHeight : 480;
-                VideoInWidth = 720 >> shift;
-                VideoInHeight = height >> shift;
+                VideoInWidth = 720 >> DVShift;
+                VideoInHeight = height >> DVShift;
             }
         }
 
@@ -504,6 +520,7 @@ namespace VisioForge.MediaFramework.Classes
                 }
 
                 IBaseFilter decoder = pin != null ? AddExtra(CLSID_DVVideoDecoder, "DV Video Decoder") : null;
+                (decoder as IIPDVDec)?.put_IPDisplay(DVDecoderResolution.Full + DVShift);
                 pin = decoder != null ? ConnectThrough(pin, decoder, MediaType.Video) : pin;
                 using (var types = new VFEnumMediaType())
                 {
@@ -560,12 +577,14 @@ namespace VisioForge.MediaFramework.Classes
 
             AMMediaType chosen = null;
             long bestArea = -1;
+            int rank = 0;
             foreach (KeyValuePair<AMMediaType, VideoStreamConfigCaps> cap in GetCaps())
             {
                 VideoInfoHeader vih = DSHelper.GetVideoInfo(cap.Key);
                 long area = vih?.BmiHeader != null ? (long)vih.BmiHeader.Width * Math.Abs(vih.BmiHeader.Height) : 0;
-                bool take = !string.IsNullOrEmpty(format) ? chosen == null && VFEnumMediaType.Describe(cap.Key) == format : useBest && area > bestArea;
-                if (take)
+                string name = VFEnumMediaType.Describe(cap.Key);
+                int r = string.IsNullOrEmpty(format) ? (useBest && area > bestArea ? 1 : 0) : name == format ? 3 : rank < 2 && name.StartsWith(format + " ", StringComparison.OrdinalIgnoreCase) ? 2 : 0;
+                if (r > rank || (r == 1 && rank == 1))
                 {
                     if (chosen != null)
                     {
@@ -574,6 +593,7 @@ namespace VisioForge.MediaFramework.Classes
 
                     chosen = cap.Key;
                     bestArea = area;
+                    rank = r;
                 }
                 else
                 {
@@ -618,6 +638,10 @@ namespace VisioForge.MediaFramework.Classes
             if (audioPin == null && Filter != null)
             {
                 audioPin = DSHelper.GetFreePinWithMediaType(Filter, PinDirection.Output, MediaType.Audio);
+                foreach (IBaseFilter filter in extraFilters)
+                {
+                    audioPin = audioPin ?? DSHelper.GetFreePinWithMediaType(filter, PinDirection.Output, MediaType.Audio);
+                }
             }
         }
 
@@ -688,6 +712,22 @@ namespace VisioForge.MediaFramework.Classes
             return ProcAmp != null && ProcAmp.Set((VideoProcAmpProperty)adjustment, value, auto ? VideoProcAmpFlags.Auto : VideoProcAmpFlags.Manual) == 0;
         }
 
+        private void RemoveUpstream(IBaseFilter filter)
+        {
+            foreach (IPin pin in Graph != null ? DSHelper.GetPins(filter, PinDirection.Input) : new List<IPin>())
+            {
+                pin.ConnectedTo(out IPin other);
+                if (other != null && other.QueryPinInfo(out PinInfo info) == 0 && info.filter != null)
+                {
+                    Graph.Disconnect(other);
+                    Graph.Disconnect(pin);
+                    RemoveUpstream(info.filter);
+                    Graph.RemoveFilter(info.filter);
+                    DSHelper.ReleaseCOM(info.filter);
+                }
+            }
+        }
+
         public override void Clear()
         {
             foreach (IBaseFilter filter in extraFilters)
@@ -704,11 +744,11 @@ namespace VisioForge.MediaFramework.Classes
             }
 
             extraFilters.Clear();
+            RemoveUpstream(Filter);
             capturePin = audioPin = compressorPin = null;
             dsVideoOutputPin = null;
             DVAvailable = false;
             deviceType = 0;
-            builder = null;
             base.Clear();
         }
     }

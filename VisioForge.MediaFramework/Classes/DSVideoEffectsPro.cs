@@ -225,7 +225,7 @@ namespace VisioForge.MediaFramework.Classes
             lock (frameLock)
             {
                 bool keep = !MotionEnabled || DetectMotion(buffer, bufferLen, width, height, bitCount, time);
-                RaiseFrame(OnBufferEvent24, 24, buffer, bufferLen, width, height, bitCount, time);
+                RaiseFrame(OnBufferEvent24, 24, buffer, bufferLen, width, height, bitCount);
                 return keep;
             }
         }
@@ -234,7 +234,7 @@ namespace VisioForge.MediaFramework.Classes
         {
             lock (frameLock)
             {
-                RaiseFrame(OnBufferEvent32, 32, buffer, bufferLen, width, height, bitCount, time);
+                RaiseFrame(OnBufferEvent32, 32, buffer, bufferLen, width, height, bitCount);
                 return true;
             }
         }
@@ -244,7 +244,7 @@ namespace VisioForge.MediaFramework.Classes
             return (width * bitCount / 8 + 3) & ~3;
         }
 
-        private void RaiseFrame(EventHandler<VideoFrameBufferEventArgs2> handler, int wanted, IntPtr buffer, int bufferLen, int width, int height, int bitCount, long time)
+        private void RaiseFrame(EventHandler<VideoFrameBufferEventArgs2> handler, int wanted, IntPtr buffer, int bufferLen, int width, int height, int bitCount)
         {
             if (handler == null || buffer == IntPtr.Zero || width <= 0 || height <= 0)
             {
@@ -254,7 +254,7 @@ namespace VisioForge.MediaFramework.Classes
             PixelFormat format = wanted == 24 ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppRgb;
             if (bitCount == wanted)
             {
-                handler(this, new VideoFrameBufferEventArgs2(buffer, bufferLen, width, height, format, time));
+                handler(this, new VideoFrameBufferEventArgs2(buffer, bufferLen, width, height, format));
                 return;
             }
 
@@ -274,7 +274,7 @@ namespace VisioForge.MediaFramework.Classes
             }
 
             Marshal.Copy(converted, 0, convBuffer, converted.Length);
-            var e = new VideoFrameBufferEventArgs2(convBuffer, converted.Length, width, height, format, time);
+            var e = new VideoFrameBufferEventArgs2(convBuffer, converted.Length, width, height, format);
             handler(this, e);
             if (e.UpdateData)
             {

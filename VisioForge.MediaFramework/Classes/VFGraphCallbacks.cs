@@ -5,7 +5,7 @@ using DirectShowLib;
 
 namespace VisioForge.MediaFramework.Classes
 {
-    public class VFGraphCallbacks
+    public class VFGraphCallbacks : IAMGraphBuilderCallback
     {
         private const int E_FAIL = unchecked((int)0x80004005);
 
@@ -34,6 +34,11 @@ namespace VisioForge.MediaFramework.Classes
             }
 
             return 0;
+        }
+
+        public void Register(IFilterGraph graph)
+        {
+            (graph as IObjectWithSite)?.SetSite(this);
         }
     }
 }

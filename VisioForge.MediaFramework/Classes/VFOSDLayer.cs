@@ -44,11 +44,6 @@ namespace VisioForge.MediaFramework.Classes
 
         public IDirect3DSurface9 Surface { get; set; }
 
-        public void Clear()
-        {
-            Graphics.Clear(Color.Transparent);
-        }
-
         public void Dispose()
         {
             Graphics?.Dispose();

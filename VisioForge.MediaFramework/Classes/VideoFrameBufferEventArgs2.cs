@@ -7,14 +7,13 @@ namespace VisioForge.MediaFramework.Classes
     // goes downstream.
     public class VideoFrameBufferEventArgs2 : EventArgs
     {
-        public VideoFrameBufferEventArgs2(IntPtr buffer, int bufferLen, int width, int height, PixelFormat pixelFormat, long timestamp)
+        public VideoFrameBufferEventArgs2(IntPtr buffer, int bufferLen, int width, int height, PixelFormat pixelFormat)
         {
             Buffer = buffer;
             BufferLen = bufferLen;
             Width = width;
             Height = height;
             PixelFormat = pixelFormat;
-            Timestamp = timestamp;
         }
 
         public IntPtr Buffer { get; }
@@ -26,10 +25,6 @@ namespace VisioForge.MediaFramework.Classes
         public int Height { get; }
 
         public PixelFormat PixelFormat { get; }
-
-        public int Stride => BufferLen / Math.Max(1, Height);
-
-        public long Timestamp { get; }
 
         public bool UpdateData { get; set; }
     }

@@ -11,8 +11,6 @@ namespace VisioForge.MediaFramework.VisioForge
 
         void remove_effect(int id);
 
-        void clear_effects();
-
         int get_effect_count();
 
         VFVideoEffect.Settings get_effect(int index);

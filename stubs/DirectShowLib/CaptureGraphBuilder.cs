@@ -97,10 +97,10 @@ namespace DirectShowLib
         private void AddUpstream(IBaseFilter filter)
         {
             var provider = filter as IUpstreamProvider;
-            GetFiltergraph(out var g);
-            if (provider != null && g is IFilterGraph2)
+            var g = filter.QueryFilterInfo(out var info) == 0 ? info.pGraph as IFilterGraph2 : null;
+            if (provider != null && g != null)
             {
-                provider.AddUpstream((IFilterGraph2)g);
+                provider.AddUpstream(g);
             }
         }
 
@@ -114,23 +114,27 @@ namespace DirectShowLib
 
             Guid cat = pCategory, type = pType;
             AddUpstream(pbf);
+            bool up = cat == FindDirection.UpstreamOnly, down = cat == FindDirection.DownstreamOnly;
             var candidates = new List<object>();
-            var pins = DsFindPin.Pins(pbf).Where(p => PinMatches(p, cat, type)).Cast<object>().ToList();
-            if (cat != Guid.Empty)
+            if (up || down)
             {
-                candidates.AddRange(pins);
-                candidates.Add(pbf);
+                foreach (var f in Walk(pbf, up ? PinDirection.Input : PinDirection.Output))
+                {
+                    candidates.Add(f);
+                    candidates.AddRange(DsFindPin.Pins(f));
+                }
             }
             else
             {
+                var pins = DsFindPin.Pins(pbf).Where(p => PinMatches(p, cat, type)).Cast<object>().ToList();
+                candidates.AddRange(cat != Guid.Empty ? pins : new List<object>());
                 candidates.Add(pbf);
-                candidates.AddRange(pins);
-            }
-
-            foreach (var f in Walk(pbf, PinDirection.Input).Concat(Walk(pbf, PinDirection.Output)))
-            {
-                candidates.Add(f);
-                candidates.AddRange(DsFindPin.Pins(f));
+                candidates.AddRange(cat == Guid.Empty ? pins : new List<object>());
+                foreach (var f in Walk(pbf, PinDirection.Input).Concat(Walk(pbf, PinDirection.Output)))
+                {
+                    candidates.Add(f);
+                    candidates.AddRange(DsFindPin.Pins(f));
+                }
             }
 
             ppint = candidates.FirstOrDefault(o => HasInterface(o, riid));

@@ -235,7 +235,7 @@ namespace DirectShowLib
         private readonly StandInPin analogIn;
 
         public VirtualCamera2() : base(
-            "Virtual Camera 2", 720, 576, 400000, 1000000,
+            "Virtual Camera 2", 720, 576, 333333, 1000000,
             new[] { MediaSubType.RGB24, MediaSubType.RGB32, MediaSubType.YUY2 },
             new[] { new Size(320, 240), new Size(640, 480), new Size(720, 576) }, true)
         {

@@ -48,6 +48,14 @@ namespace DirectShowLib
         {
             return Input.IsConnected ? new[] { Input.ConnectedType } : new AMMediaType[0];
         }
+
+        protected internal override void OnConnected(StandInPin pin)
+        {
+            if (pin == Input)
+            {
+                PropagateInputType();
+            }
+        }
     }
 
     [Guid("f8388a40-d5bb-11d0-be5a-0080c706568e")]
@@ -72,6 +80,10 @@ namespace DirectShowLib
             if (pin.Direction == PinDirection.Output && Outputs.All(p => p.IsConnected))
             {
                 AddOutputPin("Output" + (Outputs.Count() + 1), null);
+            }
+            else if (pin == Input)
+            {
+                PropagateInputType();
             }
         }
     }
@@ -590,7 +602,7 @@ namespace DirectShowLib
             }
 
             int w = v.BmiHeader.Width, h = Math.Abs(v.BmiHeader.Height);
-            return new[] { MediaSubType.RGB32, MediaSubType.RGB24, MediaSubType.YUY2 }
+            return new[] { MediaSubType.RGB32, MediaSubType.RGB24, MediaSubType.YUY2 }.OrderBy(s => s == Input.ConnectedType.subType ? 0 : 1)
                 .Select(s => Formats.Video(s, w, h, s == MediaSubType.RGB32 ? 32 : s == MediaSubType.RGB24 ? 24 : 16, v.AvgTimePerFrame)).ToArray();
         }
 
@@ -603,8 +615,47 @@ namespace DirectShowLib
             }
 
             var h = v.BmiHeader;
+            var inType = Input.ConnectedType;
+            var vin = Formats.GetVideoInfo(inType);
+            frame++;
+            if (vin != null && inType.subType == Output.ConnectedType.subType && vin.BmiHeader.Width == h.Width && vin.BmiHeader.Height == h.Height)
+            {
+                sample.MediaType = Output.ConnectedType;
+                Output.Deliver(sample);
+                return;
+            }
+
             var buffer = new byte[h.ImageSize];
-            Synthetic.FillVideo(buffer, Output.ConnectedType.subType, h.Width, Math.Abs(h.Height), h.BitCount, frame++);
+            int inBpp = vin?.BmiHeader.BitCount / 8 ?? 0, outBpp = h.BitCount / 8;
+            if (vin != null && Formats.IsRgb(inType.subType) && Formats.IsRgb(Output.ConnectedType.subType) && (inBpp == 3 || inBpp == 4) && (outBpp == 3 || outBpp == 4)
+                && vin.BmiHeader.Width == h.Width && Math.Abs(vin.BmiHeader.Height) == Math.Abs(h.Height))
+            {
+                int inStride = ((h.Width * inBpp * 8 + 31) / 32) * 4, outStride = ((h.Width * outBpp * 8 + 31) / 32) * 4;
+                for (int y = 0; y < Math.Abs(h.Height); y++)
+                {
+                    for (int x = 0; x < h.Width; x++)
+                    {
+                        int i = y * inStride + x * inBpp, o = y * outStride + x * outBpp;
+                        if (i + 2 >= sample.Length || o + outBpp > buffer.Length)
+                        {
+                            break;
+                        }
+
+                        buffer[o] = sample.Buffer[i];
+                        buffer[o + 1] = sample.Buffer[i + 1];
+                        buffer[o + 2] = sample.Buffer[i + 2];
+                        if (outBpp == 4)
+                        {
+                            buffer[o + 3] = 255;
+                        }
+                    }
+                }
+            }
+            else
+            {
+                Synthetic.FillVideo(buffer, Output.ConnectedType.subType, h.Width, Math.Abs(h.Height), h.BitCount, frame);
+            }
+
             Output.Deliver(new MediaSample(buffer, buffer.Length, sample.StartTime, sample.EndTime, Output.ConnectedType));
         }
     }

@@ -230,6 +230,18 @@ namespace DirectShowLib
             {
                 clsid = typeof(DSoundRender).GUID;
             }
+            else if (majors.Contains(MediaType.Interleaved))
+            {
+                var splitter = new DVSplitter();
+                AddFilter(splitter, null);
+                if (ConnectDirect(ppinOut, splitter.Inputs.First(), null) != 0)
+                {
+                    RemoveFilter(splitter);
+                    return HResult.VFW_E_CANNOT_RENDER;
+                }
+
+                return splitter.Outputs.ToList().Select(Render).ToList().Any(r => r == 0) ? 0 : HResult.VFW_E_CANNOT_RENDER;
+            }
             else
             {
                 return HResult.VFW_E_CANNOT_RENDER;

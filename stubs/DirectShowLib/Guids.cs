@@ -116,6 +116,12 @@ namespace DirectShowLib
         public static readonly Guid VideoPortVBI = new Guid("fb6c428c-0353-11d1-905f-0000c0cc16ba");
     }
 
+    public static class FindDirection
+    {
+        public static readonly Guid UpstreamOnly = new Guid("ac798be0-98e3-11d1-b3f1-00aa003761c5");
+        public static readonly Guid DownstreamOnly = new Guid("ac798be1-98e3-11d1-b3f1-00aa003761c5");
+    }
+
     public static class PropSetID
     {
         public static readonly Guid Pin = new Guid("9b00f101-1567-11d1-b3f1-00aa003761c5");

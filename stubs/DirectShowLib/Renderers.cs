@@ -27,6 +27,13 @@ namespace DirectShowLib
 
         public byte[] LastFrame { get; private set; }
 
+        protected internal override bool AcceptInput(StandInPin pin, AMMediaType type)
+        {
+            var s = type?.subType ?? Guid.Empty;
+            return base.AcceptInput(pin, type) && (Formats.IsRgb(s) || s == MediaSubType.YUY2 || s == MediaSubType.UYVY || s == MediaSubType.YV12
+                || s == MediaSubType.I420 || s == MediaSubType.IYUV || s == MediaSubType.NV12);
+        }
+
         public int FramesRendered { get; private set; }
 
         public IntPtr OwnerWindow => owner;

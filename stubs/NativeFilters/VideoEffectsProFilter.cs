@@ -71,14 +71,6 @@ namespace VisioForge.NativeFilters
             }
         }
 
-        public void clear_effects()
-        {
-            lock (effects)
-            {
-                effects.Clear();
-            }
-        }
-
         public int get_effect_count()
         {
             lock (effects)

@@ -1,6 +1,7 @@
 // Stand-in helper for DirectShow media types: builds, copies and reads AMMediaType format blocks
 // (VIDEOINFOHEADER / WAVEFORMATEX in unmanaged memory, as on Windows).
 using System;
+using System.Linq;
 using System.Runtime.InteropServices;
 
 namespace DirectShowLib.StandIn
@@ -179,6 +180,24 @@ namespace DirectShowLib.StandIn
             return (wanted.majorType == Guid.Empty || wanted.majorType == offered.majorType)
                 && (wanted.subType == Guid.Empty || wanted.subType == offered.subType)
                 && (wanted.formatType == Guid.Empty || wanted.formatType == offered.formatType);
+        }
+
+        public static bool Same(AMMediaType a, AMMediaType b)
+        {
+            if (a == null || b == null || a.majorType != b.majorType || a.subType != b.subType || a.formatType != b.formatType || a.formatSize != b.formatSize)
+            {
+                return a == b;
+            }
+
+            var x = new byte[a.formatSize];
+            var y = new byte[b.formatSize];
+            if (x.Length > 0)
+            {
+                Marshal.Copy(a.formatPtr, x, 0, x.Length);
+                Marshal.Copy(b.formatPtr, y, 0, y.Length);
+            }
+
+            return x.SequenceEqual(y);
         }
 
         public static bool IsPartial(AMMediaType mt)

@@ -14,6 +14,7 @@ namespace DirectShowLib.StandIn
         private readonly Dictionary<StandInPin, long> indexes = new Dictionary<StandInPin, long>();
         private Thread thread;
         private volatile bool running;
+        private bool restart;
         private readonly ManualResetEvent wake = new ManualResetEvent(false);
 
         protected SourceStandIn(string name) : base(name)
@@ -64,6 +65,12 @@ namespace DirectShowLib.StandIn
 
         protected override void OnRun()
         {
+            if (restart)
+            {
+                Delivered = Dropped = 0;
+                restart = false;
+            }
+
             running = true;
             wake.Reset();
             thread = new Thread(Loop) { IsBackground = true, Name = Name + " source" };
@@ -83,7 +90,7 @@ namespace DirectShowLib.StandIn
                 indexes.Clear();
             }
 
-            Delivered = Dropped = 0;
+            restart = true;
         }
 
         private void EndThread()

@@ -169,6 +169,21 @@ namespace DirectShowLib.StandIn
         {
         }
 
+        protected void PropagateInputType()
+        {
+            foreach (var output in Outputs.Where(p => p.IsConnected && p.Format == null))
+            {
+                var type = GetOutputTypes(output).FirstOrDefault();
+                var peer = output.ConnectedPin as StandInPin;
+                if (type != null && peer != null && !Formats.Same(type, output.ConnectedType) && peer.QueryAccept(type) == 0)
+                {
+                    output.ChangeConnectedType(type);
+                    peer.ChangeConnectedType(type);
+                    peer.Filter.OnConnected(peer);
+                }
+            }
+        }
+
         protected internal virtual void OnDisconnected(StandInPin pin)
         {
         }
@@ -310,6 +325,14 @@ namespace DirectShowLib.StandIn
 
         protected virtual void Transform(MediaSample sample)
         {
+        }
+
+        protected internal override void OnConnected(StandInPin pin)
+        {
+            if (pin == Input)
+            {
+                PropagateInputType();
+            }
         }
 
         protected internal override IList<AMMediaType> GetOutputTypes(StandInPin pin)

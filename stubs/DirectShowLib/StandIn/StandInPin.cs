@@ -221,7 +221,8 @@ namespace DirectShowLib.StandIn
                 return 0;
             }
 
-            if (!Filter.GetOutputTypes(this).Any(o => o.majorType == pmt.majorType && o.subType == pmt.subType))
+            var offered = Filter.GetOutputTypes(this);
+            if ((offered.Count > 0 && !offered.Any(o => o.majorType == pmt.majorType && o.subType == pmt.subType)) || !WithinCaps(pmt))
             {
                 return HResult.VFW_E_INVALIDMEDIATYPE;
             }
@@ -241,6 +242,28 @@ namespace DirectShowLib.StandIn
 
             Format = Formats.Copy(pmt);
             return 0;
+        }
+
+        private bool WithinCaps(AMMediaType pmt)
+        {
+            var v = Formats.GetVideoInfo(pmt);
+            if (v == null || !Caps.OfType<VideoStreamConfigCaps>().Any())
+            {
+                return true;
+            }
+
+            for (int i = 0; i < MediaTypes.Count && i < Caps.Count; i++)
+            {
+                var c = Caps[i] as VideoStreamConfigCaps;
+                if (c != null && MediaTypes[i].subType == pmt.subType && c.MaxOutputSize.Width == v.BmiHeader.Width
+                    && c.MaxOutputSize.Height == Math.Abs(v.BmiHeader.Height)
+                    && (v.AvgTimePerFrame == 0 || (v.AvgTimePerFrame >= c.MinFrameInterval && v.AvgTimePerFrame <= c.MaxFrameInterval)))
+                {
+                    return true;
+                }
+            }
+
+            return false;
         }
 
         public int GetFormat(out AMMediaType pmt)
