@@ -173,6 +173,8 @@ namespace VisioForge.Types
     // The DSP filter type of an effect is its value plus one.
     public enum VFAudioEffectType
     {
+        Amplify, BandPass, ChannelOrder, DS_Chorus, DS_Compressor, DS_Distortion, DS_Echo, DS_Flanger, DS_Gargle, DS_ParamEQ, DS_Reverb, DS_WavesReverb, DynamicAmplify, EchoDelay,
+        Equalizer, Flanger, HighPass, LowPass, Notch, ParametricEQ, PhaseInvert, Phaser, PitchScale, PitchShift, Sound3D, Tempo, TrebleEnhancer, TrueBass
     }
 
     // Effect ids of the effects filter; 0 (text), 1 (image logo) and 30 (denoise) are taken.

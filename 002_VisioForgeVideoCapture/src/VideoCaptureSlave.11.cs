@@ -283,6 +283,8 @@ namespace VisioForge.VideoCapture
             }
         }
 
+        private int tunerAudioFrequency;
+
         [System.ComponentModel.Localizable(false)]
         private void ReadTunerState()
         {
@@ -329,6 +331,7 @@ namespace VisioForge.VideoCapture
             try
             {
                 tuner.get_VideoFrequency(out this.tunerVideoFrequency);
+                tuner.get_AudioFrequency(out this.tunerAudioFrequency);
 
                 // The country is cleared first, so a code missing from the loaded list reads back
                 // as an empty name.
@@ -467,10 +470,11 @@ namespace VisioForge.VideoCapture
         public void TVTuner_Apply()
         {
             // Exceptions are swallowed here, so callers never see a failure. Only the message
-            // boxes raised inside report problems.
+            // boxes raised inside report problems. The tuner's state is read back afterwards.
             try
             {
                 ApplyTunerSettingsCore();
+                ReadTunerState();
             }
             catch
             {

@@ -284,10 +284,10 @@ namespace VisioForge.VideoCapture
                                 return;
                             }
 
-                            // Format reading from the video device only goes ahead while capture
-                            // has status Started. Otherwise the method returns with audioFormats
-                            // already cleared, so callers get an empty list.
-                            if (this.Status != VFVideoCaptureStatus.Started)
+                            // Format reading from the video device builds a temporary graph, so it
+                            // only goes ahead while no graph is live. Otherwise the method returns
+                            // with audioFormats already cleared, so callers get an empty list.
+                            if (this.Status != VFVideoCaptureStatus.started)
                             {
                                 return;
                             }

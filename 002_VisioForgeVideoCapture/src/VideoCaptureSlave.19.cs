@@ -48,8 +48,9 @@ namespace VisioForge.VideoCapture
                     }
 
                     // The same device is already loaded, so its existing graph and builder are
-                    // reused to query the crossbar without building a new graph.
-                    if (videoCaptureSource.Name == Video_CaptureDevice)
+                    // reused to query the crossbar without building a new graph, unless Stop has
+                    // released that graph.
+                    if (videoCaptureSource.Name == Video_CaptureDevice && filterGraph != null)
                     {
                         videoCaptureSource.GetCrossbarIntf(filterGraph, captureGraphBuilder, out crossbar);
                     }
@@ -159,9 +160,9 @@ namespace VisioForge.VideoCapture
 
                             crossbar.get_CrossbarPinInfo(true, inputWindex, out iRelated, out iPhysicalType);
                             item2.RelatedPinIndex = iRelated;
-                            // In the per-output lists, input names use the enum member name of the
-                            // physical type rather than the helper's display name.
-                            var name = iPhysicalType.ToString();
+                            // The per-output lists use the same names as the input list, so a name
+                            // listed here can be passed to Connect.
+                            var name = MediaFramework.DS.DSHelper.Crossbar_GetPhysicalPinName(iPhysicalType);
                             if (tmpnames.IndexOf(name) == -1)
                             {
                                 tmpnames.Add(name);

@@ -322,7 +322,7 @@ namespace VisioForge.VideoCapture
 
 				if (Video_Renderer == VFVideoRenderer.VideoMixingRenderer9)
 				{
-					Guid clsidEVR = new Guid(Video_Renderers.EVR_Clsid);
+					Guid clsidEVR = new Guid(Video_Renderers.VMR9_Clsid);
 
 					gc = (IFilterGraph2)new FilterGraph();
 					baseEVR = MediaFramework.DS.FilterGraphTools.AddFilterFromClsid(gc, clsidEVR, Video_Renderers.EVR_Name);

@@ -230,9 +230,21 @@ namespace VisioForge.VideoCapture
             this.motionDetectedHandler?.Invoke(this, new MotionDetectionEventArgs(e.Level));
         }
 
-        private static void AddVideoEffect(global::VisioForge.MediaFramework.VisioForge.IVFEffects45 effects, global::VisioForge.MediaFramework.VisioForge.VFVideoEffect.Settings settings)
+        private void AddVideoEffect(global::VisioForge.MediaFramework.VisioForge.IVFEffects45 effects, global::VisioForge.MediaFramework.VisioForge.VFVideoEffect.Settings settings)
         {
-            effects.effect += settings;
+            // An effect the filter refuses (e.g. a logo file it cannot read) is reported as the
+            // live setters report it, and the other effects and the start go on.
+            try
+            {
+                effects.effect += settings;
+            }
+            catch (Exception ex)
+            {
+                if (Debug_Mode)
+                {
+                    RaiseOnError(ex.Message);
+                }
+            }
         }
 
         /// <summary>

@@ -287,9 +287,10 @@ namespace VisioForge.VideoCapture
             {
                 if (audioEffects != null)
                 {
+                    // The filter leaves the graph; the object and its effect list stay for the
+                    // next Start.
                     audioEffects.Clear();
                     audioEffects.Dispose();
-                    audioEffects = null;
                 }
             }
             catch

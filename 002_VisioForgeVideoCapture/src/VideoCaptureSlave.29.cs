@@ -299,9 +299,9 @@ namespace VisioForge.VideoCapture
 
             try
             {
-                // The stored entry for an output pin is turned into an int and used as an index
-                // back into crossBarOutputNames.
-                int pinIndex = Convert.ToInt32(crossBarOutputPins[outputIndex]);
+                // The related pin index of the output is used as an index back into
+                // crossBarOutputNames.
+                int pinIndex = crossBarOutputPins[outputIndex].RelatedPinIndex;
                 relatedOutputName = crossBarOutputNames[pinIndex];
 
                 pinIndex = -1;

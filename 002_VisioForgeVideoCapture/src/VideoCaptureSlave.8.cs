@@ -965,9 +965,8 @@ namespace VisioForge.VideoCapture
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // This getter always returns 0 and reads no stored frequency, whatever tuner
-                // settings are in place.
-                return 0;
+                // The frequency is the one read back from the tuner after TVTuner_Apply.
+                return this.tunerAudioFrequency;
             }
         }
 

@@ -43,6 +43,7 @@ namespace VisioForge.MediaFramework.Classes
 
         public void ApplySettings()
         {
+            Put("ErrorCallback", new Action<string>(RaiseError));
             Put("Port", Network_Streaming_Network_Port);
             Put("VideoEnabled", VideoEnabled);
             Put("AudioEnabled", AudioEnabled);

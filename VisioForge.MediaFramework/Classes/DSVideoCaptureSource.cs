@@ -186,6 +186,11 @@ namespace VisioForge.MediaFramework.Classes
             {
                 TVTuner = FilterGraphTools.GetFilterName(tuner) ?? string.Empty;
             }
+
+            if (TempMode)
+            {
+                Formats_Fill(graph);
+            }
         }
 
         private IPin FindPin(Guid majorType)

@@ -101,9 +101,18 @@ namespace VisioForge.MediaFramework.Classes
 
         public IntPtr MotionAppHandle { get; set; }
 
-        public int FrameRate { get; set; }
+        // The engine's start path writes the chroma key contrasts under these names.
+        public int FrameRate
+        {
+            get => ChromaContrastHigh;
+            set => ChromaContrastHigh = value;
+        }
 
-        public int Rotation { get; set; }
+        public int Rotation
+        {
+            get => ChromaContrastLow;
+            set => ChromaContrastLow = value;
+        }
 
         public VFChromaColor ChromaColor { get; set; }
 
@@ -161,8 +170,6 @@ namespace VisioForge.MediaFramework.Classes
 
         public void ApplyParameters()
         {
-            Push("FrameRate", FrameRate);
-            Push("Rotation", Rotation);
             Push("Flip", enabled[7]);
             Push("ChromaKeyEnabled", enabled[2]);
             Push("ChromaColor", ChromaColor);
@@ -173,9 +180,13 @@ namespace VisioForge.MediaFramework.Classes
 
         public void Motion_Update()
         {
-            motionPrevious = null;
-            motionLastTime = long.MinValue;
-            motionKeep = true;
+            lock (frameLock)
+            {
+                motionPrevious = null;
+                motionLastTime = long.MinValue;
+                motionKeep = true;
+            }
+
             Push("MotionEnabled", MotionEnabled);
             Push("MotionMatrix", new[] { MotionMatrixWidth, MotionMatrixHeight });
             Push("MotionFrameInterval", MotionFrameInterval);
@@ -224,8 +235,17 @@ namespace VisioForge.MediaFramework.Classes
         {
             lock (frameLock)
             {
-                bool keep = !MotionEnabled || DetectMotion(buffer, bufferLen, width, height, bitCount, time);
-                RaiseFrame(OnBufferEvent24, 24, buffer, bufferLen, width, height, bitCount);
+                bool keep = true;
+                try
+                {
+                    keep = !MotionEnabled || DetectMotion(buffer, bufferLen, width, height, bitCount, time);
+                    RaiseFrame(OnBufferEvent24, 24, buffer, bufferLen, width, height, bitCount);
+                }
+                catch (Exception ex)
+                {
+                    RaiseError(ex.Message);
+                }
+
                 return keep;
             }
         }
@@ -234,7 +254,15 @@ namespace VisioForge.MediaFramework.Classes
         {
             lock (frameLock)
             {
-                RaiseFrame(OnBufferEvent32, 32, buffer, bufferLen, width, height, bitCount);
+                try
+                {
+                    RaiseFrame(OnBufferEvent32, 32, buffer, bufferLen, width, height, bitCount);
+                }
+                catch (Exception ex)
+                {
+                    RaiseError(ex.Message);
+                }
+
                 return true;
             }
         }

@@ -306,7 +306,24 @@ namespace VisioForge.MediaFramework.DS
 
         public static void ShowFilterPropertyPage(IntPtr parent, string filterName, Guid category, VFPropertyPage page)
         {
-            GetFilterPropertyPages(filterName, category);
+            DsDevice device = FindDevice(category, filterName);
+            object filter = device != null ? CreateFilter(device.ClassID) : CreateFilter(category);
+            try
+            {
+                if (filter is ISpecifyPropertyPages pages && pages.GetPages(out DsCAUUID cauuid) == 0)
+                {
+                    if (cauuid.cElems > (int)page)
+                    {
+                        DirectShowLib.StandIn.PropertyFrame.OleCreatePropertyFrame(parent, 0, 0, filterName, 1, ref filter, cauuid.cElems, cauuid.pElems, 0, 0, IntPtr.Zero);
+                    }
+
+                    Marshal.FreeCoTaskMem(cauuid.pElems);
+                }
+            }
+            finally
+            {
+                ReleaseCOM(filter);
+            }
         }
 
         public static void GetPinVideoInfo(IPin pin, out VideoInfoHeader info, out AMMediaType mediaType)

@@ -265,6 +265,48 @@ namespace DirectShowLib
         }
     }
 
+    // The maker's own codecs and filters, whose (hidden) names the engine leaves out of its lists.
+    [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e614")]
+    [StandInFilter("string_1716", Cat.AudioCompressor)]
+    public class InternalAudioEncoder1 : VirtualAdpcmEncoder
+    {
+    }
+
+    [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e615")]
+    [StandInFilter("string_1738", Cat.AudioCompressor)]
+    public class InternalAudioEncoder2 : VirtualAdpcmEncoder
+    {
+    }
+
+    [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e604")]
+    [StandInFilter("string_1748", Cat.VideoCompressor)]
+    public class InternalVideoEncoder1 : VirtualMjpegEncoder
+    {
+    }
+
+    [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e605")]
+    [StandInFilter("string_1770", Cat.VideoCompressor)]
+    public class InternalVideoEncoder2 : VirtualMjpegEncoder
+    {
+    }
+
+    [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e626")]
+    [StandInFilter("string_1780", Cat.Legacy)]
+    public class InternalFilter : VirtualVideoProcessor
+    {
+    }
+
+    // A capture card's hardware MPEG-2 encoder, found by name as the device's internal encoder.
+    [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e606")]
+    [StandInFilter("Virtual MPEG-2 Hardware Encoder", "19689bf6-c384-48fd-ad51-90e58c79f70b")]
+    [StandInFilter("Virtual MPEG-2 Hardware Encoder", "4bddca25-5d8d-47c4-b307-27e9979dccad")]
+    public class VirtualMpeg2HardwareEncoder : VideoCompressorStandIn
+    {
+        public VirtualMpeg2HardwareEncoder() : base("Virtual MPEG-2 Hardware Encoder", MediaSubType.MPEG2_VIDEO)
+        {
+        }
+    }
+
     [Guid("3a7c2e10-5b4d-4c8e-9f01-a2b3c4d5e621")]
     [StandInFilter("Virtual Video Source Filter", Cat.Legacy)]
     public class VirtualVideoSource : SourceStandIn

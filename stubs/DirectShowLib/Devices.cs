@@ -229,7 +229,6 @@ namespace DirectShowLib
     [StandInFilter("Virtual Camera 2", Cat.VideoInput)]
     public class VirtualCamera2 : VideoCaptureDevice, IAMAnalogVideoDecoder, IUpstreamProvider
     {
-        private AnalogVideoStandard standard = AnalogVideoStandard.PAL_B;
         private bool vcrLocking;
         private bool outputEnable = true;
         private readonly StandInPin analogIn;
@@ -275,13 +274,13 @@ namespace DirectShowLib
                 return HResult.E_INVALIDARG;
             }
 
-            standard = lAnalogVideoStandard;
+            VirtualTVTuner.Standard = lAnalogVideoStandard;
             return 0;
         }
 
         public int get_TVFormat(out AnalogVideoStandard plAnalogVideoStandard)
         {
-            plAnalogVideoStandard = standard;
+            plAnalogVideoStandard = VirtualTVTuner.Standard;
             return 0;
         }
 
@@ -305,6 +304,7 @@ namespace DirectShowLib
 
         public int get_NumberOfLines(out int plNumberOfLines)
         {
+            var standard = VirtualTVTuner.Standard;
             plNumberOfLines = (standard & AnalogVideoStandard.NTSCMask) != 0 || standard == AnalogVideoStandard.PAL_M ? 525 : 625;
             return 0;
         }
@@ -322,6 +322,7 @@ namespace DirectShowLib
         }
     }
 
+    // The routes, like the tuner's settings below, are the card's: every filter instance shares them.
     [Guid("2f1e0b7a-3c5d-4e6f-8a9b-0c1d2e3f4a03")]
     [StandInFilter("Virtual Crossbar", Cat.Crossbar)]
     public class VirtualCrossbar : StandInFilter, IAMCrossbar
@@ -334,7 +335,7 @@ namespace DirectShowLib
 
         private static readonly int[] InputRelated = { 3, 4, 4, 0, 1 };
         private static readonly PhysicalConnectorType[] OutputTypes = { PhysicalConnectorType.Video_VideoDecoder, PhysicalConnectorType.Audio_AudioDecoder };
-        private readonly int[] routes = { 0, 3 };
+        private static readonly int[] routes = { 0, 3 };
 
         public VirtualCrossbar() : base("Virtual Crossbar")
         {
@@ -417,9 +418,12 @@ namespace DirectShowLib
             | AnalogVideoStandard.PAL_G | AnalogVideoStandard.PAL_I | AnalogVideoStandard.SECAM_D | AnalogVideoStandard.SECAM_K | AnalogVideoStandard.SECAM_L;
 
         private static readonly int[] SignalChannels = { 3, 4, 8, 12, 21, 33, 45 };
-        private readonly TunerInputType[] inputTypes = { TunerInputType.Cable, TunerInputType.Antenna };
-        private int country = 1, tuningSpace, channel = 4, connectInput, fmFrequency = 100000000;
-        private AMTunerModeType mode = AMTunerModeType.TV;
+        private static readonly TunerInputType[] inputTypes = { TunerInputType.Cable, TunerInputType.Antenna };
+        private static int country = 1, tuningSpace, channel = 4, connectInput, fmFrequency = 100000000;
+        private static AMTunerModeType mode = AMTunerModeType.TV;
+
+        // The card's analog video standard, also set through the capture filter's video decoder.
+        internal static AnalogVideoStandard Standard = AnalogVideoStandard.PAL_B;
 
         public VirtualTVTuner() : base("Virtual TV Tuner")
         {
@@ -465,6 +469,7 @@ namespace DirectShowLib
         public int put_CountryCode(int lCountryCode)
         {
             country = lCountryCode;
+            Standard = country == 1 || country == 81 ? AnalogVideoStandard.NTSC_M : country == 33 || country == 7 ? AnalogVideoStandard.SECAM_L : AnalogVideoStandard.PAL_B;
             return 0;
         }
 
@@ -532,7 +537,7 @@ namespace DirectShowLib
 
         public int get_TVFormat(out AnalogVideoStandard plAnalogVideoStandard)
         {
-            plAnalogVideoStandard = country == 1 || country == 81 ? AnalogVideoStandard.NTSC_M : country == 33 || country == 7 ? AnalogVideoStandard.SECAM_L : AnalogVideoStandard.PAL_B;
+            plAnalogVideoStandard = Standard;
             return 0;
         }
 

@@ -1,5 +1,5 @@
 // Stands in for the WM ASF Writer (Windows Media Format SDK): keeps the profile and stream settings, creates one input
-// per profile stream, writes what reaches it to its file and hands it to an attached network sink.
+// per profile stream, writes what reaches it to its file and hands it to an attached network sink (closed on Stop).
 using System.Linq;
 using System.Runtime.InteropServices;
 using DirectShowLib;
@@ -32,6 +32,16 @@ namespace VisioForge.NativeFilters
                 {
                     RemovePin(pins[i]);
                 }
+            }
+        }
+
+        protected override void OnStop()
+        {
+            base.OnStop();
+            WMNetworkSink sink = Get<WMNetworkSink>("NetworkSink");
+            if (sink != null)
+            {
+                sink.Close();
             }
         }
 

@@ -38,6 +38,7 @@ namespace VisioForge.NativeFilters
             try
             {
                 listener = new TcpListener(IPAddress.Loopback, port);
+                listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                 listener.Start();
                 Port = ((IPEndPoint)listener.LocalEndpoint).Port;
                 listener.BeginAcceptTcpClient(OnAccept, listener);
@@ -84,6 +85,7 @@ namespace VisioForge.NativeFilters
             try
             {
                 stream = client.GetStream();
+                stream.WriteTimeout = 2000;
                 StringBuilder request = new StringBuilder();
                 byte[] buffer = new byte[4096];
                 int read;
@@ -155,11 +157,6 @@ namespace VisioForge.NativeFilters
                 old.Stop();
             }
 
-            lock (streaming)
-            {
-                streaming.Clear();
-            }
-
             lock (clients)
             {
                 foreach (TcpClient client in clients)
@@ -168,6 +165,11 @@ namespace VisioForge.NativeFilters
                 }
 
                 clients.Clear();
+            }
+
+            lock (streaming)
+            {
+                streaming.Clear();
             }
         }
     }

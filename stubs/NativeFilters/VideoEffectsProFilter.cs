@@ -52,6 +52,8 @@ namespace VisioForge.NativeFilters
                         effects[i] = value;
                     }
                 }
+
+                LoadLogo(value);
             }
         }
 
@@ -60,6 +62,19 @@ namespace VisioForge.NativeFilters
             lock (effects)
             {
                 effects.Add(settings);
+            }
+
+            LoadLogo(settings);
+        }
+
+        // A picture logo (type 1) given by file is loaded when it is set; a file that cannot be read fails the call.
+        private static void LoadLogo(VFVideoEffect.Settings settings)
+        {
+            if (settings.Type == 1 && settings.GraphicalLogo.HBmp == 0 && !string.IsNullOrEmpty(settings.GraphicalLogo.Filename))
+            {
+                using (System.Drawing.Image.FromFile(settings.GraphicalLogo.Filename))
+                {
+                }
             }
         }
 
