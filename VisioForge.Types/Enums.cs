@@ -111,7 +111,9 @@ namespace VisioForge.Types
 
     public enum VFChromaColor
     {
-        Red
+        Red,
+        Green,
+        Blue
     }
 
     // Values of DirectShow's AMTunerSubChannel.

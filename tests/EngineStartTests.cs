@@ -4,6 +4,9 @@ using VisioForge.Types;
 using VisioForge.VideoCapture;
 using Xunit;
 
+// The engines share one virtual device set and one COM registry: test classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace VisioForge.Tests
 {
     public class EngineStartTests

@@ -14,7 +14,7 @@ namespace VisioForge.MediaFramework.Classes
 
         public VFIPSource SourceType { set { Keep(value); } }
 
-        public string URL { get { return Value<string>(); } set { Keep(value); } }
+        public string URL { set { Keep(value); } }
 
         public bool UseFFMPEG { set { Keep(value); } }
 

@@ -93,6 +93,7 @@ namespace DirectShowLib
 
         private static void EnsureInitialized()
         {
+            // The whole first scan runs under the lock, so no caller sees a half-filled registry.
             lock (Sync)
             {
                 if (initialized)
@@ -102,32 +103,31 @@ namespace DirectShowLib
 
                 initialized = true;
                 AppDomain.CurrentDomain.AssemblyLoad += (s, a) => Scan(a.LoadedAssembly);
-            }
-
-            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Scan(a);
-            }
-
-            try
-            {
-                foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+                foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
                 {
-                    try
+                    Scan(a);
+                }
+
+                try
+                {
+                    foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
                     {
-                        var name = AssemblyName.GetAssemblyName(file);
-                        if (!AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == name.Name))
+                        try
                         {
-                            Scan(Assembly.LoadFrom(file));
+                            var name = AssemblyName.GetAssemblyName(file);
+                            if (!AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == name.Name))
+                            {
+                                Scan(Assembly.LoadFrom(file));
+                            }
+                        }
+                        catch (Exception)
+                        {
                         }
                     }
-                    catch (Exception)
-                    {
-                    }
                 }
-            }
-            catch (Exception)
-            {
+                catch (Exception)
+                {
+                }
             }
         }
 

@@ -1,7 +1,6 @@
 // Stands in for the DV video encoder: keeps its settings (format, size, frame rate), passes the video on.
 using System.Runtime.InteropServices;
 using DirectShowLib;
-using DirectShowLib.StandIn;
 using VisioForge.MediaFramework.DS;
 
 namespace VisioForge.NativeFilters

@@ -1,7 +1,6 @@
 // Stands in for the FFMPEG encoder filter: video and audio inputs, writes what reaches it to its own file.
 using System.Runtime.InteropServices;
 using DirectShowLib;
-using DirectShowLib.StandIn;
 using VisioForge.MediaFramework.DS;
 
 namespace VisioForge.NativeFilters

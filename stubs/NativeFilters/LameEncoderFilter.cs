@@ -1,7 +1,6 @@
 // Stands in for the LAME MP3 audio encoder filter: keeps its settings, passes the audio on.
 using System.Runtime.InteropServices;
 using DirectShowLib;
-using DirectShowLib.StandIn;
 using VisioForge.MediaFramework.DS;
 
 namespace VisioForge.NativeFilters

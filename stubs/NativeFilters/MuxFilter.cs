@@ -1,8 +1,6 @@
-// Stands in for the native multiplexers (Matroska, WebM, DV, MPEG-2 program stream): video and audio inputs, one stream output.
-using System.Runtime.InteropServices;
+// Stands in for the native multiplexers (Matroska, WebM, DV, MPEG-2 program stream): video and audio inputs,
+// one stream output.
 using DirectShowLib;
-using DirectShowLib.StandIn;
-using VisioForge.MediaFramework.DS;
 
 namespace VisioForge.NativeFilters
 {

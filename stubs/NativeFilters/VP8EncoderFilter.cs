@@ -1,7 +1,6 @@
 // Stands in for the WebM project VP8 video encoder filter: keeps its settings, passes the video on.
 using System.Runtime.InteropServices;
 using DirectShowLib;
-using DirectShowLib.StandIn;
 using VisioForge.MediaFramework.DS;
 
 namespace VisioForge.NativeFilters
