@@ -15,8 +15,6 @@ namespace VisioForge.Types
         CustomPreview = 10,
         DecklinkSourcePreview = 11,
         DecklinkSourceCapture = 12,
-        View = 13,
-        Preview = 14,
         GraphWithCallback = 15,
         GraphWithoutCallback = 16,
         X_IAudioOutput = 17,
@@ -28,7 +26,9 @@ namespace VisioForge.Types
         Screen_Capture = ScreenCapture,
         Screen_Preview = ScreenPreview,
         IP_Preview = IPPreview,
-        IP_Capture = IPCapture
+        IP_Capture = IPCapture,
+        View = VideoCapture,
+        Preview = VideoPreview
     }
 
     public enum VFVideoCaptureStatus

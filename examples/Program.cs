@@ -26,6 +26,7 @@ internal static class Program
             string avi = Path.Combine(Path.GetTempPath(), "capture-example.avi");
             string png = Path.Combine(Path.GetTempPath(), "capture-example.png");
             capture.Video_CaptureDevice = capture.Video_CaptureDevices()[0];
+            capture.Video_CaptureFormat = "640x480 RGB24";
             capture.Audio_CaptureDevice = capture.Audio_CaptureDevices()[0];
             capture.Audio_OutputDevice = capture.Audio_OutputDevices()[0];
             capture.Mode = VFVideoCaptureMode.VideoCapture;

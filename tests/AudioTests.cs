@@ -24,6 +24,7 @@ namespace VisioForge.Tests
         {
             var capture = new VideoCaptureSlave(panel);
             capture.Video_CaptureDevice = "Virtual Camera 1";
+            capture.Video_CaptureFormat = "640x480 RGB24";
             capture.Audio_CaptureDevice = "Virtual Audio Capture 1";
             capture.Audio_OutputDevice = capture.Audio_OutputDevices()[0];
             capture.Audio_PlayAudio = mode != VFVideoCaptureMode.VideoCapture;

@@ -8,6 +8,9 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
+using VisioForge.MediaFramework.Classes;
+using VisioForge.MediaFramework.DS;
+using VisioForge.MediaFramework.OpenCL;
 using VisioForge.Types;
 using VisioForge.VideoCapture;
 using Xunit;
@@ -80,32 +83,46 @@ namespace VisioForge.Tests
             }
         }
 
-        [Fact]
-        public void FrameEventsSeeTheFramesAndUpdateDataChangesTheRecording()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void FrameEventsSeeTheFramesAndUpdateDataChangesTheRecording(bool viaBitmap)
         {
             using (Panel panel = new Panel())
-            using (VideoCaptureSlave capture = SlaveRun.Make(panel, VFVideoCaptureMode.VideoCapture))
+            using (VideoCaptureSlave capture = SlaveRun.Make(panel, VFVideoCaptureMode.VideoCapture, test: "FrameEvents" + viaBitmap))
             {
                 int buffers = 0;
-                Color seen = Color.Empty;
+                Color seen = Color.Empty, grey = Color.FromArgb(0x5A, 0x5A, 0x5A);
                 capture.OnVideoFrameBuffer += (s, e) =>
                 {
                     buffers++;
-                    for (int i = 0; i < e.BufferLen; i++)
+                    for (int i = 0; i < e.BufferLen && !viaBitmap; i++)
                     {
                         e.Frame[i] = 0x5A;
                     }
 
-                    e.UpdateData = true;
+                    e.UpdateData = !viaBitmap;
                 };
-                capture.OnVideoFrameBitmap += (s, e) => seen = e.Frame.GetPixel(10, 10);
+                capture.OnVideoFrameBitmap += (s, e) =>
+                {
+                    if (viaBitmap)
+                    {
+                        using (Graphics g = Graphics.FromImage(e.Frame))
+                        {
+                            g.Clear(grey);
+                        }
+
+                        e.UpdateData = true;
+                    }
+
+                    seen = e.Frame.GetPixel(10, 10);
+                };
                 capture.Start();
                 Assert.True(SlaveRun.WaitFor(() => buffers > 3));
                 capture.Stop();
-                Assert.Equal(Color.FromArgb(0x5A, 0x5A, 0x5A), seen);
-                byte[] avi = File.ReadAllBytes(capture.Output_Filename);
-                string run = new string('Z', 640 * 3 * 480);
-                Assert.Contains(run, System.Text.Encoding.ASCII.GetString(avi));
+                Assert.Equal(grey.ToArgb(), seen.ToArgb());
+                string avi = System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(capture.Output_Filename));
+                Assert.Contains(new string('Z', 640 * 3 * 480), avi);
             }
         }
 
@@ -126,7 +143,7 @@ namespace VisioForge.Tests
                     byte[] grabbed = capture.Frame_GetCurrentAsBuffer();
                     inverted += Enumerable.Range(0, 640).All(x => Marshal.ReadByte(map, x * 4 + 1) == 255 - grabbed[x * 3 + 1]) ? 1 : 0;
                 };
-                SlaveRun.Field<VisioForge.MediaFramework.OpenCL.DSOpenCL>(capture, "openCL").Effects.Add(VisioForge.MediaFramework.OpenCL.DSOpenCLEffect.Invert);
+                SlaveRun.Field<DSOpenCL>(capture, "openCL").Effects.Add(DSOpenCLEffect.Invert);
                 capture.Start();
                 Assert.True(SlaveRun.WaitFor(() => frames > 2));
                 capture.Stop();
@@ -149,7 +166,7 @@ namespace VisioForge.Tests
                 capture.MotionDetection_Matrix_Width = 4;
                 capture.MotionDetection_Matrix_Height = 3;
                 capture.MotionDetection_Update();
-                var filter = (VisioForge.MediaFramework.DS.IVFFilterSettings)SlaveRun.Field<VisioForge.MediaFramework.Classes.DSVideoEffectsPro>(capture, "videoEffects").Filter;
+                var filter = (IVFFilterSettings)SlaveRun.Field<DSVideoEffectsPro>(capture, "videoEffects").Filter;
                 filter.GetParam("MotionMatrix", out object matrix);
                 capture.Stop();
                 Assert.Equal(new[] { 4, 3 }, (int[])matrix);
@@ -171,6 +188,7 @@ namespace VisioForge.Tests
                     capture.Start();
                     capture.AForge_Motion_Detection_DifferenceThreshold = 20;
                     capture.AForge_Motion_Detection_UpdateSettings();
+                    Assert.Equal(20, SlaveRun.Field<VisioForge.MediaFramework.AForge.AFMotionDetector>(capture, "motionDetector").DifferenceThreshold);
                     Assert.True(SlaveRun.WaitFor(() => levels.Count > 6));
                     capture.Stop();
                     return levels.Skip(2).Average();

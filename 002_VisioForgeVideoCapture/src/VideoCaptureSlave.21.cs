@@ -305,6 +305,7 @@ namespace VisioForge.VideoCapture
             }
 
             networkSource = new DSNetworkSource();
+            networkSource.OnError += errorHandler;
 
             if (IsUrlMissing(IP_Camera_URL))
             {

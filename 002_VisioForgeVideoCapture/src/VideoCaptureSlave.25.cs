@@ -149,7 +149,7 @@ namespace VisioForge.VideoCapture
                     // compared when debugging.
                     if (Debug_Mode)
                     { 
-                        FilterGraphTools.SaveGraphAsText(filterGraph, Debug_Dir + "graph.txt");
+                        FilterGraphTools.SaveGraphAsText(filterGraph, System.IO.Path.Combine(Debug_Dir, "graph.txt"));
                     } 
                     
                     if (Video_ResizeOrCrop_Enabled)
@@ -159,7 +159,7 @@ namespace VisioForge.VideoCapture
 
                     if (Debug_Mode)
                     { 
-                        FilterGraphTools.SaveGraphAsText(filterGraph, Debug_Dir + "graph_resize.txt");
+                        FilterGraphTools.SaveGraphAsText(filterGraph, System.IO.Path.Combine(Debug_Dir, "graph_resize.txt"));
                     } 
                      
                     if (OpenCL_Enabled && openCL == null)
@@ -527,6 +527,10 @@ namespace VisioForge.VideoCapture
                             CreateMsMpegEncoder();
                         }
                     }
+                    else
+                    {
+                        WriteDeviceStream();
+                    }
                 } 
                  
                 if (Mode == VFVideoCaptureMode.Video_Capture || Mode == VFVideoCaptureMode.Screen_Capture || Mode == VFVideoCaptureMode.Audio_Capture || Mode == VFVideoCaptureMode.IP_Capture || Mode == VFVideoCaptureMode.BDA_Capture)
@@ -735,11 +739,11 @@ namespace VisioForge.VideoCapture
                 {
                     Log(Resources.Resources.SVCGFA);
 
-                    string path = Debug_Dir + "\\" + "graph_full.grf".Replace("__", "_");
+                    string path = System.IO.Path.Combine(Debug_Dir, "graph_full.grf".Replace("__", "_"));
 
                     FilterGraphTools.SaveGraphFile(filterGraph, path);
 
-                    path = Debug_Dir + "\\" + "graph_full.txt".Replace("__", "_");
+                    path = System.IO.Path.Combine(Debug_Dir, "graph_full.txt".Replace("__", "_"));
                     FilterGraphTools.SaveGraphAsText(filterGraph, path);
                 } 
                  
@@ -766,11 +770,11 @@ namespace VisioForge.VideoCapture
                     { 
                         // Snapshot of the graph after it starts running. Failures are ignored
                         // because the graph is already running.
-                        text = Debug_Dir + "\\" + "graph_run.grf".Replace("__", "_");
+                        text = System.IO.Path.Combine(Debug_Dir, "graph_run.grf".Replace("__", "_"));
                          
                         FilterGraphTools.SaveGraphFile(filterGraph, text);
 
-                        text = Debug_Dir + "\\" + "graph_run.txt".Replace("__", "_");
+                        text = System.IO.Path.Combine(Debug_Dir, "graph_run.txt".Replace("__", "_"));
                         FilterGraphTools.SaveGraphAsText(filterGraph, text);
                     } 
                 } 
@@ -787,6 +791,28 @@ namespace VisioForge.VideoCapture
                 Stop();
             } 
         } 
+
+        /// <summary>
+        /// Direct capture writes the device's own stream as it is: DV through the AVI mux, MPEG
+        /// straight to a file writer.
+        /// </summary>
+        private void WriteDeviceStream()
+        {
+            IBaseFilter target = new FileWriter();
+            if (Output_Format == VFVideoCaptureOutputFormat.DirectCapture_DV)
+            {
+                captureGraphBuilder.SetOutputFileName(MediaSubType.Avi, Output_Filename, out target, out IFileSinkFilter _);
+            }
+            else if (filterGraph.AddFilter(target, "File writer") != 0 || ((IFileSinkFilter)target).SetFileName(Output_Filename, null) != 0)
+            {
+                target = null;
+            }
+
+            if (target == null || filterGraph.Connect(capturePin, DsFindPin.ByDirection(target, PinDirection.Input, 0)) != 0)
+            {
+                RaiseOnError("Unable to write the device stream to " + Output_Filename);
+            }
+        }
 
         private static void RenderToScreen(DSScreen screen, IFilterGraph2 graph, IPin pin)
         {

@@ -264,19 +264,18 @@ namespace VisioForge.VideoCapture
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool PIP_Devices_Delete(string device)
         {
-            bool result = true;
+            bool result = false;
 
             try
             {
                 int i = 0;
-                // Only the first entry whose name matches is removed. The method returns true even
-                // when no entry matches, and false only when an exception occurs.
+                // Only the first entry whose name matches is removed; without one the result is false.
                 while (i < pipDevices.Count)
                 {
                     if (pipDevices[i].Name == device)
                     {
                         pipDevices.RemoveAt(i);
-
+                        result = true;
                         break;
                     }
                     i++;
@@ -306,7 +305,7 @@ namespace VisioForge.VideoCapture
             bool result = TryLoadCrossbar(deviceName, crossbarOutputs, crossbar, crossbarInputs, crossbarConnections);
             // If no matching output is found, the method returns early and the input names from an
             // earlier call are kept.
-            int iOutput = crossbar.IndexOf("");
+            int iOutput = crossbar.IndexOf("Video Decoder Video Output");
             int n;
 
             if (iOutput == -1)

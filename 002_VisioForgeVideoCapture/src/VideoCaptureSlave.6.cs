@@ -410,7 +410,7 @@ namespace VisioForge.VideoCapture
 
 			try
 			{
-				System.IO.File.AppendAllText(Debug_Dir + "log.txt", DateTime.Now.ToString("HH:mm:ss.fff ") + message + Environment.NewLine);
+				System.IO.File.AppendAllText(System.IO.Path.Combine(Debug_Dir, "log.txt"), DateTime.Now.ToString("HH:mm:ss.fff ") + message + Environment.NewLine);
 			}
 			catch
 			{

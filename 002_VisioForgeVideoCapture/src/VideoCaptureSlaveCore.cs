@@ -129,6 +129,7 @@ namespace VisioForge.VideoCapture
             // are connected, because the profile defines the encoder's input streams.
             WMVEncoder.ApplyProfile();
             WMVEncoder.SetupNetworkSink();
+            WMNSink = WMVEncoder.NetworkSink;
 
             // Connect the video
             if (WMVEncoder.VideoPresent)

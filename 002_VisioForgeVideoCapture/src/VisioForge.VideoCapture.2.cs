@@ -162,8 +162,9 @@ namespace VisioForge.VideoCapture
         }
 
         /// <summary>
-        /// Creates the bridge controller, adds a video stream for preview modes and an audio stream
-        /// when audio is recorded or previewed, then inserts the sink filter into filterGraph.
+        /// Creates the bridge controller, adds a video stream in the capture modes (the only ones
+        /// with separate capture) and an audio stream when audio is recorded or previewed, then
+        /// inserts the sink filter into filterGraph.
         /// </summary>
         private void InitializeGMFBridge()
         {
@@ -175,7 +176,7 @@ namespace VisioForge.VideoCapture
 
                 // Stream order matters: the video stream is added before the audio stream, which
                 // matches input 1 for video and input 2 for audio in the connect methods.
-                if (this.Mode == VFVideoCaptureMode.VideoPreview || this.Mode == VFVideoCaptureMode.ScreenPreview || this.Mode == VFVideoCaptureMode.CustomPreview || this.Mode == VFVideoCaptureMode.IPPreview)
+                if (this.Mode == VFVideoCaptureMode.VideoCapture || this.Mode == VFVideoCaptureMode.ScreenCapture || this.Mode == VFVideoCaptureMode.IPCapture || this.Mode == VFVideoCaptureMode.BDA_Capture)
                 {
                     hr = bridgeController.AddStream(true, eFormatType.eMuxInputs, true);
                     if (hr != 0)
@@ -213,7 +214,7 @@ namespace VisioForge.VideoCapture
         {
             try
             {
-                if (this.Mode == VFVideoCaptureMode.VideoPreview || this.Mode == VFVideoCaptureMode.ScreenPreview || this.Mode == VFVideoCaptureMode.CustomPreview || this.Mode == VFVideoCaptureMode.IPPreview)
+                if (this.Mode == VFVideoCaptureMode.VideoCapture || this.Mode == VFVideoCaptureMode.ScreenCapture || this.Mode == VFVideoCaptureMode.IPCapture || this.Mode == VFVideoCaptureMode.BDA_Capture)
                 {
                     // Input 1 is the video stream added first in InitializeGMFBridge.
                     int hr = bridgeSinkFilter.ConnectInX(filterGraph, 1, capturePin);
@@ -252,7 +253,7 @@ namespace VisioForge.VideoCapture
         {
             try
             {
-                if (this.Mode == VFVideoCaptureMode.VideoPreview || this.Mode == VFVideoCaptureMode.ScreenPreview || this.Mode == VFVideoCaptureMode.CustomPreview || this.Mode == VFVideoCaptureMode.IPPreview)
+                if (this.Mode == VFVideoCaptureMode.VideoCapture || this.Mode == VFVideoCaptureMode.ScreenCapture || this.Mode == VFVideoCaptureMode.IPCapture || this.Mode == VFVideoCaptureMode.BDA_Capture)
                 {
                     // The earlier pin reference is released before it is replaced so the COM
                     // reference is not leaked.

@@ -1,6 +1,6 @@
 // Stands in for the maker's native video effects filter: keeps the effect list (IVFEffects45) and the parameters it is
-// given (IVFFilterSettings), hands each RGB24/RGB32 frame to the registered frame callbacks and passes it on; it renders
-// no effect itself.
+// given (IVFFilterSettings), loads picture logo files, hands each RGB24/RGB32 frame to the registered frame callbacks and
+// passes it on; it renders no effect itself.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
