@@ -24,7 +24,7 @@ namespace DirectShowLib
         }
     }
 
-    public abstract class VideoCaptureDevice : SourceStandIn, IAMVideoProcAmp, IAMCameraControl, IAMDroppedFrames, ISpecifyPropertyPages
+    public abstract class VideoCaptureDevice : SourceStandIn, IAMVideoProcAmp, IAMDroppedFrames, ISpecifyPropertyPages
     {
         private class Setting
         {
@@ -44,17 +44,10 @@ namespace DirectShowLib
             { VideoProcAmpProperty.Gain, new Setting { Min = 0, Max = 100, Step = 1, Default = 0, Caps = 2 } }
         };
 
-        private readonly Dictionary<CameraControlProperty, Setting> camera = new Dictionary<CameraControlProperty, Setting>
-        {
-            { CameraControlProperty.Zoom, new Setting { Min = 100, Max = 500, Step = 1, Default = 100, Caps = 2 } },
-            { CameraControlProperty.Focus, new Setting { Min = 0, Max = 250, Step = 5, Default = 0, Caps = 3, Flags = 1 } },
-            { CameraControlProperty.Exposure, new Setting { Min = -11, Max = -2, Step = 1, Default = -6, Caps = 3, Flags = 1 } }
-        };
-
         protected VideoCaptureDevice(string name, int defaultWidth, int defaultHeight, long minInterval, long maxInterval, Guid[] subTypes, Size[] sizes, bool preview)
             : base(name)
         {
-            foreach (var s in procAmp.Values.Concat(camera.Values))
+            foreach (var s in procAmp.Values)
             {
                 s.Value = s.Default;
             }
@@ -118,32 +111,6 @@ namespace DirectShowLib
         {
             int hr = GetValue(procAmp, Property, out lValue, out var f);
             Flags = (VideoProcAmpFlags)f;
-            return hr;
-        }
-
-        public int GetRange(CameraControlProperty Property, out int pMin, out int pMax, out int pSteppingDelta, out int pDefault, out CameraControlFlags pCapsFlags)
-        {
-            pMin = pMax = pSteppingDelta = pDefault = 0;
-            pCapsFlags = CameraControlFlags.None;
-            if (!camera.TryGetValue(Property, out var s))
-            {
-                return unchecked((int)0x80070490);
-            }
-
-            pMin = s.Min;
-            pMax = s.Max;
-            pSteppingDelta = s.Step;
-            pDefault = s.Default;
-            pCapsFlags = (CameraControlFlags)s.Caps;
-            return 0;
-        }
-
-        public int Set(CameraControlProperty Property, int lValue, CameraControlFlags Flags) => SetValue(camera, Property, lValue, (int)Flags);
-
-        public int Get(CameraControlProperty Property, out int lValue, out CameraControlFlags Flags)
-        {
-            int hr = GetValue(camera, Property, out lValue, out var f);
-            Flags = (CameraControlFlags)f;
             return hr;
         }
 

@@ -126,11 +126,6 @@ namespace DirectShowLib
     [Flags]
     public enum VideoProcAmpFlags { None = 0, Auto = 1, Manual = 2 }
 
-    public enum CameraControlProperty { Pan = 0, Tilt, Roll, Zoom, Exposure, Iris, Focus }
-
-    [Flags]
-    public enum CameraControlFlags { None = 0, Auto = 1, Manual = 2 }
-
     public enum ExtTransportModes
     {
         ETM_PLAY = 4296, ETM_STOP = 4297, ETM_FREEZE = 4298, ETM_FF = 4300, ETM_REW = 4301, ETM_RECORD = 4302,

@@ -404,14 +404,6 @@ namespace DirectShowLib
         int Get(VideoProcAmpProperty Property, out int lValue, out VideoProcAmpFlags Flags);
     }
 
-    [Guid("C6E13370-30AC-11d0-A18C-00A0C9118956")]
-    public interface IAMCameraControl
-    {
-        int GetRange(CameraControlProperty Property, out int pMin, out int pMax, out int pSteppingDelta, out int pDefault, out CameraControlFlags pCapsFlags);
-        int Set(CameraControlProperty Property, int lValue, CameraControlFlags Flags);
-        int Get(CameraControlProperty Property, out int lValue, out CameraControlFlags Flags);
-    }
-
     [Guid("C6E13344-30AC-11d0-A18C-00A0C9118956")]
     public interface IAMDroppedFrames
     {
