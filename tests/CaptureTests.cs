@@ -70,10 +70,9 @@ namespace VisioForge.Tests
             Thread.Sleep(300);
             long second = Size(c.Output_Filename);
             object[] values = settings.Select(n => Setting(c, n)).ToArray();
-            graph = Graph(c);
+            graph = FilterGraphTools.GraphAsText(Graph(c));
             c.Stop();
             Assert.True(first > 0 && second > first, first + " then " + second + "; " + string.Join("; ", errors));
-            File.AppendAllText("/tmp/jobcap-sizes.txt", c.Output_Format + " " + second + "\n");
             return values;
         }
 
@@ -82,26 +81,16 @@ namespace VisioForge.Tests
             return File.Exists(file) ? new FileInfo(file).Length : 0;
         }
 
-        private static object Setting(VideoCaptureSlave c, string name)
+        internal static IFilterGraph2 Graph(VideoCaptureSlave c, string field = "filterGraph")
         {
-            foreach (string graph in new[] { "filterGraph", "separateGraph" })
-            {
-                var g = typeof(VideoCaptureSlave).GetField(graph, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c) as IFilterGraph2;
-                foreach (IVFFilterSettings f in FilterGraphTools.GetFilters(g).OfType<IVFFilterSettings>())
-                {
-                    if (f.GetParam(name, out object value) == 0)
-                    {
-                        return value;
-                    }
-                }
-            }
-
-            return null;
+            return typeof(VideoCaptureSlave).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c) as IFilterGraph2;
         }
 
-        private static string Graph(VideoCaptureSlave c)
+        // The first value kept under this name by a filter of the capture or separate graph.
+        internal static object Setting(VideoCaptureSlave c, string name)
         {
-            return FilterGraphTools.GraphAsText(typeof(VideoCaptureSlave).GetField("filterGraph", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c) as IFilterGraph2);
+            object value = null;
+            return FilterGraphTools.GetFilters(Graph(c)).Concat(FilterGraphTools.GetFilters(Graph(c, "separateGraph"))).OfType<IVFFilterSettings>().Any(f => f.GetParam(name, out value) == 0) ? value : null;
         }
 
         [Fact]
@@ -206,12 +195,12 @@ namespace VisioForge.Tests
             {
                 c.Start();
                 Assert.NotEqual(VFVideoCaptureStatus.Started, c.Status);
-                Assert.Null(typeof(VideoCaptureSlave).GetField("filterGraph", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c));
-                Assert.Single(errors);
+                Assert.Null(Graph(c));
+                Assert.Equal(new[] { "Unable to write to the output file" }, errors);
             }
         }
 
-        // Sizes of the file before and after a short wait.
+        // Whether the file grows during a short wait.
         private static bool Grows(string file)
         {
             long before = Size(file);
@@ -291,7 +280,6 @@ namespace VisioForge.Tests
         [Fact]
         public void DisposeReleasesEverythingForANewEngine()
         {
-            Record(Make(VFVideoCaptureOutputFormat.AVI, "a.avi"));
             var first = Make(VFVideoCaptureOutputFormat.AVI, "a.avi");
             first.Start();
             first.Dispose();

@@ -55,20 +55,6 @@ namespace VisioForge.Tests
             return c;
         }
 
-        private static object Setting(VideoCaptureSlave c, string name)
-        {
-            var graph = typeof(VideoCaptureSlave).GetField("filterGraph", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c) as IFilterGraph2;
-            foreach (IVFFilterSettings f in FilterGraphTools.GetFilters(graph).OfType<IVFFilterSettings>())
-            {
-                if (f.GetParam(name, out object value) == 0)
-                {
-                    return value;
-                }
-            }
-
-            return null;
-        }
-
         private static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
@@ -119,9 +105,9 @@ namespace VisioForge.Tests
                 c.Screen_Capture_Bottom = 140;
                 c.Screen_Capture_FrameRate = 5;
                 c.Start();
-                Assert.Equal(5.0, Setting(c, "FrameRate"));
+                Assert.Equal(5.0, CaptureTests.Setting(c, "FrameRate"));
                 c.Screen_Capture_UpdateParameters(40, 30, true);
-                Assert.Equal(new object[] { 40, 30, 200, 150, true }, new[] { "Left", "Top", "Right", "Bottom", "GrabMouseCursor" }.Select(n => Setting(c, n)));
+                Assert.Equal(new object[] { 40, 30, 200, 150, true }, new[] { "Left", "Top", "Right", "Bottom", "GrabMouseCursor" }.Select(n => CaptureTests.Setting(c, n)));
                 Thread.Sleep(500);
                 c.Stop();
                 byte[] avi = File.ReadAllBytes(c.Output_Filename);
@@ -172,8 +158,11 @@ namespace VisioForge.Tests
                 }
             }) { IsBackground = true }.Start();
 
-            using (var c = Make(VFVideoCaptureMode.IPPreview))
+            using (var c = Make(VFVideoCaptureMode.IPCapture))
             {
+                c.IP_Camera_Audio_Capture = true;
+                c.Audio_Codec_Name = "Virtual MP3 Encoder";
+                c.Audio_RecordAudio = true;
                 c.IP_Camera_Type = (VFIPSource)1;
                 c.IP_Camera_URL = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/video";
                 c.IP_Camera_Login = "user";
@@ -185,7 +174,7 @@ namespace VisioForge.Tests
                 c.IP_Camera_Debug_Filename = Path.Combine(dir, "ip.log");
                 c.Start();
                 Thread.Sleep(500);
-                object[] settings = new[] { "Protocol", "UseFFMPEG" }.Select(n => Setting(c, n)).ToArray();
+                object[] settings = new[] { "Protocol", "UseFFMPEG" }.Select(n => CaptureTests.Setting(c, n)).ToArray();
                 Size frame = c.Frame_GetCurrent().Size;
                 c.Stop();
                 listener.Stop();
@@ -194,6 +183,8 @@ namespace VisioForge.Tests
                 Assert.Contains("Authorization: Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("user:secret")), request);
                 Assert.Equal(new Size(320, 240), frame);
                 Assert.Contains("Connected", File.ReadAllText(c.IP_Camera_Debug_Filename));
+                Assert.Contains("01wb", Encoding.ASCII.GetString(File.ReadAllBytes(c.Output_Filename)));
+                Assert.Empty(errors);
             }
         }
 
@@ -218,8 +209,7 @@ namespace VisioForge.Tests
             {
                 c.DV_Decoder_Video_Resolution = (VFDVVideoResolution)2;
                 c.Start();
-                var graph = typeof(VideoCaptureSlave).GetField("filterGraph", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c) as IFilterGraph2;
-                FilterGraphTools.GetFilters(graph).OfType<IIPDVDec>().Single().get_IPDisplay(out DVDecoderResolution resolution);
+                FilterGraphTools.GetFilters(CaptureTests.Graph(c)).OfType<IIPDVDec>().Single().get_IPDisplay(out DVDecoderResolution resolution);
                 Assert.Equal(DVDecoderResolution.Quarter, resolution);
                 foreach (VFDVCommand command in new[] { VFDVCommand.Play, VFDVCommand.Pause, VFDVCommand.Rew, VFDVCommand.FastForward, VFDVCommand.Record, VFDVCommand.Stop })
                 {
@@ -254,14 +244,14 @@ namespace VisioForge.Tests
                 c.Network_Streaming_WMV_Maximum_Clients = 1;
                 c.Network_Streaming_WMV_Profile_FileName = profile;
                 c.Start();
-                Assert.Equal("http://127.0.0.1:" + port + "/", c.Network_Streaming_URL);
-                string second = null;
-                Assert.StartsWith("HTTP/1.0 200 OK", Ask(port, "GET / HTTP/1.0\r\n\r\n", () => second = Ask(port, "GET / HTTP/1.0\r\n\r\n")));
-                Assert.Equal(string.Empty, second);
+                string second = null, first = Ask(port, "GET / HTTP/1.0\r\n\r\n", () => second = Ask(port, "GET / HTTP/1.0\r\n\r\n"));
                 string temp = ((DSWMVEncoder)typeof(VideoCaptureSlave).GetField("WMVEncoder", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c)).Filename;
                 c.Stop();
                 File.Delete(temp);
                 File.Delete(temp.Replace("_netstream", string.Empty));
+                Assert.Equal("http://127.0.0.1:" + port + "/", c.Network_Streaming_URL);
+                Assert.StartsWith("HTTP/1.0 200 OK", first);
+                Assert.Equal(string.Empty, second);
                 Assert.True(new FileInfo(c.Output_Filename).Length > 0);
                 Assert.ThrowsAny<SocketException>(() => new TcpClient("127.0.0.1", port));
             }
@@ -280,7 +270,7 @@ namespace VisioForge.Tests
                 c.Network_Streaming_RTSP_Audio_Codec = "Virtual MP3 Encoder";
                 c.Network_Streaming_Audio_Enabled = true;
                 c.Start();
-                Assert.Equal(new object[] { port, "Virtual H.264 Video Encoder", "Virtual MP3 Encoder", true }, new[] { "Port", "VideoCodec", "AudioCodec", "AudioEnabled" }.Select(n => Setting(c, n)));
+                Assert.Equal(new object[] { port, "Virtual H.264 Video Encoder", "Virtual MP3 Encoder", true }, new[] { "Port", "VideoCodec", "AudioCodec", "AudioEnabled" }.Select(n => CaptureTests.Setting(c, n)));
                 Assert.StartsWith("RTSP/1.0 200 OK", Ask(port, "PLAY rtsp://127.0.0.1:" + port + "/stream RTSP/1.0\r\nCSeq: 1\r\n\r\n"));
                 Assert.Equal("rtsp://localhost:" + port + "/stream", c.Network_Streaming_URL);
                 c.Stop();

@@ -798,8 +798,8 @@ namespace VisioForge.VideoCapture
         /// </summary>
         private void WriteDeviceStream()
         {
-            IBaseFilter target = new FileWriter();
-            if (Output_Format == VFVideoCaptureOutputFormat.DirectCapture_DV)
+            IBaseFilter target = Output_Format == VFVideoCaptureOutputFormat.DirectCapture_DV ? null : new FileWriter();
+            if (target == null)
             {
                 captureGraphBuilder.SetOutputFileName(MediaSubType.Avi, Output_Filename, out target, out IFileSinkFilter _);
             }

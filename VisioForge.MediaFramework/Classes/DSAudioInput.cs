@@ -24,7 +24,5 @@ namespace VisioForge.MediaFramework.Classes
 
             return true;
         }
-
-        public IPin AudioOutPin => GetFreePinByMediaType(PinDirection.Output, MediaType.Audio);
     }
 }

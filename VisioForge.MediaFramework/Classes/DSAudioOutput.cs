@@ -14,12 +14,6 @@ namespace VisioForge.MediaFramework.Classes
 
         public string DeviceMoniker { get; set; }
 
-        public string Device
-        {
-            get => DeviceMoniker;
-            set => DeviceMoniker = value;
-        }
-
         public override bool Init(IFilterGraph2 graph)
         {
             Clear();

@@ -24,10 +24,6 @@ namespace VisioForge.MediaFramework.Classes
 
         public VFSampleGrabberMediaType GrabberMediaType { get; set; } = VFSampleGrabberMediaType.Subtype;
 
-        public Guid MajorType { get; set; } = MediaType.Audio;
-
-        public Guid SubType { get; set; } = MediaSubType.PCM;
-
         public bool OneShot { get; set; }
 
         public bool BufferSamples { get; set; }
@@ -58,8 +54,6 @@ namespace VisioForge.MediaFramework.Classes
 
         public AMMediaType ConnectedMediaType { get; private set; }
 
-        public ISampleGrabber Grabber => grabber;
-
         public override bool Init(IFilterGraph2 graph, Guid clsid)
         {
             return base.Init(graph, clsid) && InitIntf();
@@ -83,10 +77,10 @@ namespace VisioForge.MediaFramework.Classes
                 return;
             }
 
-            var mt = new AMMediaType { majorType = MajorType };
+            var mt = new AMMediaType { majorType = MediaType.Audio };
             if (GrabberMediaType != VFSampleGrabberMediaType.MajorType)
             {
-                mt.subType = SubType;
+                mt.subType = MediaSubType.PCM;
             }
 
             int hr = grabber.SetMediaType(mt);

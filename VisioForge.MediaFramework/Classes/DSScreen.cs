@@ -46,8 +46,6 @@ namespace VisioForge.MediaFramework.Classes
 
         public bool FlipVertical { get; set; }
 
-        public bool ScreenFlags { get; set; }
-
         public int ZoomValue { get; set; }
 
         public int ZoomShiftX { get; set; }
@@ -63,8 +61,6 @@ namespace VisioForge.MediaFramework.Classes
         public VFRect ForcedRect { get; set; }
 
         public int Streams { get; private set; } = 1;
-
-        public VFVideoRenderer Renderer => renderer;
 
         public IBaseFilter dsVideoRenderer => Filter;
 
@@ -87,7 +83,6 @@ namespace VisioForge.MediaFramework.Classes
 
         public void SetScreenFlags(bool flags)
         {
-            ScreenFlags = flags;
         }
 
         public void SetFlipXImage(bool flip)

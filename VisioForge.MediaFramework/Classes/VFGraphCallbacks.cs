@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices.ComTypes;
 using DirectShowLib;
 
 namespace VisioForge.MediaFramework.Classes
@@ -14,11 +13,6 @@ namespace VisioForge.MediaFramework.Classes
         public bool IsBlocked(string filterName)
         {
             return !string.IsNullOrEmpty(filterName) && BlackList.Exists(b => filterName.IndexOf(b, StringComparison.OrdinalIgnoreCase) >= 0);
-        }
-
-        public int SelectedFilter(IMoniker pMon)
-        {
-            return 0;
         }
 
         public int CreatedFilter(IBaseFilter pFil)

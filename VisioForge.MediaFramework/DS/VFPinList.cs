@@ -13,7 +13,7 @@ namespace VisioForge.MediaFramework.DS
             foreach (IPin pin in DSHelper.GetPins(filter))
             {
                 pin.QueryPinInfo(out PinInfo info);
-                items.Add(new Entry { pin = pin, dir = info.dir, name = info.name });
+                items.Add(new Entry { pin = pin, dir = info.dir });
             }
         }
 
@@ -52,8 +52,6 @@ namespace VisioForge.MediaFramework.DS
             public IPin pin;
 
             public PinDirection dir;
-
-            public string name;
         }
     }
 }

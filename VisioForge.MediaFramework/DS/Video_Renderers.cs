@@ -2,8 +2,6 @@ namespace VisioForge.MediaFramework.DS
 {
     public static class Video_Renderers
     {
-        public const string EVR_Clsid = "{FA10746C-9B63-4B6C-BC49-FC300EA5F256}";
-
         public const string EVR_Name = "Enhanced Video Renderer";
 
         public const string VMR9_Clsid = "{51B4ABF3-748F-4E3B-A276-C828330E926A}";

@@ -4,7 +4,6 @@ namespace VisioForge.MediaFramework.VisioForge
     public static class EffectType
     {
         public const int TextLogo = 0;
-        public const int GraphicalLogo = 1;
         public const int DeinterlaceBlend = 20;
         public const int DeinterlaceTriangle = 21;
         public const int DeinterlaceCAVT = 22;

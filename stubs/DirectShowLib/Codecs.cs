@@ -2,15 +2,12 @@
 // DV encoder), simple sources and processors, DMO video effects. They keep their settings, relabel the media type and
 // pass the sample bytes on unchanged; nothing is encoded.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Runtime.InteropServices;
-using System.Text;
 using DirectShowLib.StandIn;
 
 namespace DirectShowLib
 {
-    public enum DVDecoderResolution { Full = 1000, Half = 1001, Quarter = 1002, DC = 1003 }
+    public enum DVDecoderResolution { Full = 1000, Half = 1001, Quarter = 1002 }
 
     [Guid("b8e8bd60-0bfe-11d0-af91-00aa00b67a42")]
     public interface IIPDVDec
@@ -19,12 +16,9 @@ namespace DirectShowLib
         int put_IPDisplay(DVDecoderResolution displayPix);
     }
 
-    public abstract class VideoCompressorStandIn : TransformStandIn, IAMVideoCompression, IAMVfwCompressDialogs, ISpecifyPropertyPages
+    public abstract class VideoCompressorStandIn : TransformStandIn, ISpecifyPropertyPages
     {
         private readonly Guid subType;
-        private int keyFrameRate = 15, pFrames, state;
-        private double quality = 0.75;
-        private long windowSize = 1;
 
         protected VideoCompressorStandIn(string name, Guid subType) : base(name, MediaType.Video)
         {
@@ -44,101 +38,6 @@ namespace DirectShowLib
             mt.fixedSizeSamples = false;
             return mt;
         }
-
-        public int put_KeyFrameRate(int KeyFrameRate)
-        {
-            keyFrameRate = KeyFrameRate;
-            return 0;
-        }
-
-        public int get_KeyFrameRate(out int pKeyFrameRate)
-        {
-            pKeyFrameRate = keyFrameRate;
-            return 0;
-        }
-
-        public int put_PFramesPerKeyFrame(int PFramesPerKeyFrame)
-        {
-            pFrames = PFramesPerKeyFrame;
-            return 0;
-        }
-
-        public int get_PFramesPerKeyFrame(out int pPFramesPerKeyFrame)
-        {
-            pPFramesPerKeyFrame = pFrames;
-            return 0;
-        }
-
-        public int put_Quality(double Quality)
-        {
-            if (Quality > 1)
-            {
-                return HResult.E_INVALIDARG;
-            }
-
-            quality = Quality;
-            return 0;
-        }
-
-        public int get_Quality(out double pQuality)
-        {
-            pQuality = quality;
-            return 0;
-        }
-
-        public int put_WindowSize(long WindowSize)
-        {
-            windowSize = WindowSize;
-            return 0;
-        }
-
-        public int get_WindowSize(out long pWindowSize)
-        {
-            pWindowSize = windowSize;
-            return 0;
-        }
-
-        public int GetInfo(StringBuilder pszVersion, ref int pcbVersion, StringBuilder pszDescription, ref int pcbDescription, out int pDefaultKeyFrameRate, out int pDefaultPFramesPerKey, out double pDefaultQuality, out CompressionCaps pCapabilities)
-        {
-            pszVersion?.Append("1.0");
-            pszDescription?.Append(Name);
-            pcbVersion = 8;
-            pcbDescription = (Name.Length + 1) * 2;
-            pDefaultKeyFrameRate = 15;
-            pDefaultPFramesPerKey = 0;
-            pDefaultQuality = 0.75;
-            pCapabilities = CompressionCaps.CanQuality | CompressionCaps.CanKeyFrame;
-            return 0;
-        }
-
-        public int OverrideKeyFrame(int FrameNumber) => 0;
-
-        public int OverrideFrameSize(int FrameNumber, int Size) => 0;
-
-        public int ShowDialog(VfwCompressDialogs iDialog, IntPtr hwnd) => iDialog == VfwCompressDialogs.QueryConfig || iDialog == VfwCompressDialogs.QueryAbout ? 0 : 1;
-
-        public int GetState(IntPtr pState, ref int pcbState)
-        {
-            if (pState != IntPtr.Zero && pcbState >= 4)
-            {
-                Marshal.WriteInt32(pState, state);
-            }
-
-            pcbState = 4;
-            return 0;
-        }
-
-        public int SetState(IntPtr pState, int cbState)
-        {
-            if (pState != IntPtr.Zero && cbState >= 4)
-            {
-                state = Marshal.ReadInt32(pState);
-            }
-
-            return 0;
-        }
-
-        public int SendDriverMessage(int uMsg, long dw1, long dw2) => 0;
 
         public int GetPages(out DsCAUUID pPages) => PropertyPages.Get(out pPages, ClassId);
     }
@@ -174,37 +73,10 @@ namespace DirectShowLib
     [Guid("13aa3650-bb6f-11d0-afb9-00aa00b67a42")]
     [StandInFilter("DV Video Encoder", Cat.VideoCompressor)]
     [StandInFilter("DV Video Encoder", Cat.Legacy)]
-    public class DVVideoEnc : VideoCompressorStandIn, IDVEnc
+    public class DVVideoEnc : VideoCompressorStandIn
     {
-        private DVEncoderVideoFormat videoFormat = DVEncoderVideoFormat.PAL;
-        private DVEncoderFormat dvFormat = DVEncoderFormat.DVSD;
-        private DVEncoderResolution resolution = DVEncoderResolution.r720x480;
-        private DVInfo info = new DVInfo();
-
         public DVVideoEnc() : base("DV Video Encoder", MediaSubType.DVSD)
         {
-        }
-
-        public int get_IFormatResolution(out DVEncoderVideoFormat VideoFormat, out DVEncoderFormat DVFormat, out DVEncoderResolution Resolution, byte fDVInfo, out DVInfo sDVInfo)
-        {
-            VideoFormat = videoFormat;
-            DVFormat = dvFormat;
-            Resolution = resolution;
-            sDVInfo = fDVInfo != 0 ? info : null;
-            return 0;
-        }
-
-        public int put_IFormatResolution(DVEncoderVideoFormat VideoFormat, DVEncoderFormat DVFormat, DVEncoderResolution Resolution, byte fDVInfo, DVInfo sDVInfo)
-        {
-            videoFormat = VideoFormat;
-            dvFormat = DVFormat;
-            resolution = Resolution;
-            if (fDVInfo != 0 && sDVInfo != null)
-            {
-                info = sDVInfo;
-            }
-
-            return 0;
         }
     }
 

@@ -46,11 +46,6 @@ namespace DirectShowLib
 
         public static void Register(Guid clsid, Type type, string friendlyName, Guid category)
         {
-            Register(clsid, () => Activator.CreateInstance(type), friendlyName, category);
-        }
-
-        public static void Register(Guid clsid, Func<object> factory, string friendlyName, Guid category)
-        {
             lock (Sync)
             {
                 var e = Entries.FirstOrDefault(x => x.Clsid == clsid);
@@ -60,7 +55,7 @@ namespace DirectShowLib
                     Entries.Add(e);
                 }
 
-                e.Factory = factory;
+                e.Factory = () => Activator.CreateInstance(type);
                 e.FriendlyName = friendlyName ?? e.FriendlyName;
                 if (category != Guid.Empty && !e.Categories.Contains(category))
                 {
@@ -68,10 +63,6 @@ namespace DirectShowLib
                 }
             }
         }
-
-        public static bool IsRegistered(Guid clsid) => Find(clsid) != null;
-
-        public static string GetFriendlyName(Guid clsid) => Find(clsid)?.FriendlyName;
 
         public static Entry[] GetEntries(Guid category)
         {

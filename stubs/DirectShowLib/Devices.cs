@@ -105,75 +105,39 @@ namespace DirectShowLib
             return 0;
         }
 
-        public int Set(VideoProcAmpProperty Property, int lValue, VideoProcAmpFlags Flags) => SetValue(procAmp, Property, lValue, (int)Flags);
+        public int Set(VideoProcAmpProperty Property, int lValue, VideoProcAmpFlags Flags)
+        {
+            bool auto = (Flags & VideoProcAmpFlags.Auto) != 0;
+            if (!procAmp.TryGetValue(Property, out var s))
+            {
+                return unchecked((int)0x80070490);
+            }
+
+            if (auto ? (s.Caps & 1) == 0 : lValue < s.Min || lValue > s.Max)
+            {
+                return HResult.E_INVALIDARG;
+            }
+
+            if (!auto)
+            {
+                s.Value = lValue;
+            }
+
+            s.Flags = (int)Flags;
+            return 0;
+        }
 
         public int Get(VideoProcAmpProperty Property, out int lValue, out VideoProcAmpFlags Flags)
         {
-            int hr = GetValue(procAmp, Property, out lValue, out var f);
-            Flags = (VideoProcAmpFlags)f;
-            return hr;
-        }
-
-        private static int SetValue<T>(Dictionary<T, Setting> table, T property, int value, int flags)
-        {
-            if (!table.TryGetValue(property, out var s))
+            lValue = 0;
+            Flags = VideoProcAmpFlags.None;
+            if (!procAmp.TryGetValue(Property, out var s))
             {
                 return unchecked((int)0x80070490);
             }
 
-            if ((flags & 1) == 0 && (value < s.Min || value > s.Max))
-            {
-                return HResult.E_INVALIDARG;
-            }
-
-            if ((flags & 1) != 0 && (s.Caps & 1) == 0)
-            {
-                return HResult.E_INVALIDARG;
-            }
-
-            if ((flags & 1) == 0)
-            {
-                s.Value = value;
-            }
-
-            s.Flags = flags;
-            return 0;
-        }
-
-        private static int GetValue<T>(Dictionary<T, Setting> table, T property, out int value, out int flags)
-        {
-            value = flags = 0;
-            if (!table.TryGetValue(property, out var s))
-            {
-                return unchecked((int)0x80070490);
-            }
-
-            value = s.Value;
-            flags = s.Flags == 0 ? 2 : s.Flags;
-            return 0;
-        }
-
-        public int GetNumDropped(out int plDropped)
-        {
-            plDropped = Dropped;
-            return 0;
-        }
-
-        public int GetNumNotDropped(out int plNotDropped)
-        {
-            plNotDropped = Delivered;
-            return 0;
-        }
-
-        public int GetDroppedInfo(int lSize, int[] plArray, out int plNumCopied)
-        {
-            plNumCopied = 0;
-            return 0;
-        }
-
-        public int GetAverageFrameSize(out int plAverageSize)
-        {
-            plAverageSize = CapturePin.ConnectedType?.sampleSize ?? 0;
+            lValue = s.Value;
+            Flags = (VideoProcAmpFlags)(s.Flags == 0 ? 2 : s.Flags);
             return 0;
         }
 
@@ -196,8 +160,6 @@ namespace DirectShowLib
     [StandInFilter("Virtual Camera 2", Cat.VideoInput)]
     public class VirtualCamera2 : VideoCaptureDevice, IAMAnalogVideoDecoder, IUpstreamProvider
     {
-        private bool vcrLocking;
-        private bool outputEnable = true;
         private readonly StandInPin analogIn;
 
         public VirtualCamera2() : base(
@@ -228,12 +190,6 @@ namespace DirectShowLib
             graph.ConnectDirect(audio.Outputs.First(), crossbar.Inputs.ElementAt(3), null);
         }
 
-        public int get_AvailableTVFormats(out AnalogVideoStandard lAnalogVideoStandard)
-        {
-            lAnalogVideoStandard = VirtualTVTuner.Standards;
-            return 0;
-        }
-
         public int put_TVFormat(AnalogVideoStandard lAnalogVideoStandard)
         {
             if ((lAnalogVideoStandard & VirtualTVTuner.Standards) == 0)
@@ -254,37 +210,6 @@ namespace DirectShowLib
         public int get_HorizontalLocked(out bool plLocked)
         {
             plLocked = true;
-            return 0;
-        }
-
-        public int put_VCRHorizontalLocking(bool lVCRHorizontalLocking)
-        {
-            vcrLocking = lVCRHorizontalLocking;
-            return 0;
-        }
-
-        public int get_VCRHorizontalLocking(out bool plVCRHorizontalLocking)
-        {
-            plVCRHorizontalLocking = vcrLocking;
-            return 0;
-        }
-
-        public int get_NumberOfLines(out int plNumberOfLines)
-        {
-            var standard = VirtualTVTuner.Standard;
-            plNumberOfLines = (standard & AnalogVideoStandard.NTSCMask) != 0 || standard == AnalogVideoStandard.PAL_M ? 525 : 625;
-            return 0;
-        }
-
-        public int put_OutputEnable(bool lOutputEnable)
-        {
-            outputEnable = lOutputEnable;
-            return 0;
-        }
-
-        public int get_OutputEnable(out bool plOutputEnable)
-        {
-            plOutputEnable = outputEnable;
             return 0;
         }
     }
@@ -386,7 +311,7 @@ namespace DirectShowLib
 
         private static readonly int[] SignalChannels = { 3, 4, 8, 12, 21, 33, 45 };
         private static readonly TunerInputType[] inputTypes = { TunerInputType.Cable, TunerInputType.Antenna };
-        private static int country = 1, tuningSpace, channel = 4, connectInput, fmFrequency = 100000000;
+        private static int country = 1, channel = 4, fmFrequency = 100000000;
         private static AMTunerModeType mode = AMTunerModeType.TV;
 
         // The card's analog video standard, also set through the capture filter's video decoder.
@@ -428,8 +353,8 @@ namespace DirectShowLib
         public int ChannelMinMax(out int lChannelMin, out int lChannelMax)
         {
             bool tv = mode == AMTunerModeType.TV;
-            lChannelMin = tv ? (inputTypes[connectInput] == TunerInputType.Cable ? 1 : 2) : 87500000;
-            lChannelMax = tv ? (inputTypes[connectInput] == TunerInputType.Cable ? 125 : 69) : 108000000;
+            lChannelMin = tv ? (inputTypes[0] == TunerInputType.Cable ? 1 : 2) : 87500000;
+            lChannelMax = tv ? (inputTypes[0] == TunerInputType.Cable ? 125 : 69) : 108000000;
             return 0;
         }
 
@@ -445,22 +370,6 @@ namespace DirectShowLib
             plCountryCode = country;
             return 0;
         }
-
-        public int put_TuningSpace(int lTuningSpace)
-        {
-            tuningSpace = lTuningSpace;
-            return 0;
-        }
-
-        public int get_TuningSpace(out int plTuningSpace)
-        {
-            plTuningSpace = tuningSpace;
-            return 0;
-        }
-
-        public int Logon(IntPtr hCurrentUser) => 0;
-
-        public int Logout() => 0;
 
         public int SignalPresent(out AMTunerSignalStrength plSignalStrength)
         {
@@ -492,36 +401,11 @@ namespace DirectShowLib
             return 0;
         }
 
-        public int RegisterNotificationCallBack(IAMTunerNotification pNotify, AMTunerEventType lEvents) => 0;
-
-        public int UnRegisterNotificationCallBack(IAMTunerNotification pNotify) => 0;
-
-        public int get_AvailableTVFormats(out AnalogVideoStandard lAnalogVideoStandard)
-        {
-            lAnalogVideoStandard = Standards;
-            return 0;
-        }
-
         public int get_TVFormat(out AnalogVideoStandard plAnalogVideoStandard)
         {
             plAnalogVideoStandard = Standard;
             return 0;
         }
-
-        public int AutoTune(int lChannel, out int plFoundSignal)
-        {
-            plFoundSignal = 0;
-            int hr = put_Channel(lChannel, AMTunerSubChannel.Default, AMTunerSubChannel.Default);
-            if (hr == 0)
-            {
-                SignalPresent(out var s);
-                plFoundSignal = s == AMTunerSignalStrength.SignalPresent ? 1 : 0;
-            }
-
-            return hr;
-        }
-
-        public int StoreAutoTune() => 0;
 
         public int get_NumInputConnections(out int plNumInputConnections)
         {
@@ -552,20 +436,9 @@ namespace DirectShowLib
             return 0;
         }
 
-        public int put_ConnectInput(int lIndex)
-        {
-            if (lIndex < 0 || lIndex >= inputTypes.Length)
-            {
-                return HResult.E_INVALIDARG;
-            }
-
-            connectInput = lIndex;
-            return 0;
-        }
-
         public int get_ConnectInput(out int plIndex)
         {
-            plIndex = connectInput;
+            plIndex = 0;
             return 0;
         }
 
@@ -586,46 +459,18 @@ namespace DirectShowLib
     [StandInFilter("Virtual TV Audio", Cat.TVAudio)]
     public class VirtualTVAudio : StandInFilter, IAMTVAudio
     {
-        private TVAudioMode mode = TVAudioMode.Stereo | TVAudioMode.LangA;
-
         public VirtualTVAudio() : base("Virtual TV Audio")
         {
             AddInputPin("TVAudio In", MediaType.AnalogAudio);
             AddOutputPin("TVAudio Out", Formats.Of(MediaType.AnalogAudio, MediaSubType.None));
         }
-
-        public int GetHardwareSupportedTVAudioModes(out TVAudioMode plModes)
-        {
-            plModes = TVAudioMode.Mono | TVAudioMode.Stereo | TVAudioMode.LangA | TVAudioMode.LangB;
-            return 0;
-        }
-
-        public int GetAvailableTVAudioModes(out TVAudioMode plModes) => GetHardwareSupportedTVAudioModes(out plModes);
-
-        public int get_TVAudioMode(out TVAudioMode plMode)
-        {
-            plMode = mode;
-            return 0;
-        }
-
-        public int put_TVAudioMode(TVAudioMode lMode)
-        {
-            mode = lMode;
-            return 0;
-        }
-
-        public int RegisterNotificationCallBack(IAMTunerNotification pNotify, AMTunerEventType lEvents) => 0;
-
-        public int UnRegisterNotificationCallBack(IAMTunerNotification pNotify) => 0;
     }
 
     [Guid("2f1e0b7a-3c5d-4e6f-8a9b-0c1d2e3f4a06")]
     [StandInFilter("Virtual DV Camcorder", Cat.VideoInput)]
-    public class VirtualDVCamcorder : SourceStandIn, IAMExtTransport, IAMExtDevice, IAMDroppedFrames
+    public class VirtualDVCamcorder : SourceStandIn, IAMExtTransport, IAMDroppedFrames
     {
         private ExtTransportModes mode = ExtTransportModes.ETM_STOP;
-        private double rate;
-        private int mediaState = 1, localControl, power = 1, port;
 
         public VirtualDVCamcorder() : base("Virtual DV Camcorder")
         {
@@ -640,43 +485,6 @@ namespace DirectShowLib
 
         protected override long Period(StandInPin pin) => 400000;
 
-        public int GetCapability(int Capability, out int pValue, out double pdblValue)
-        {
-            pValue = 0;
-            pdblValue = 0;
-            return 0;
-        }
-
-        public int put_MediaState(int State)
-        {
-            mediaState = State;
-            return 0;
-        }
-
-        public int get_MediaState(out int pState)
-        {
-            pState = mediaState;
-            return 0;
-        }
-
-        public int put_LocalControl(int State)
-        {
-            localControl = State;
-            return 0;
-        }
-
-        public int get_LocalControl(out int pState)
-        {
-            pState = localControl;
-            return 0;
-        }
-
-        public int GetStatus(int StatusItem, out int pValue)
-        {
-            pValue = StatusItem == 200 ? (int)mode : 0;
-            return 0;
-        }
-
         public int put_Mode(ExtTransportModes Mode)
         {
             if (!Enum.IsDefined(typeof(ExtTransportModes), Mode))
@@ -685,7 +493,6 @@ namespace DirectShowLib
             }
 
             mode = Mode;
-            rate = Mode == ExtTransportModes.ETM_PLAY || Mode == ExtTransportModes.ETM_RECORD ? 1 : Mode == ExtTransportModes.ETM_FF ? 10 : Mode == ExtTransportModes.ETM_REW ? -10 : 0;
             return 0;
         }
 
@@ -694,91 +501,10 @@ namespace DirectShowLib
             pMode = mode;
             return 0;
         }
-
-        public int put_Rate(double dblRate)
-        {
-            rate = dblRate;
-            return 0;
-        }
-
-        public int get_Rate(out double pdblRate)
-        {
-            pdblRate = rate;
-            return 0;
-        }
-
-        public int get_ExternalDeviceID(out string ppszData)
-        {
-            ppszData = "Virtual DV Camcorder";
-            return 0;
-        }
-
-        public int get_ExternalDeviceVersion(out string ppszData)
-        {
-            ppszData = "1.0";
-            return 0;
-        }
-
-        public int put_DevicePower(int PowerMode)
-        {
-            power = PowerMode;
-            return 0;
-        }
-
-        public int get_DevicePower(out int pPowerMode)
-        {
-            pPowerMode = power;
-            return 0;
-        }
-
-        public int Calibrate(IntPtr hEvent, int Mode, out int pStatus)
-        {
-            pStatus = 0;
-            return 0;
-        }
-
-        public int put_DevicePort(int DevicePort)
-        {
-            port = DevicePort;
-            return 0;
-        }
-
-        public int get_DevicePort(out int pDevicePort)
-        {
-            pDevicePort = port;
-            return 0;
-        }
-
-        public int GetNumDropped(out int plDropped)
-        {
-            plDropped = Dropped;
-            return 0;
-        }
-
-        public int GetNumNotDropped(out int plNotDropped)
-        {
-            plNotDropped = Delivered;
-            return 0;
-        }
-
-        public int GetDroppedInfo(int lSize, int[] plArray, out int plNumCopied)
-        {
-            plNumCopied = 0;
-            return 0;
-        }
-
-        public int GetAverageFrameSize(out int plAverageSize)
-        {
-            plAverageSize = 144000;
-            return 0;
-        }
     }
 
     public class AudioMixerPin : StandInPin, IAMAudioInputMixer
     {
-        private bool enable = true, mono, loudness;
-        private double pan, treble, bass;
-
         public AudioMixerPin(StandInFilter filter, string name) : base(filter, name, PinDirection.Input)
         {
             AcceptedMajorTypes.Add(MediaType.AnalogAudio);
@@ -787,30 +513,6 @@ namespace DirectShowLib
         public double MixLevel { get; private set; } = 1;
 
         public bool AutoGain { get; private set; }
-
-        public int put_Enable(bool fEnable)
-        {
-            enable = fEnable;
-            return 0;
-        }
-
-        public int get_Enable(out bool pfEnable)
-        {
-            pfEnable = enable;
-            return 0;
-        }
-
-        public int put_Mono(bool fMono)
-        {
-            mono = fMono;
-            return 0;
-        }
-
-        public int get_Mono(out bool pfMono)
-        {
-            pfMono = mono;
-            return 0;
-        }
 
         public int put_MixLevel(double Level)
         {
@@ -829,83 +531,11 @@ namespace DirectShowLib
             MixLevel = Level;
             return 0;
         }
-
-        public int get_MixLevel(out double pLevel)
-        {
-            pLevel = AutoGain ? -1 : MixLevel;
-            return 0;
-        }
-
-        public int put_Pan(double Pan)
-        {
-            if (Pan < -1 || Pan > 1)
-            {
-                return HResult.E_INVALIDARG;
-            }
-
-            pan = Pan;
-            return 0;
-        }
-
-        public int get_Pan(out double pPan)
-        {
-            pPan = pan;
-            return 0;
-        }
-
-        public int put_Loudness(bool fLoudness)
-        {
-            loudness = fLoudness;
-            return 0;
-        }
-
-        public int get_Loudness(out bool pfLoudness)
-        {
-            pfLoudness = loudness;
-            return 0;
-        }
-
-        public int put_Treble(double Treble)
-        {
-            treble = Treble;
-            return 0;
-        }
-
-        public int get_Treble(out double pTreble)
-        {
-            pTreble = treble;
-            return 0;
-        }
-
-        public int get_TrebleRange(out double pRange)
-        {
-            pRange = 12;
-            return 0;
-        }
-
-        public int put_Bass(double Bass)
-        {
-            bass = Bass;
-            return 0;
-        }
-
-        public int get_Bass(out double pBass)
-        {
-            pBass = bass;
-            return 0;
-        }
-
-        public int get_BassRange(out double pRange)
-        {
-            pRange = 12;
-            return 0;
-        }
     }
 
-    public abstract class AudioCaptureDevice : SourceStandIn, IAMAudioInputMixer, IAMBufferNegotiation, ISpecifyPropertyPages
+    public abstract class AudioCaptureDevice : SourceStandIn, IAMAudioInputMixer, ISpecifyPropertyPages
     {
         private readonly AudioMixerPin master;
-        private AllocatorProperties allocator;
 
         protected AudioCaptureDevice(string name, params string[] inputs) : base(name)
         {
@@ -932,16 +562,7 @@ namespace DirectShowLib
 
         public StandInPin CapturePin { get; }
 
-        protected override long Period(StandInPin pin)
-        {
-            var wf = Formats.GetWaveFormat(pin.ConnectedType);
-            if (allocator != null && allocator.cbBuffer > 0 && wf != null && wf.nAvgBytesPerSec > 0)
-            {
-                return Math.Max(100000, allocator.cbBuffer * 10000000L / wf.nAvgBytesPerSec);
-            }
-
-            return 1000000;
-        }
+        protected override long Period(StandInPin pin) => 1000000;
 
         protected override MediaSample CreateSample(StandInPin pin, long index, long start, long period)
         {
@@ -961,57 +582,7 @@ namespace DirectShowLib
             return sample;
         }
 
-        public int put_Enable(bool fEnable) => master.put_Enable(fEnable);
-
-        public int get_Enable(out bool pfEnable) => master.get_Enable(out pfEnable);
-
-        public int put_Mono(bool fMono) => master.put_Mono(fMono);
-
-        public int get_Mono(out bool pfMono) => master.get_Mono(out pfMono);
-
         public int put_MixLevel(double Level) => master.put_MixLevel(Level);
-
-        public int get_MixLevel(out double pLevel) => master.get_MixLevel(out pLevel);
-
-        public int put_Pan(double Pan) => master.put_Pan(Pan);
-
-        public int get_Pan(out double pPan) => master.get_Pan(out pPan);
-
-        public int put_Loudness(bool fLoudness) => master.put_Loudness(fLoudness);
-
-        public int get_Loudness(out bool pfLoudness) => master.get_Loudness(out pfLoudness);
-
-        public int put_Treble(double Treble) => master.put_Treble(Treble);
-
-        public int get_Treble(out double pTreble) => master.get_Treble(out pTreble);
-
-        public int get_TrebleRange(out double pRange) => master.get_TrebleRange(out pRange);
-
-        public int put_Bass(double Bass) => master.put_Bass(Bass);
-
-        public int get_Bass(out double pBass) => master.get_Bass(out pBass);
-
-        public int get_BassRange(out double pRange) => master.get_BassRange(out pRange);
-
-        public int SuggestAllocatorProperties(AllocatorProperties pprop)
-        {
-            allocator = pprop == null ? null : new AllocatorProperties { cBuffers = pprop.cBuffers, cbBuffer = pprop.cbBuffer, cbAlign = pprop.cbAlign, cbPrefix = pprop.cbPrefix };
-            return 0;
-        }
-
-        public int GetAllocatorProperties(AllocatorProperties pprop)
-        {
-            if (allocator == null || pprop == null)
-            {
-                return HResult.E_FAIL;
-            }
-
-            pprop.cBuffers = allocator.cBuffers;
-            pprop.cbBuffer = allocator.cbBuffer;
-            pprop.cbAlign = allocator.cbAlign;
-            pprop.cbPrefix = allocator.cbPrefix;
-            return 0;
-        }
 
         public int GetPages(out DsCAUUID pPages) => PropertyPages.Get(out pPages, new Guid("71f96462-78f3-11d0-a18c-00a0c9118956"));
     }

@@ -5,45 +5,31 @@ using System.Drawing.Imaging;
 
 namespace DirectShowLib.DirectX
 {
-    public enum D3DFORMAT { Unknown = 0, R8G8B8 = 20, A8R8G8B8 = 21, X8R8G8B8 = 22, R5G6B5 = 23, X1R5G5B5 = 24, A1R5G5B5 = 25, YUY2 = 0x32595559, UYVY = 0x59565955 }
+    public enum D3DFORMAT { Unknown = 0, A8R8G8B8 = 21, X8R8G8B8 = 22, YUY2 = 0x32595559, UYVY = 0x59565955 }
 
-    public enum D3DPOOL { Default = 0, Managed = 1, SystemMem = 2, Scratch = 3 }
+    public enum D3DPOOL { Default = 0, SystemMem = 2 }
 
-    public enum D3DSWAPEFFECT { Discard = 1, Flip = 2, Copy = 3, Overlay = 4, FlipEx = 5 }
+    public enum D3DSWAPEFFECT { Discard = 1, Flip = 2, Copy = 3, Overlay = 4 }
 
-    public enum D3DDEVTYPE { Hal = 1, Ref = 2, Sw = 3, NullRef = 4 }
+    public enum D3DDEVTYPE { Hal = 1 }
 
     [Flags]
     public enum CreateFlags
     {
-        None = 0, FpuPreserve = 0x2, MultiThreaded = 0x4, PureDevice = 0x10, SoftwareVertexProcessing = 0x20,
-        HardwareVertexProcessing = 0x40, MixedVertexProcessing = 0x80
+        None = 0, SoftwareVertexProcessing = 0x20
     }
 
     public struct D3DDISPLAYMODE
     {
-        public int Width;
-        public int Height;
-        public int RefreshRate;
         public D3DFORMAT Format;
     }
 
     public struct D3DPRESENT_PARAMETERS
     {
-        public int BackBufferWidth;
-        public int BackBufferHeight;
         public D3DFORMAT BackBufferFormat;
-        public int BackBufferCount;
-        public int MultiSampleType;
-        public int MultiSampleQuality;
         public D3DSWAPEFFECT SwapEffect;
         public IntPtr hDeviceWindow;
         public bool Windowed;
-        public bool EnableAutoDepthStencil;
-        public D3DFORMAT AutoDepthStencilFormat;
-        public int Flags;
-        public int FullScreen_RefreshRateInHz;
-        public int PresentationInterval;
     }
 
     public interface IDirect3DSurface9
@@ -58,7 +44,6 @@ namespace DirectShowLib.DirectX
 
     public interface IDirect3D9 : IDisposable
     {
-        int GetAdapterCount();
         int GetAdapterDisplayMode(int Adapter, out D3DDISPLAYMODE pMode);
         int CreateDevice(int Adapter, D3DDEVTYPE DeviceType, IntPtr hFocusWindow, CreateFlags BehaviorFlags, ref D3DPRESENT_PARAMETERS pPresentationParameters, out object ppReturnedDeviceInterface);
     }
@@ -90,11 +75,9 @@ namespace DirectShowLib.DirectX
 
         private class Direct3D9 : IDirect3D9
         {
-            public int GetAdapterCount() => 1;
-
             public int GetAdapterDisplayMode(int Adapter, out D3DDISPLAYMODE pMode)
             {
-                pMode = new D3DDISPLAYMODE { Width = 1920, Height = 1080, RefreshRate = 60, Format = D3DFORMAT.X8R8G8B8 };
+                pMode = new D3DDISPLAYMODE { Format = D3DFORMAT.X8R8G8B8 };
                 return 0;
             }
 

@@ -11,25 +11,14 @@ namespace DirectShowLib
         public static readonly Guid AudioRendererCategory = new Guid("e0f158e1-cb04-11d0-bd4e-00a0c911ce86");
         public static readonly Guid VideoCompressorCategory = new Guid("33d9a760-90c8-11d0-bd43-00a0c911ce86");
         public static readonly Guid AudioCompressorCategory = new Guid("33d9a761-90c8-11d0-bd43-00a0c911ce86");
-        public static readonly Guid MidiRendererCategory = new Guid("4efe2452-168a-11d1-bc76-00c04fb9453b");
         public static readonly Guid AMKSTVTuner = new Guid("a799a800-a46d-11d0-a18c-00a02401dcd4");
-        public static readonly Guid AMKSCrossbar = new Guid("a799a801-a46d-11d0-a18c-00a02401dcd4");
-        public static readonly Guid AMKSTVAudio = new Guid("a799a802-a46d-11d0-a18c-00a02401dcd4");
-        public static readonly Guid AMKSCapture = new Guid("65e8773d-8f56-11d0-a3b9-00a0c9223196");
-        public static readonly Guid AMKSVideo = new Guid("6994ad05-93ef-11d0-a3cc-00a0c9223196");
-        public static readonly Guid AMKSAudio = new Guid("6994ad04-93ef-11d0-a3cc-00a0c9223196");
         public static readonly Guid BDASourceFiltersCategory = new Guid("71985f48-1ca1-11d3-9cc8-00c04f7971e0");
         public static readonly Guid BDAReceiverComponentsCategory = new Guid("fd0a5af4-b41d-11d2-9c95-00c04f7971e0");
-        public static readonly Guid BDANetworkProvidersCategory = new Guid("71985f4b-1ca1-11d3-9cc8-00c04f7971e0");
-        public static readonly Guid DeviceControlCategory = new Guid("cc7bfb46-f175-11d1-a392-00e0291f3959");
-        public static readonly Guid ActiveMovieCategories = new Guid("da4e3da0-d07d-11d0-bd50-00a0c911ce86");
         public static readonly Guid WDMStreamingEncoderDevices = new Guid("19689bf6-c384-48fd-ad51-90e58c79f70b");
-        public static readonly Guid WDMStreamingMultiplexerDevices = new Guid("7a5de1d3-01a1-452c-b481-4fa2b96271e8");
     }
 
     public static class MediaType
     {
-        public static readonly Guid Null = Guid.Empty;
         public static readonly Guid Video = new Guid("73646976-0000-0010-8000-00aa00389b71");
         public static readonly Guid Audio = new Guid("73647561-0000-0010-8000-00aa00389b71");
         public static readonly Guid Text = new Guid("73747874-0000-0010-8000-00aa00389b71");
@@ -38,18 +27,12 @@ namespace DirectShowLib
         public static readonly Guid Stream = new Guid("e436eb83-524f-11ce-9f53-0020af0ba770");
         public static readonly Guid AnalogVideo = new Guid("0482dde1-7817-11cf-8a03-00aa006ecb65");
         public static readonly Guid AnalogAudio = new Guid("0482dee1-7817-11cf-8a03-00aa006ecb65");
-        public static readonly Guid Timecode = new Guid("0482dee3-7817-11cf-8a03-00aa006ecb65");
-        public static readonly Guid VBI = new Guid("f72a76e1-eb0a-11d0-ace4-0000c0cc16ba");
-        public static readonly Guid ScriptCommand = new Guid("73636d64-0000-0010-8000-00aa00389b71");
-        public static readonly Guid Mpeg2Sections = new Guid("455f176c-4b06-47ce-9aef-8caef73df7b5");
     }
 
     public static class MediaSubType
     {
         public static readonly Guid Null = Guid.Empty;
         public static readonly Guid None = new Guid("e436eb8e-524f-11ce-9f53-0020af0ba770");
-        public static readonly Guid RGB1 = new Guid("e436eb78-524f-11ce-9f53-0020af0ba770");
-        public static readonly Guid RGB4 = new Guid("e436eb79-524f-11ce-9f53-0020af0ba770");
         public static readonly Guid RGB8 = new Guid("e436eb7a-524f-11ce-9f53-0020af0ba770");
         public static readonly Guid RGB565 = new Guid("e436eb7b-524f-11ce-9f53-0020af0ba770");
         public static readonly Guid RGB555 = new Guid("e436eb7c-524f-11ce-9f53-0020af0ba770");
@@ -70,33 +53,22 @@ namespace DirectShowLib
         public static readonly Guid dv25 = new Guid("35327664-0000-0010-8000-00aa00389b71");
         public static readonly Guid dv50 = new Guid("30357664-0000-0010-8000-00aa00389b71");
         public static readonly Guid PCM = new Guid("00000001-0000-0010-8000-00aa00389b71");
-        public static readonly Guid IEEE_FLOAT = new Guid("00000003-0000-0010-8000-00aa00389b71");
-        public static readonly Guid MPEG1AudioPayload = new Guid("00000050-0000-0010-8000-00aa00389b71");
         public static readonly Guid MP3 = new Guid("00000055-0000-0010-8000-00aa00389b71");
         public static readonly Guid WAVE = new Guid("e436eb8b-524f-11ce-9f53-0020af0ba770");
         public static readonly Guid Avi = new Guid("e436eb88-524f-11ce-9f53-0020af0ba770");
         public static readonly Guid Asf = new Guid("3db80f90-9412-11d1-aded-0000f8754b99");
-        public static readonly Guid MPEG1System = new Guid("e436eb84-524f-11ce-9f53-0020af0ba770");
-        public static readonly Guid MPEG1Video = new Guid("e436eb86-524f-11ce-9f53-0020af0ba770");
-        public static readonly Guid MPEG1Payload = new Guid("e436eb81-524f-11ce-9f53-0020af0ba770");
         public static readonly Guid MPEG2_PROGRAM = new Guid("e06d8022-db46-11cf-b4d1-00805f6cbbea");
         public static readonly Guid MPEG2_TRANSPORT = new Guid("e06d8023-db46-11cf-b4d1-00805f6cbbea");
         public static readonly Guid MPEG2_VIDEO = new Guid("e06d8026-db46-11cf-b4d1-00805f6cbbea");
-        public static readonly Guid Mpeg2Audio = new Guid("e06d802b-db46-11cf-b4d1-00805f6cbbea");
-        public static readonly Guid DolbyAC3 = new Guid("e06d802c-db46-11cf-b4d1-00805f6cbbea");
     }
 
     public static class FormatType
     {
-        public static readonly Guid Null = Guid.Empty;
         public static readonly Guid None = new Guid("0f6417d6-c318-11d0-a43f-00a0c9223196");
         public static readonly Guid VideoInfo = new Guid("05589f80-c356-11ce-bf01-00aa0055595a");
         public static readonly Guid VideoInfo2 = new Guid("f72a76a0-eb0a-11d0-ace4-0000c0cc16ba");
         public static readonly Guid WaveEx = new Guid("05589f81-c356-11ce-bf01-00aa0055595a");
-        public static readonly Guid MpegVideo = new Guid("05589f82-c356-11ce-bf01-00aa0055595a");
-        public static readonly Guid MpegStreams = new Guid("05589f83-c356-11ce-bf01-00aa0055595a");
         public static readonly Guid DvInfo = new Guid("05589f84-c356-11ce-bf01-00aa0055595a");
-        public static readonly Guid Mpeg2Video = new Guid("e06d80e3-db46-11cf-b4d1-00805f6cbbea");
         public static readonly Guid AnalogVideo = new Guid("0482dde0-7817-11cf-8a03-00aa006ecb65");
     }
 
@@ -105,15 +77,6 @@ namespace DirectShowLib
         public static readonly Guid Capture = new Guid("fb6c4281-0353-11d1-905f-0000c0cc16ba");
         public static readonly Guid Preview = new Guid("fb6c4282-0353-11d1-905f-0000c0cc16ba");
         public static readonly Guid AnalogVideoIn = new Guid("fb6c4283-0353-11d1-905f-0000c0cc16ba");
-        public static readonly Guid VBI = new Guid("fb6c4284-0353-11d1-905f-0000c0cc16ba");
-        public static readonly Guid VideoPort = new Guid("fb6c4285-0353-11d1-905f-0000c0cc16ba");
-        public static readonly Guid NABTS = new Guid("fb6c4286-0353-11d1-905f-0000c0cc16ba");
-        public static readonly Guid EDS = new Guid("fb6c4287-0353-11d1-905f-0000c0cc16ba");
-        public static readonly Guid TeleText = new Guid("fb6c4288-0353-11d1-905f-0000c0cc16ba");
-        public static readonly Guid CC = new Guid("fb6c4289-0353-11d1-905f-0000c0cc16ba");
-        public static readonly Guid Still = new Guid("fb6c428a-0353-11d1-905f-0000c0cc16ba");
-        public static readonly Guid TimeCode = new Guid("fb6c428b-0353-11d1-905f-0000c0cc16ba");
-        public static readonly Guid VideoPortVBI = new Guid("fb6c428c-0353-11d1-905f-0000c0cc16ba");
     }
 
     public static class FindDirection
@@ -129,10 +92,6 @@ namespace DirectShowLib
 
     public static class TimeFormat
     {
-        public static readonly Guid None = Guid.Empty;
-        public static readonly Guid Frame = new Guid("7b785570-8c82-11cf-bc0c-00aa00ac74f6");
-        public static readonly Guid Byte = new Guid("7b785571-8c82-11cf-bc0c-00aa00ac74f6");
-        public static readonly Guid Sample = new Guid("7b785572-8c82-11cf-bc0c-00aa00ac74f6");
         public static readonly Guid MediaTime = new Guid("7b785574-8c82-11cf-bc0c-00aa00ac74f6");
     }
 }

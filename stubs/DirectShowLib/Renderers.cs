@@ -18,14 +18,11 @@ namespace DirectShowLib
         private WindowState windowState = WindowState.Normal;
         private int left, top, width = 320, height = 240, borderColor;
         private IntPtr owner, drain;
-        private System.Drawing.Rectangle source, destination;
 
         protected VideoRendererBase(string name) : base(name)
         {
             AddInputPin(name.StartsWith("Video Mixing") ? "VMR Input0" : "Input", MediaType.Video);
         }
-
-        public byte[] LastFrame { get; private set; }
 
         protected internal override bool AcceptInput(StandInPin pin, AMMediaType type)
         {
@@ -36,37 +33,12 @@ namespace DirectShowLib
 
         public int FramesRendered { get; private set; }
 
-        public IntPtr OwnerWindow => owner;
-
         protected internal override void OnReceive(StandInPin input, MediaSample sample)
         {
-            if (input == Inputs.First())
-            {
-                var copy = new byte[sample.Length];
-                Buffer.BlockCopy(sample.Buffer, 0, copy, 0, sample.Length);
-                LastFrame = copy;
-            }
-
             FramesRendered++;
         }
 
         protected BitmapInfoHeader Header => Formats.GetVideoInfo(Inputs.First().ConnectedType)?.BmiHeader;
-
-        protected int GetImage(out IntPtr dib)
-        {
-            dib = IntPtr.Zero;
-            var h = Header;
-            var frame = LastFrame;
-            if (h == null || frame == null)
-            {
-                return HResult.E_FAIL;
-            }
-
-            dib = Marshal.AllocCoTaskMem(40 + frame.Length);
-            Marshal.StructureToPtr(h, dib, false);
-            Marshal.Copy(frame, 0, dib + 40, frame.Length);
-            return 0;
-        }
 
         public int put_Caption(string caption)
         {
@@ -270,153 +242,16 @@ namespace DirectShowLib
             return 0;
         }
 
-        public int get_AvgTimePerFrame(out double pAvgTimePerFrame)
-        {
-            var v = Formats.GetVideoInfo(Inputs.First().ConnectedType);
-            pAvgTimePerFrame = v != null ? v.AvgTimePerFrame / 10000000.0 : 0;
-            return v != null ? 0 : HResult.VFW_E_NOT_CONNECTED;
-        }
-
-        public int get_VideoWidth(out int pVideoWidth)
-        {
-            pVideoWidth = Header?.Width ?? 0;
-            return Header != null ? 0 : HResult.VFW_E_NOT_CONNECTED;
-        }
-
-        public int get_VideoHeight(out int pVideoHeight)
-        {
-            pVideoHeight = Math.Abs(Header?.Height ?? 0);
-            return Header != null ? 0 : HResult.VFW_E_NOT_CONNECTED;
-        }
-
         public int GetVideoSize(out int pWidth, out int pHeight)
         {
-            get_VideoWidth(out pWidth);
-            return get_VideoHeight(out pHeight);
+            pWidth = Header?.Width ?? 0;
+            pHeight = Math.Abs(Header?.Height ?? 0);
+            return Header != null ? 0 : HResult.VFW_E_NOT_CONNECTED;
         }
 
-        private System.Drawing.Rectangle Full()
-        {
-            GetVideoSize(out var w, out var h);
-            return new System.Drawing.Rectangle(0, 0, w, h);
-        }
+        public int SetSourcePosition(int Left, int Top, int Width, int Height) => 0;
 
-        public int put_SourceLeft(int SourceLeft)
-        {
-            source.X = SourceLeft;
-            return 0;
-        }
-
-        public int get_SourceLeft(out int pSourceLeft)
-        {
-            pSourceLeft = source.X;
-            return 0;
-        }
-
-        public int put_SourceWidth(int SourceWidth)
-        {
-            source.Width = SourceWidth;
-            return 0;
-        }
-
-        public int get_SourceWidth(out int pSourceWidth)
-        {
-            pSourceWidth = source.Width;
-            return 0;
-        }
-
-        public int put_SourceTop(int SourceTop)
-        {
-            source.Y = SourceTop;
-            return 0;
-        }
-
-        public int get_SourceTop(out int pSourceTop)
-        {
-            pSourceTop = source.Y;
-            return 0;
-        }
-
-        public int put_SourceHeight(int SourceHeight)
-        {
-            source.Height = SourceHeight;
-            return 0;
-        }
-
-        public int get_SourceHeight(out int pSourceHeight)
-        {
-            pSourceHeight = source.Height;
-            return 0;
-        }
-
-        public int SetSourcePosition(int Left, int Top, int Width, int Height)
-        {
-            source = new System.Drawing.Rectangle(Left, Top, Width, Height);
-            return 0;
-        }
-
-        public int GetSourcePosition(out int pLeft, out int pTop, out int pWidth, out int pHeight)
-        {
-            var r = source.IsEmpty ? Full() : source;
-            pLeft = r.X;
-            pTop = r.Y;
-            pWidth = r.Width;
-            pHeight = r.Height;
-            return 0;
-        }
-
-        public int SetDefaultSourcePosition()
-        {
-            source = System.Drawing.Rectangle.Empty;
-            return 0;
-        }
-
-        public int SetDestinationPosition(int Left, int Top, int Width, int Height)
-        {
-            destination = new System.Drawing.Rectangle(Left, Top, Width, Height);
-            return 0;
-        }
-
-        public int GetDestinationPosition(out int pLeft, out int pTop, out int pWidth, out int pHeight)
-        {
-            var r = destination.IsEmpty ? new System.Drawing.Rectangle(0, 0, width, height) : destination;
-            pLeft = r.X;
-            pTop = r.Y;
-            pWidth = r.Width;
-            pHeight = r.Height;
-            return 0;
-        }
-
-        public int SetDefaultDestinationPosition()
-        {
-            destination = System.Drawing.Rectangle.Empty;
-            return 0;
-        }
-
-        public int GetCurrentImage(ref int pBufferSize, IntPtr pDIBImage)
-        {
-            var frame = LastFrame;
-            var h = Header;
-            if (frame == null || h == null)
-            {
-                return HResult.E_FAIL;
-            }
-
-            if (pDIBImage == IntPtr.Zero)
-            {
-                pBufferSize = 40 + frame.Length;
-                return 0;
-            }
-
-            if (pBufferSize < 40 + frame.Length)
-            {
-                return HResult.E_INVALIDARG;
-            }
-
-            Marshal.StructureToPtr(h, pDIBImage, false);
-            Marshal.Copy(frame, 0, pDIBImage + 40, frame.Length);
-            return 0;
-        }
+        public int SetDestinationPosition(int Left, int Top, int Width, int Height) => 0;
     }
 
     [Guid("70e102b0-5556-11ce-97c0-00aa0055595a")]
@@ -450,17 +285,9 @@ namespace DirectShowLib
         };
 
         private readonly Dictionary<int, NormalizedRect> outputRects = new Dictionary<int, NormalizedRect>();
-        private readonly Dictionary<int, float> alphas = new Dictionary<int, float>();
-        private readonly Dictionary<int, int> zOrders = new Dictionary<int, int>();
         private readonly Dictionary<int, Guid> deinterlace = new Dictionary<int, Guid>();
-        private VMR9Mode mode = VMR9Mode.Windowed;
-        private VMR9RenderPrefs renderPrefs;
-        private VMR9MixerPrefs mixerPrefs = VMR9MixerPrefs.DecimateOutput | VMR9MixerPrefs.BiLinearFiltering | VMR9MixerPrefs.RenderTargetRGB;
-        private VMR9DeinterlacePrefs deinterlacePrefs = VMR9DeinterlacePrefs.NextBest;
         private VMR9AspectRatioMode aspect = VMR9AspectRatioMode.None;
-        private IntPtr clippingWindow;
         private DsRect videoSource = new DsRect(), videoDestination = new DsRect();
-        private int background, border;
 
         public VideoMixingRenderer9() : base("Video Mixing Renderer 9")
         {
@@ -469,10 +296,6 @@ namespace DirectShowLib
         public VMR9AlphaBitmap AlphaBitmap { get; private set; }
 
         public bool HasAlphaBitmap { get; private set; }
-
-        public IntPtr ClippingWindow => clippingWindow;
-
-        public int SetImageCompositor(object lpVMRImgCompositor) => 0;
 
         public int SetNumberOfStreams(int dwMaxStreams)
         {
@@ -489,59 +312,7 @@ namespace DirectShowLib
             return 0;
         }
 
-        public int GetNumberOfStreams(out int pdwMaxStreams)
-        {
-            pdwMaxStreams = Inputs.Count();
-            return 0;
-        }
-
-        public int SetRenderingPrefs(VMR9RenderPrefs dwRenderFlags)
-        {
-            renderPrefs = dwRenderFlags;
-            return 0;
-        }
-
-        public int GetRenderingPrefs(out VMR9RenderPrefs pdwRenderFlags)
-        {
-            pdwRenderFlags = renderPrefs;
-            return 0;
-        }
-
-        public int SetRenderingMode(VMR9Mode Mode)
-        {
-            mode = Mode;
-            return 0;
-        }
-
-        public int GetRenderingMode(out VMR9Mode Mode)
-        {
-            Mode = mode;
-            return 0;
-        }
-
-        public int GetNativeVideoSize(out int lpWidth, out int lpHeight, out int lpARWidth, out int lpARHeight)
-        {
-            int hr = GetVideoSize(out lpWidth, out lpHeight);
-            lpARWidth = lpWidth;
-            lpARHeight = lpHeight;
-            return hr;
-        }
-
-        public int GetMinIdealVideoSize(out int lpWidth, out int lpHeight)
-        {
-            GetVideoSize(out lpWidth, out lpHeight);
-            lpWidth /= 2;
-            lpHeight /= 2;
-            return 0;
-        }
-
-        public int GetMaxIdealVideoSize(out int lpWidth, out int lpHeight)
-        {
-            GetVideoSize(out lpWidth, out lpHeight);
-            lpWidth *= 2;
-            lpHeight *= 2;
-            return 0;
-        }
+        public int SetRenderingMode(VMR9Mode Mode) => 0;
 
         public int SetVideoPosition(DsRect lpSRCRect, DsRect lpDSTRect)
         {
@@ -586,53 +357,9 @@ namespace DirectShowLib
             return 0;
         }
 
-        public int SetVideoClippingWindow(IntPtr hwnd)
-        {
-            clippingWindow = hwnd;
-            return 0;
-        }
+        public int SetVideoClippingWindow(IntPtr hwnd) => 0;
 
-        public int RepaintVideo(IntPtr hwnd, IntPtr hdc) => 0;
-
-        public int DisplayModeChanged() => 0;
-
-        public int GetCurrentImage(out IntPtr lpDib) => GetImage(out lpDib);
-
-        public int SetBorderColor(int Clr)
-        {
-            border = Clr;
-            return 0;
-        }
-
-        public int GetBorderColor(out int lpClr)
-        {
-            lpClr = border;
-            return 0;
-        }
-
-        public int SetAlpha(int dwStreamID, float Alpha)
-        {
-            alphas[dwStreamID] = Alpha;
-            return 0;
-        }
-
-        public int GetAlpha(int dwStreamID, out float pAlpha)
-        {
-            pAlpha = alphas.TryGetValue(dwStreamID, out var a) ? a : 1f;
-            return 0;
-        }
-
-        public int SetZOrder(int dwStreamID, int dwZ)
-        {
-            zOrders[dwStreamID] = dwZ;
-            return 0;
-        }
-
-        public int GetZOrder(int dwStreamID, out int pZ)
-        {
-            pZ = zOrders.TryGetValue(dwStreamID, out var z) ? z : dwStreamID;
-            return 0;
-        }
+        public int SetAlpha(int dwStreamID, float Alpha) => 0;
 
         public int SetOutputRect(int dwStreamID, ref NormalizedRect pRect)
         {
@@ -646,42 +373,10 @@ namespace DirectShowLib
             return 0;
         }
 
-        public int SetBackgroundClr(int ClrBkg)
-        {
-            background = ClrBkg;
-            return 0;
-        }
-
-        public int GetBackgroundClr(out int lpClrBkg)
-        {
-            lpClrBkg = background;
-            return 0;
-        }
-
-        public int SetMixingPrefs(VMR9MixerPrefs dwMixerPrefs)
-        {
-            mixerPrefs = dwMixerPrefs;
-            return 0;
-        }
-
-        public int GetMixingPrefs(out VMR9MixerPrefs pdwMixerPrefs)
-        {
-            pdwMixerPrefs = mixerPrefs;
-            return 0;
-        }
-
         public int SetAlphaBitmap(ref VMR9AlphaBitmap pBmpParms)
         {
             HasAlphaBitmap = (pBmpParms.dwFlags & VMR9AlphaBitmapFlags.Disable) == 0;
             AlphaBitmap = pBmpParms;
-            return 0;
-        }
-
-        public int UpdateAlphaBitmapParameters(ref VMR9AlphaBitmap pBmpParms) => SetAlphaBitmap(ref pBmpParms);
-
-        public int GetAlphaBitmapParameters(out VMR9AlphaBitmap pBmpParms)
-        {
-            pBmpParms = AlphaBitmap;
             return 0;
         }
 
@@ -726,19 +421,7 @@ namespace DirectShowLib
             return 0;
         }
 
-        public int GetDeinterlacePrefs(out VMR9DeinterlacePrefs lpdwDeinterlacePrefs)
-        {
-            lpdwDeinterlacePrefs = deinterlacePrefs;
-            return 0;
-        }
-
-        public int SetDeinterlacePrefs(VMR9DeinterlacePrefs dwDeinterlacePrefs)
-        {
-            deinterlacePrefs = dwDeinterlacePrefs;
-            return 0;
-        }
-
-        public int GetActualDeinterlaceMode(int dwStreamID, out Guid lpDeinterlaceMode) => GetDeinterlaceMode(dwStreamID, out lpDeinterlaceMode);
+        public int SetDeinterlacePrefs(VMR9DeinterlacePrefs dwDeinterlacePrefs) => 0;
     }
 
     [Guid("5a804648-4f66-4867-9c43-4f5c822cf1b8")]
@@ -756,11 +439,8 @@ namespace DirectShowLib
             AddInputPin("Audio Input pin (rendered)", MediaType.Audio);
         }
 
-        public long BytesRendered { get; private set; }
-
         protected internal override void OnReceive(StandInPin input, MediaSample sample)
         {
-            BytesRendered += sample.Length;
         }
 
         public int put_Volume(int lVolume)

@@ -130,15 +130,6 @@ namespace DirectShowLib
         public int SampleFrequencyGranularity;
     }
 
-    [StructLayout(LayoutKind.Sequential)]
-    public class AllocatorProperties
-    {
-        public int cBuffers;
-        public int cbBuffer;
-        public int cbAlign;
-        public int cbPrefix;
-    }
-
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
     public struct PinInfo
     {
@@ -176,8 +167,6 @@ namespace DirectShowLib
     {
         private Guid guid;
 
-        public static readonly DsGuid Empty = Guid.Empty;
-
         public DsGuid()
         {
         }
@@ -192,15 +181,11 @@ namespace DirectShowLib
             guid = new Guid(g);
         }
 
-        public Guid ToGuid() => guid;
-
         public override string ToString() => guid.ToString();
 
         public static implicit operator Guid(DsGuid g) => g == null ? Guid.Empty : g.guid;
 
         public static implicit operator DsGuid(Guid g) => new DsGuid(g);
-
-        public static DsGuid FromGuid(Guid g) => new DsGuid(g);
     }
 
     public class DsLong
@@ -212,15 +197,11 @@ namespace DirectShowLib
             value = v;
         }
 
-        public long ToInt64() => value;
-
         public override string ToString() => value.ToString();
 
         public static implicit operator long(DsLong l) => l.value;
 
         public static implicit operator DsLong(long l) => new DsLong(l);
-
-        public static DsLong FromInt64(long l) => new DsLong(l);
     }
 
     [StructLayout(LayoutKind.Sequential)]
@@ -248,12 +229,6 @@ namespace DirectShowLib
         }
 
         public Rectangle ToRectangle() => new Rectangle(Left, Top, Right - Left, Bottom - Top);
-
-        public static implicit operator Rectangle(DsRect r) => r.ToRectangle();
-
-        public static implicit operator DsRect(Rectangle r) => new DsRect(r);
-
-        public static DsRect FromRectangle(Rectangle r) => new DsRect(r);
 
         public override string ToString() => $"[{Left}, {Top} - {Right}, {Bottom}]";
     }

@@ -44,20 +44,6 @@ namespace DirectShowLib
             return ComRegistry.GetEntries(FilterCategory).Select(e => new DsDevice(new DsMoniker(e, FilterCategory))).ToArray();
         }
 
-        public object GetPropBagValue(string sPropName)
-        {
-            switch (sPropName)
-            {
-                case "FriendlyName":
-                    return Name;
-                case "DevicePath":
-                    return DevicePath;
-                case "CLSID":
-                    return ClassID.ToString("B");
-                default:
-                    return null;
-            }
-        }
 
         public void Dispose()
         {
@@ -171,19 +157,10 @@ namespace DirectShowLib
             }
         }
 
-        public static void ThrowExceptionForHR(int hr)
-        {
-            if (hr < 0)
-            {
-                throw new COMException(GetErrorText(hr), hr);
-            }
-        }
     }
 
     public static class HResult
     {
-        public const int S_OK = 0;
-        public const int S_FALSE = 1;
         public const int E_NOTIMPL = unchecked((int)0x80004001);
         public const int E_NOINTERFACE = unchecked((int)0x80004002);
         public const int E_POINTER = unchecked((int)0x80004003);
@@ -200,7 +177,6 @@ namespace DirectShowLib
         public const int VFW_E_CANNOT_RENDER = unchecked((int)0x80040218);
         public const int VFW_E_TYPE_NOT_ACCEPTED = unchecked((int)0x8004022A);
         public const int VFW_E_WRONG_STATE = unchecked((int)0x80040227);
-        public const int VFW_E_NOT_STOPPED = unchecked((int)0x80040224);
         public const int VFW_S_DUPLICATE_NAME = 0x0004022D;
     }
 
@@ -216,20 +192,8 @@ namespace DirectShowLib
             return Pins(vSource).FirstOrDefault(p => p.QueryPinInfo(out var info) == 0 && info.name == vPinName);
         }
 
-        public static IPin ByCategory(IBaseFilter vSource, Guid PinCategory, int iIndex)
-        {
-            return Pins(vSource).Where(p => DsUtils.GetPinCategory(p) == PinCategory).Skip(iIndex).FirstOrDefault();
-        }
 
-        public static IPin ByConnectionStatus(IBaseFilter vSource, PinConnectedStatus vStat, int iIndex)
-        {
-            return Pins(vSource).Where(p => (p.ConnectedTo(out _) == 0) == (vStat == PinConnectedStatus.Connected)).Skip(iIndex).FirstOrDefault();
-        }
 
-        public static IPin ByMediaType(IBaseFilter vSource, Guid majorType, int iIndex)
-        {
-            return Pins(vSource).Where(p => DsUtils.PinMajorTypes(p).Contains(majorType)).Skip(iIndex).FirstOrDefault();
-        }
 
         internal static List<IPin> Pins(IBaseFilter filter)
         {
@@ -248,8 +212,6 @@ namespace DirectShowLib
             return list;
         }
     }
-
-    public enum PinConnectedStatus { Unconnected, Connected }
 
     public static class DsUtils
     {
@@ -270,9 +232,6 @@ namespace DirectShowLib
             mediaType.unkPtr = IntPtr.Zero;
         }
 
-        public static void FreePinInfo(PinInfo pinInfo)
-        {
-        }
 
         public static int FreeCOMObject(object obj)
         {

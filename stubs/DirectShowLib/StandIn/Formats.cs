@@ -204,17 +204,5 @@ namespace DirectShowLib.StandIn
         {
             return mt == null || mt.majorType == Guid.Empty || mt.subType == Guid.Empty || mt.formatPtr == IntPtr.Zero;
         }
-
-        public static string Describe(AMMediaType mt)
-        {
-            var v = GetVideoInfo(mt);
-            if (v != null)
-            {
-                return $"{v.BmiHeader.Width}x{v.BmiHeader.Height} {v.BmiHeader.BitCount} bit";
-            }
-
-            var w = GetWaveFormat(mt);
-            return w != null ? $"{w.nSamplesPerSec} Hz {w.nChannels} ch {w.wBitsPerSample} bit" : mt?.subType.ToString();
-        }
     }
 }

@@ -25,6 +25,18 @@ namespace DirectShowLib.StandIn
 
         public int Dropped { get; private set; }
 
+        public int GetNumDropped(out int plDropped)
+        {
+            plDropped = Dropped;
+            return 0;
+        }
+
+        public int GetNumNotDropped(out int plNotDropped)
+        {
+            plNotDropped = Delivered;
+            return 0;
+        }
+
         protected virtual long Period(StandInPin pin)
         {
             var v = Formats.GetVideoInfo(pin.ConnectedType);

@@ -38,7 +38,7 @@ namespace DirectShowLib.StandIn
         }
     }
 
-    public abstract class StandInFilter : IBaseFilter, IAMFilterMiscFlags
+    public abstract class StandInFilter : IBaseFilter
     {
         private readonly List<StandInPin> pins = new List<StandInPin>();
         private DateTime runStart;
@@ -293,16 +293,6 @@ namespace DirectShowLib.StandIn
             return HResult.E_NOTIMPL;
         }
 
-        public virtual AMFilterMiscFlags GetMiscFlags()
-        {
-            if (!Inputs.Any())
-            {
-                return AMFilterMiscFlags.IsSource;
-            }
-
-            return Outputs.Any() ? AMFilterMiscFlags.None : AMFilterMiscFlags.IsRenderer;
-        }
-
         public override string ToString() => Name;
     }
 
@@ -356,92 +346,76 @@ namespace DirectShowLib.StandIn
         }
     }
 
-    internal class PinEnumerator : IEnumPins
+    internal class Enumerator<T>
     {
-        private readonly IPin[] items;
+        private readonly Func<T, T> copy;
         private int index;
 
-        public PinEnumerator(IPin[] items)
+        public Enumerator(IEnumerable<T> items, Func<T, T> copy = null)
         {
-            this.items = items;
+            Items = items.ToArray();
+            this.copy = copy ?? (x => x);
         }
 
-        public int Next(int cPins, IPin[] ppPins, IntPtr pcFetched)
+        protected T[] Items { get; }
+
+        public int Next(int count, T[] into, IntPtr fetched)
         {
             int n = 0;
-            while (n < cPins && index < items.Length)
+            while (n < count && index < Items.Length)
             {
-                ppPins[n++] = items[index++];
+                into[n++] = copy(Items[index++]);
             }
 
-            if (pcFetched != IntPtr.Zero)
+            if (fetched != IntPtr.Zero)
             {
-                Marshal.WriteInt32(pcFetched, n);
+                Marshal.WriteInt32(fetched, n);
             }
 
-            return n == cPins ? 0 : 1;
+            return n == count ? 0 : 1;
         }
 
-        public int Skip(int cPins)
+        public int Skip(int count)
         {
-            index += cPins;
-            return index <= items.Length ? 0 : 1;
+            index += count;
+            return index <= Items.Length ? 0 : 1;
         }
 
         public int Reset()
         {
             index = 0;
             return 0;
+        }
+
+        protected TE At<TE>(TE clone) where TE : Enumerator<T>
+        {
+            ((Enumerator<T>)clone).index = index;
+            return clone;
+        }
+    }
+
+    internal class PinEnumerator : Enumerator<IPin>, IEnumPins
+    {
+        public PinEnumerator(IEnumerable<IPin> items) : base(items)
+        {
         }
 
         public int Clone(out IEnumPins ppEnum)
         {
-            ppEnum = new PinEnumerator(items) { index = index };
+            ppEnum = At(new PinEnumerator(Items));
             return 0;
         }
     }
 
-    internal class MediaTypeEnumerator : IEnumMediaTypes
+    internal class MediaTypeEnumerator : Enumerator<AMMediaType>, IEnumMediaTypes
     {
-        private readonly AMMediaType[] items;
-        private int index;
-
-        public MediaTypeEnumerator(IEnumerable<AMMediaType> items)
+        public MediaTypeEnumerator(IEnumerable<AMMediaType> items) : base(items, Formats.Copy)
         {
-            this.items = items.ToArray();
-        }
-
-        public int Next(int cMediaTypes, AMMediaType[] ppMediaTypes, IntPtr pcFetched)
-        {
-            int n = 0;
-            while (n < cMediaTypes && index < items.Length)
-            {
-                ppMediaTypes[n++] = Formats.Copy(items[index++]);
-            }
-
-            if (pcFetched != IntPtr.Zero)
-            {
-                Marshal.WriteInt32(pcFetched, n);
-            }
-
-            return n == cMediaTypes ? 0 : 1;
-        }
-
-        public int Skip(int cMediaTypes)
-        {
-            index += cMediaTypes;
-            return index <= items.Length ? 0 : 1;
-        }
-
-        public int Reset()
-        {
-            index = 0;
-            return 0;
         }
 
         public int Clone(out IEnumMediaTypes ppEnum)
         {
-            ppEnum = new MediaTypeEnumerator(items) { index = index };
+            ppEnum = At(new MediaTypeEnumerator(Items));
             return 0;
         }
     }

@@ -40,8 +40,6 @@ namespace DirectShowLib.StandIn
 
         public bool IsConnected => ConnectedPin != null;
 
-        public object Tag { get; set; }
-
         public void Deliver(MediaSample sample)
         {
             var peer = ConnectedPin as StandInPin;
@@ -316,12 +314,6 @@ namespace DirectShowLib.StandIn
             }
 
             return 0;
-        }
-
-        public int QuerySupported(Guid guidPropSet, int dwPropID, out KSPropertySupport pTypeSupport)
-        {
-            pTypeSupport = KSPropertySupport.Get;
-            return guidPropSet == PropSetID.Pin && dwPropID == 0 && Category != Guid.Empty ? 0 : HResult.E_NOTIMPL;
         }
 
         public override string ToString() => Filter?.Name + "." + Name;
