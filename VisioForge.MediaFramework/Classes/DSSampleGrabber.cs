@@ -48,10 +48,6 @@ namespace VisioForge.MediaFramework.Classes
 
         public int BlockAlign { get; private set; }
 
-        public int VideoWidth { get; private set; }
-
-        public int VideoHeight { get; private set; }
-
         public AMMediaType ConnectedMediaType { get; private set; }
 
         public override bool Init(IFilterGraph2 graph, Guid clsid)
@@ -135,13 +131,6 @@ namespace VisioForge.MediaFramework.Classes
                 AvgBytesPerSec = wf.nAvgBytesPerSec;
                 BitsPerSample = wf.wBitsPerSample;
                 BlockAlign = wf.nBlockAlign;
-            }
-
-            VideoInfoHeader vih = DSHelper.GetVideoInfo(mt);
-            if (vih?.BmiHeader != null)
-            {
-                VideoWidth = vih.BmiHeader.Width;
-                VideoHeight = Math.Abs(vih.BmiHeader.Height);
             }
 
             if (ConnectedMediaType != null)

@@ -7,8 +7,6 @@ namespace VisioForge.MediaFramework.DS
     {
         int put_Resolution(int width, int height);
 
-        int get_Resolution(out int width, out int height);
-
         int put_ResizeMode(int mode, bool letterbox);
 
         int put_Crop(int left, int top, int right, int bottom);

@@ -5,11 +5,11 @@ using System.Drawing.Imaging;
 
 namespace DirectShowLib.DirectX
 {
-    public enum D3DFORMAT { Unknown = 0, A8R8G8B8 = 21, X8R8G8B8 = 22, YUY2 = 0x32595559, UYVY = 0x59565955 }
+    public enum D3DFORMAT { Unknown = 0, A8R8G8B8 = 21, X8R8G8B8 = 22 }
 
     public enum D3DPOOL { Default = 0, SystemMem = 2 }
 
-    public enum D3DSWAPEFFECT { Discard = 1, Flip = 2, Copy = 3, Overlay = 4 }
+    public enum D3DSWAPEFFECT { Discard = 1 }
 
     public enum D3DDEVTYPE { Hal = 1 }
 

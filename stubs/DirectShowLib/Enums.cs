@@ -15,13 +15,13 @@ namespace DirectShowLib
 
     public enum EventCode
     {
-        None = 0, Complete = 1, UserAbort = 2, ErrorAbort = 3, Paused = 0x0E
+        None = 0, Complete = 1, UserAbort = 2, ErrorAbort = 3
     }
 
     [Flags]
     public enum AMSeekingSeekingCapabilities
     {
-        None = 0, CanGetCurrentPos = 0x008, Source = 0x100
+        None = 0, CanGetCurrentPos = 0x008
     }
 
     [Flags]
@@ -36,9 +36,8 @@ namespace DirectShowLib
     [Flags]
     public enum WindowStyle
     {
-        Overlapped = 0x00000000, Child = 0x40000000, Minimize = 0x20000000, Visible = 0x10000000,
-        ClipSiblings = 0x04000000, ClipChildren = 0x02000000, Caption = 0x00C00000, SysMenu = 0x00080000,
-        ThickFrame = 0x00040000
+        Overlapped = 0x00000000, Child = 0x40000000, ClipSiblings = 0x04000000, ClipChildren = 0x02000000,
+        Caption = 0x00C00000, SysMenu = 0x00080000, ThickFrame = 0x00040000
     }
 
     [Flags]
@@ -47,17 +46,17 @@ namespace DirectShowLib
         None = 0, Transparent = 0x00000020
     }
 
-    public enum WindowState { Normal = 1, Show = 5, Minimize = 6 }
+    public enum WindowState { Normal = 1 }
 
     [Flags]
     public enum AMFileSinkFlags { None = 0, OverWrite = 1 }
 
-    public enum InterleavingMode { None = 0, Capture = 1, Full = 2 }
+    public enum InterleavingMode { None = 0, Capture = 1 }
 
     [Flags]
     public enum AMTunerModeType { Default = 0, TV = 1, FMRadio = 2, AMRadio = 4, Dss = 8 }
 
-    public enum AMTunerSubChannel { NoTune = -2, Default = -1 }
+    public enum AMTunerSubChannel { Default = -1 }
 
     public enum AMTunerSignalStrength { NoSignal = 0, SignalPresent = 1 }
 
@@ -101,12 +100,12 @@ namespace DirectShowLib
     }
 
     [Flags]
-    public enum VMR9AlphaBitmapFlags { None = 0, Disable = 1, EntireDDS = 4, SrcColorKey = 8, SrcRect = 0x10, FilterMode = 0x20 }
+    public enum VMR9AlphaBitmapFlags { None = 0, Disable = 1, EntireDDS = 4 }
 
     public enum VMR9AspectRatioMode { None = 0, LetterBox = 1 }
 
     [Flags]
-    public enum VMR9Mode { None = 0, Windowed = 1, Windowless = 2 }
+    public enum VMR9Mode { None = 0, Windowless = 2 }
 
     public enum VMR9SampleFormat
     {
@@ -120,5 +119,5 @@ namespace DirectShowLib
     }
 
     [Flags]
-    public enum VMR9DeinterlacePrefs { None = 0, NextBest = 1, Mask = 7 }
+    public enum VMR9DeinterlacePrefs { None = 0, NextBest = 1 }
 }

@@ -439,10 +439,6 @@ namespace DirectShowLib
             AddInputPin("Audio Input pin (rendered)", MediaType.Audio);
         }
 
-        protected internal override void OnReceive(StandInPin input, MediaSample sample)
-        {
-        }
-
         public int put_Volume(int lVolume)
         {
             if (lVolume < -10000 || lVolume > 0)

@@ -75,10 +75,10 @@ namespace MediaFoundation.Misc
 namespace MediaFoundation.EVR
 {
     [Flags]
-    public enum MFVideoAlphaBitmapFlags { None = 0, EntireDDS = 0x1, SrcColorKey = 0x2, SrcRect = 0x4, FilterMode = 0x10, Alpha = 0x20 }
+    public enum MFVideoAlphaBitmapFlags { None = 0, EntireDDS = 0x1, Alpha = 0x20 }
 
     [Flags]
-    public enum MFVideoAspectRatioMode { None = 0, PreservePicture = 1, Mask = 7 }
+    public enum MFVideoAspectRatioMode { None = 0, PreservePicture = 1 }
 
     public class MFVideoAlphaBitmapParams
     {
@@ -93,7 +93,6 @@ namespace MediaFoundation.EVR
     public class MFVideoAlphaBitmap
     {
         public bool GetBitmapFromDC;
-        public IntPtr hdc;
         public IDirect3DSurface9 surface;
         public MFVideoAlphaBitmapParams paras;
     }
