@@ -12,7 +12,6 @@ namespace VisioForge.Types
         IPCapture = 7,
         BDA_Preview = 8,
         BDA_Capture = 9,
-        CustomPreview = 10,
         DecklinkSourcePreview = 11,
         DecklinkSourceCapture = 12,
         GraphWithCallback = 15,
@@ -327,14 +326,10 @@ namespace VisioForge.Types
 
     public enum VFFFMPEGTVSystem
     {
-        NTSC,
-        PAL
     }
 
     public enum VFWMVTVSystem
     {
-        NTSC,
-        PAL
     }
 
     public enum VFDVVideoFormat

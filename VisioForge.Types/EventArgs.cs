@@ -31,7 +31,6 @@ namespace VisioForge.Types
             SampleRate = sampleRate;
             Channels = channels;
             BitsPerSample = bitsPerSample;
-            FormatTag = formatTag;
         }
 
         public IntPtr Buffer { get; }
@@ -43,9 +42,6 @@ namespace VisioForge.Types
         public int Channels { get; }
 
         public int BitsPerSample { get; }
-
-        // WAVEFORMATEX format tag, 1 = PCM.
-        public int FormatTag { get; }
     }
 
     public class VideoFrameBufferEventArgs : EventArgs
@@ -58,7 +54,6 @@ namespace VisioForge.Types
             Height = height;
             PixelFormat = pixelFormat;
             UpdateData = updateData;
-            Stride = (width * Image.GetPixelFormatSize(pixelFormat) / 8 + 3) & ~3;
         }
 
         public byte[] Frame { get; }
@@ -69,12 +64,7 @@ namespace VisioForge.Types
 
         public int Height { get; }
 
-        public int Stride { get; }
-
         public PixelFormat PixelFormat { get; }
-
-        // 100 ns units.
-        public long Timestamp { get; set; }
 
         public bool UpdateData { get; set; }
     }
@@ -101,11 +91,6 @@ namespace VisioForge.Types
         }
 
         public double[] Levels { get; }
-
-        public int ChannelCount
-        {
-            get { return Levels.Length; }
-        }
     }
 
     public class MotionDetectionEventArgs : EventArgs

@@ -26,8 +26,6 @@ namespace VisioForge.MediaFramework.Classes
 
         public string Username { set { Keep(value); } }
 
-        public string Login { set { Username = value; } }
-
         public string Password { set { Keep(value); } }
 
         public int VideoWidth { set { Keep(value); } }

@@ -15,9 +15,6 @@ namespace VisioForge.MediaFramework.DS
         int GetHostURL(out string url);
 
         [PreserveSig]
-        int Disconnect();
-
-        [PreserveSig]
         int Close();
     }
 }

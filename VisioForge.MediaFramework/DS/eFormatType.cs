@@ -2,8 +2,6 @@ namespace VisioForge.MediaFramework.DS
 {
     public enum eFormatType
     {
-        eUncompressed = 0,
-        eMuxInputs = 1,
-        eAny = 2
+        eMuxInputs = 1
     }
 }

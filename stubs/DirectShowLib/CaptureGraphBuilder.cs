@@ -2,7 +2,6 @@
 // filters it is given, adds upstream crossbar/tuner filters of WDM devices and creates AVI mux + file writer.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using DirectShowLib.StandIn;
@@ -25,15 +24,9 @@ namespace DirectShowLib
             return 0;
         }
 
-        public int GetFiltergraph(out IGraphBuilder ppfg)
-        {
-            ppfg = graph ?? (graph = new FilterGraph());
-            return 0;
-        }
-
         public int SetOutputFileName(Guid pType, string lpstrFile, out IBaseFilter ppbf, out IFileSinkFilter ppSink)
         {
-            GetFiltergraph(out var g);
+            var g = graph ?? (graph = new FilterGraph());
             ppbf = null;
             ppSink = null;
             if (pType == MediaSubType.Asf)
@@ -139,113 +132,6 @@ namespace DirectShowLib
 
             ppint = candidates.FirstOrDefault(o => HasInterface(o, riid));
             return ppint != null ? 0 : HResult.E_NOINTERFACE;
-        }
-
-        public int FindPin(object pSource, PinDirection pindir, DsGuid PinCategory, DsGuid MediaType, bool fUnconnected, int ZeroBasedIndex, out IPin ppPin)
-        {
-            Guid cat = PinCategory, type = MediaType;
-            var filter = pSource as IBaseFilter ?? ((pSource as IPin)?.QueryPinInfo(out var info) == 0 ? info.filter : null);
-            ppPin = DsFindPin.Pins(filter)
-                .Where(p => p.QueryDirection(out var d) == 0 && d == pindir && PinMatches(p, cat, type) && (!fUnconnected || p.ConnectedTo(out _) != 0))
-                .Skip(ZeroBasedIndex).FirstOrDefault();
-            return ppPin != null ? 0 : HResult.E_FAIL;
-        }
-
-        private static IPin FreeOutput(IBaseFilter f, Guid type)
-        {
-            return DsFindPin.Pins(f).FirstOrDefault(p => p.QueryDirection(out var d) == 0 && d == PinDirection.Output && p.ConnectedTo(out _) != 0
-                && (type == Guid.Empty || DsUtils.PinMajorTypes(p).Contains(type)));
-        }
-
-        private int ConnectToFilter(IGraphBuilder g, IPin output, IBaseFilter target)
-        {
-            int hr = HResult.VFW_E_CANNOT_CONNECT;
-            foreach (var input in DsFindPin.Pins(target).Where(p => p.QueryDirection(out var d) == 0 && d == PinDirection.Input && p.ConnectedTo(out _) != 0))
-            {
-                hr = g.Connect(output, input);
-                if (hr == 0)
-                {
-                    return 0;
-                }
-            }
-
-            return hr;
-        }
-
-        public int RenderStream(DsGuid PinCategory, DsGuid MediaType, object pSource, IBaseFilter pfCompressor, IBaseFilter pfRenderer)
-        {
-            GetFiltergraph(out var g);
-            Guid cat = PinCategory, type = MediaType;
-            var pin = pSource as IPin;
-            var source = pSource as IBaseFilter;
-            if (pin == null)
-            {
-                if (source == null)
-                {
-                    return HResult.E_POINTER;
-                }
-
-                AddUpstream(source);
-                FindPin(source, PinDirection.Output, cat, type, true, 0, out pin);
-                if (pin == null && cat == DirectShowLib.PinCategory.Preview)
-                {
-                    FindPin(source, PinDirection.Output, DirectShowLib.PinCategory.Capture, type, true, 0, out var capture);
-                    if (capture != null)
-                    {
-                        var tee = new SmartTee();
-                        g.AddFilter(tee, "Smart Tee");
-                        if (g.Connect(capture, tee.Input) == 0)
-                        {
-                            pin = tee.PreviewPin;
-                        }
-                    }
-                }
-
-                if (pin == null && cat == Guid.Empty)
-                {
-                    pin = FreeOutput(source, type);
-                }
-            }
-
-            if (pin == null)
-            {
-                return HResult.E_FAIL;
-            }
-
-            if (pfCompressor != null)
-            {
-                int hr = ConnectToFilter(g, pin, pfCompressor);
-                if (hr != 0)
-                {
-                    return hr;
-                }
-
-                pin = FreeOutput(pfCompressor, Guid.Empty);
-                if (pin == null)
-                {
-                    return HResult.E_FAIL;
-                }
-            }
-
-            return pfRenderer != null ? ConnectToFilter(g, pin, pfRenderer) : g.Render(pin);
-        }
-
-        public int ControlStream(DsGuid PinCategory, DsGuid MediaType, IBaseFilter pFilter, DsLong pstart, DsLong pstop, short wStartCookie, short wStopCookie) => 0;
-
-        public int AllocCapFile(string lpstrFile, long dwlSize) => 0;
-
-        public int CopyCaptureFile(string lpwstrOld, string lpwstrNew, bool fAllowEscAbort, IAMCopyCaptureFileProgress pFilter)
-        {
-            try
-            {
-                File.Copy(lpwstrOld, lpwstrNew, true);
-                pFilter?.Progress(100);
-                return 0;
-            }
-            catch (IOException)
-            {
-                return HResult.E_FAIL;
-            }
         }
     }
 }

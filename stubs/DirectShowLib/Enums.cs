@@ -7,28 +7,9 @@ namespace DirectShowLib
 
     public enum PinDirection { Input = 0, Output = 1 }
 
-    [Flags]
-    public enum AMRenderExFlags { None = 0 }
-
-    [Flags]
-    public enum NotifyFlags { None = 0, NoNotify = 1 }
-
     public enum EventCode
     {
-        None = 0, Complete = 1, UserAbort = 2, ErrorAbort = 3
-    }
-
-    [Flags]
-    public enum AMSeekingSeekingCapabilities
-    {
-        None = 0, CanGetCurrentPos = 0x008
-    }
-
-    [Flags]
-    public enum AMSeekingSeekingFlags
-    {
-        NoPositioning = 0x00, AbsolutePositioning = 0x01, RelativePositioning = 0x02, IncrementalPositioning = 0x03,
-        PositioningBitsMask = 0x03, SeekToKeyFrame = 0x04, ReturnTime = 0x08, Segment = 0x10, NoFlush = 0x20
+        None = 0, Complete = 1, UserAbort = 2
     }
 
     public enum OABool { False = 0, True = -1 }
@@ -39,19 +20,6 @@ namespace DirectShowLib
         Overlapped = 0x00000000, Child = 0x40000000, ClipSiblings = 0x04000000, ClipChildren = 0x02000000,
         Caption = 0x00C00000, SysMenu = 0x00080000, ThickFrame = 0x00040000
     }
-
-    [Flags]
-    public enum WindowStyleEx
-    {
-        None = 0, Transparent = 0x00000020
-    }
-
-    public enum WindowState { Normal = 1 }
-
-    [Flags]
-    public enum AMFileSinkFlags { None = 0, OverWrite = 1 }
-
-    public enum InterleavingMode { None = 0, Capture = 1 }
 
     [Flags]
     public enum AMTunerModeType { Default = 0, TV = 1, FMRadio = 2, AMRadio = 4, Dss = 8 }

@@ -32,17 +32,11 @@ namespace DirectShowLib
         public SmartTee() : base("Smart Tee")
         {
             Input = AddInputPin("Input");
-            CapturePin = AddOutputPin("Capture", null);
-            CapturePin.Category = PinCategory.Capture;
-            PreviewPin = AddOutputPin("Preview", null);
-            PreviewPin.Category = PinCategory.Preview;
+            AddOutputPin("Capture", null).Category = PinCategory.Capture;
+            AddOutputPin("Preview", null).Category = PinCategory.Preview;
         }
 
         public StandInPin Input { get; }
-
-        public StandInPin CapturePin { get; }
-
-        public StandInPin PreviewPin { get; }
 
         protected internal override IList<AMMediaType> GetOutputTypes(StandInPin pin)
         {
@@ -96,13 +90,6 @@ namespace DirectShowLib
         {
             AddInputPin("In");
         }
-
-        public int Received { get; private set; }
-
-        protected internal override void OnReceive(StandInPin input, MediaSample sample)
-        {
-            Received++;
-        }
     }
 
     [Guid("c1f400a0-3f08-11d3-9f0b-006008039e37")]
@@ -112,8 +99,6 @@ namespace DirectShowLib
         private AMMediaType wanted;
         private bool oneShot;
         private bool bufferSamples;
-        private byte[] current;
-        private int currentLength;
         private ISampleGrabberCB callback;
         private int whichMethod;
         private bool shotDone;
@@ -137,17 +122,6 @@ namespace DirectShowLib
             if (shotDone)
             {
                 return;
-            }
-
-            if (bufferSamples)
-            {
-                if (current == null || current.Length < sample.Length)
-                {
-                    current = new byte[sample.Length];
-                }
-
-                Buffer.BlockCopy(sample.Buffer, 0, current, 0, sample.Length);
-                currentLength = sample.Length;
             }
 
             var cb = callback;
@@ -175,7 +149,7 @@ namespace DirectShowLib
             if (oneShot)
             {
                 shotDone = true;
-                (Graph as FilterGraph)?.PostEvent(EventCode.Complete, IntPtr.Zero, IntPtr.Zero);
+                (Graph as FilterGraph)?.Complete();
             }
 
             base.OnReceive(input, sample);
@@ -199,31 +173,6 @@ namespace DirectShowLib
         {
             bufferSamples = BufferThem;
             return 0;
-        }
-
-        public int GetCurrentBuffer(ref int pBufferSize, IntPtr pBuffer)
-        {
-            if (current == null)
-            {
-                return HResult.VFW_E_WRONG_STATE;
-            }
-
-            if (pBuffer == IntPtr.Zero)
-            {
-                pBufferSize = currentLength;
-                return 0;
-            }
-
-            int n = Math.Min(pBufferSize, currentLength);
-            Marshal.Copy(current, 0, pBuffer, n);
-            pBufferSize = n;
-            return 0;
-        }
-
-        public int GetCurrentSample(out IMediaSample ppSample)
-        {
-            ppSample = null;
-            return HResult.E_NOTIMPL;
         }
 
         public int SetCallback(ISampleGrabberCB pCallback, int WhichMethodToCallback)
@@ -251,68 +200,16 @@ namespace DirectShowLib
             return 0;
         }
 
-        public int GetSize() => sample.Buffer.Length;
-
-        public int GetTime(out long pTimeStart, out long pTimeEnd)
-        {
-            pTimeStart = sample.StartTime;
-            pTimeEnd = sample.EndTime;
-            return 0;
-        }
-
-        public int SetTime(DsLong pTimeStart, DsLong pTimeEnd)
-        {
-            sample.StartTime = pTimeStart ?? 0;
-            sample.EndTime = pTimeEnd ?? 0;
-            return 0;
-        }
-
-        public int IsSyncPoint() => sample.SyncPoint ? 0 : 1;
-
-        public int SetSyncPoint(bool bIsSyncPoint)
-        {
-            sample.SyncPoint = bIsSyncPoint;
-            return 0;
-        }
-
-        public int IsPreroll() => 1;
-
-        public int SetPreroll(bool bIsPreroll) => 0;
-
         public int GetActualDataLength() => sample.Length;
 
-        public int SetActualDataLength(int lLen)
-        {
-            sample.Length = Math.Min(lLen, sample.Buffer.Length);
-            return 0;
-        }
-
-        public int GetMediaType(out AMMediaType ppMediaType)
-        {
-            ppMediaType = null;
-            return 1;
-        }
-
         public int SetMediaType(AMMediaType pMediaType) => 0;
-
-        public int IsDiscontinuity() => 1;
-
-        public int SetDiscontinuity(bool bDiscontinuity) => 0;
-
-        public int GetMediaTime(out long pTimeStart, out long pTimeEnd) => GetTime(out pTimeStart, out pTimeEnd);
-
-        public int SetMediaTime(DsLong pTimeStart, DsLong pTimeEnd) => 0;
     }
 
     [Guid("e2510970-f137-11ce-8b67-00aa00a3f1a6")]
     [StandInFilter("AVI Mux", Cat.Legacy)]
-    public class AviDest : StandInFilter, IConfigAviMux, IConfigInterleaving
+    public class AviDest : StandInFilter
     {
         private readonly StandInPin output;
-        private int masterStream = -1;
-        private bool oldIndex;
-        private InterleavingMode mode = InterleavingMode.Capture;
-        private long interleave = 10000000, preroll;
         private bool headerSent;
 
         public AviDest() : this("AVI Mux", MediaSubType.Avi)
@@ -324,8 +221,6 @@ namespace DirectShowLib
             AddInputPin("Input 01", MediaType.Video, MediaType.Audio, MediaType.Interleaved, MediaType.Text);
             output = AddOutputPin("AVI Out", Formats.Stream(outputSubType));
         }
-
-        public int SamplesWritten { get; private set; }
 
         protected internal override void OnConnected(StandInPin pin)
         {
@@ -405,57 +300,6 @@ namespace DirectShowLib
             Buffer.BlockCopy(sample.Buffer, 0, data, 0, sample.Length);
             var chunk = Chunk($"{stream:00}" + (input.ConnectedType.majorType == MediaType.Audio ? "wb" : "dc"), data);
             output.Deliver(new MediaSample(chunk, chunk.Length, sample.StartTime, sample.EndTime, output.ConnectedType));
-            SamplesWritten++;
-        }
-
-        public int SetMasterStream(int iStream)
-        {
-            masterStream = iStream;
-            return 0;
-        }
-
-        public int GetMasterStream(out int pStream)
-        {
-            pStream = masterStream;
-            return 0;
-        }
-
-        public int SetOutputCompatibilityIndex(bool fOldIndex)
-        {
-            oldIndex = fOldIndex;
-            return 0;
-        }
-
-        public int GetOutputCompatibilityIndex(out bool pfOldIndex)
-        {
-            pfOldIndex = oldIndex;
-            return 0;
-        }
-
-        public int put_Mode(InterleavingMode mode)
-        {
-            this.mode = mode;
-            return 0;
-        }
-
-        public int get_Mode(out InterleavingMode pMode)
-        {
-            pMode = mode;
-            return 0;
-        }
-
-        public int put_Interleaving(ref long prtInterleave, ref long prtPreroll)
-        {
-            interleave = prtInterleave;
-            preroll = prtPreroll;
-            return 0;
-        }
-
-        public int get_Interleaving(out long prtInterleave, out long prtPreroll)
-        {
-            prtInterleave = interleave;
-            prtPreroll = preroll;
-            return 0;
         }
     }
 
@@ -470,10 +314,9 @@ namespace DirectShowLib
 
     [Guid("8596e5f0-0da5-11d0-bd21-00a0c911ce86")]
     [StandInFilter("File writer", Cat.Legacy)]
-    public class FileWriter : StandInFilter, IFileSinkFilter2
+    public class FileWriter : StandInFilter, IFileSinkFilter
     {
         private string fileName;
-        private AMFileSinkFlags flags = AMFileSinkFlags.OverWrite;
         private FileStream stream;
 
         public FileWriter() : this("File writer")
@@ -486,8 +329,6 @@ namespace DirectShowLib
         }
 
         public StandInPin Input { get; }
-
-        public long BytesWritten { get; private set; }
 
         protected override void OnPause()
         {
@@ -507,8 +348,7 @@ namespace DirectShowLib
                 {
                     var dir = Path.GetDirectoryName(Path.GetFullPath(fileName));
                     Directory.CreateDirectory(dir);
-                    stream = new FileStream(fileName, (flags & AMFileSinkFlags.OverWrite) != 0 ? FileMode.Create : FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
-                    BytesWritten = 0;
+                    stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
                 }
             }
         }
@@ -524,11 +364,7 @@ namespace DirectShowLib
 
         protected internal override void OnReceive(StandInPin input, MediaSample sample)
         {
-            if (stream != null)
-            {
-                stream.Write(sample.Buffer, 0, sample.Length);
-                BytesWritten += sample.Length;
-            }
+            stream?.Write(sample.Buffer, 0, sample.Length);
         }
 
         public int SetFileName(string pszFileName, AMMediaType pmt)
@@ -539,30 +375,6 @@ namespace DirectShowLib
             }
 
             fileName = pszFileName;
-            return 0;
-        }
-
-        public int GetCurFile(out string pszFileName, AMMediaType pmt)
-        {
-            pszFileName = fileName;
-            if (pmt != null)
-            {
-                pmt.majorType = MediaType.Stream;
-                pmt.subType = Input.ConnectedType?.subType ?? Guid.Empty;
-            }
-
-            return 0;
-        }
-
-        public int SetMode(AMFileSinkFlags dwFlags)
-        {
-            flags = dwFlags;
-            return 0;
-        }
-
-        public int GetMode(out AMFileSinkFlags dwFlags)
-        {
-            dwFlags = flags;
             return 0;
         }
     }

@@ -89,9 +89,4 @@ namespace DirectShowLib
     {
         public static readonly Guid Pin = new Guid("9b00f101-1567-11d1-b3f1-00aa003761c5");
     }
-
-    public static class TimeFormat
-    {
-        public static readonly Guid MediaTime = new Guid("7b785574-8c82-11cf-bc0c-00aa00ac74f6");
-    }
 }

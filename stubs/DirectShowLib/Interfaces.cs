@@ -10,18 +10,12 @@ namespace DirectShowLib
         int GetClassID(out Guid pClassID);
     }
 
-    public interface IReferenceClock
-    {
-    }
-
     public interface IMediaFilter : IPersist
     {
         int Stop();
         int Pause();
         int Run(long tStart);
         int GetState(int dwMilliSecsTimeout, out FilterState filtState);
-        int SetSyncSource(IReferenceClock pClock);
-        int GetSyncSource(out IReferenceClock pClock);
     }
 
     public interface IBaseFilter : IMediaFilter
@@ -30,7 +24,6 @@ namespace DirectShowLib
         int FindPin(string Id, out IPin ppPin);
         int QueryFilterInfo(out FilterInfo pInfo);
         int JoinFilterGraph(IFilterGraph pGraph, string pName);
-        int QueryVendorInfo(out string pVendorInfo);
     }
 
     public interface IPin
@@ -42,38 +35,23 @@ namespace DirectShowLib
         int ConnectionMediaType(AMMediaType pmt);
         int QueryPinInfo(out PinInfo pInfo);
         int QueryDirection(out PinDirection pPinDir);
-        int QueryId(out string Id);
         int QueryAccept(AMMediaType pmt);
         int EnumMediaTypes(out IEnumMediaTypes ppEnum);
-        int QueryInternalConnections(IPin[] ppPins, ref int nPin);
-        int EndOfStream();
-        int BeginFlush();
-        int EndFlush();
-        int NewSegment(long tStart, long tStop, double dRate);
     }
 
     public interface IEnumPins
     {
         int Next(int cPins, IPin[] ppPins, IntPtr pcFetched);
-        int Skip(int cPins);
-        int Reset();
-        int Clone(out IEnumPins ppEnum);
     }
 
     public interface IEnumMediaTypes
     {
         int Next(int cMediaTypes, AMMediaType[] ppMediaTypes, IntPtr pcFetched);
-        int Skip(int cMediaTypes);
-        int Reset();
-        int Clone(out IEnumMediaTypes ppEnum);
     }
 
     public interface IEnumFilters
     {
         int Next(int cFilters, IBaseFilter[] ppFilter, IntPtr pcFetched);
-        int Skip(int cFilters);
-        int Reset();
-        int Clone(out IEnumFilters ppEnum);
     }
 
     public interface IMediaSample
@@ -98,7 +76,6 @@ namespace DirectShowLib
     public interface IGraphBuilder : IFilterGraph
     {
         int Connect(IPin ppinOut, IPin ppinIn);
-        int Render(IPin ppinOut);
     }
 
     [Guid("36b73882-c2c8-11cf-8b46-00805f6cef60")]
@@ -122,11 +99,6 @@ namespace DirectShowLib
         int WaitForCompletion(int msTimeout, out EventCode pEvCode);
     }
 
-    [Guid("56a868c0-0ad4-11ce-b03a-0020af0ba770")]
-    public interface IMediaEventEx : IMediaEvent
-    {
-    }
-
     [Guid("36b73880-c2c8-11cf-8b46-00805f6cef60")]
     public interface IMediaSeeking
     {
@@ -134,40 +106,10 @@ namespace DirectShowLib
 
     public interface IVideoWindow
     {
-        int put_Caption(string caption);
-        int get_Caption(out string caption);
         int put_WindowStyle(WindowStyle windowStyle);
-        int get_WindowStyle(out WindowStyle windowStyle);
-        int put_WindowStyleEx(WindowStyleEx windowStyleEx);
-        int get_WindowStyleEx(out WindowStyleEx windowStyleEx);
-        int put_AutoShow(OABool autoShow);
-        int get_AutoShow(out OABool autoShow);
-        int put_WindowState(WindowState windowState);
-        int get_WindowState(out WindowState windowState);
         int put_Visible(OABool visible);
-        int get_Visible(out OABool visible);
-        int put_Left(int left);
-        int get_Left(out int left);
-        int put_Width(int width);
-        int get_Width(out int width);
-        int put_Top(int top);
-        int get_Top(out int top);
-        int put_Height(int height);
-        int get_Height(out int height);
         int put_Owner(IntPtr owner);
-        int get_Owner(out IntPtr owner);
-        int put_MessageDrain(IntPtr drain);
-        int get_MessageDrain(out IntPtr drain);
-        int get_BorderColor(out int color);
-        int put_BorderColor(int color);
-        int get_FullScreenMode(out OABool fullScreenMode);
-        int put_FullScreenMode(OABool fullScreenMode);
-        int SetWindowForeground(OABool focus);
-        int NotifyOwnerMessage(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam);
         int SetWindowPosition(int left, int top, int width, int height);
-        int GetWindowPosition(out int left, out int top, out int width, out int height);
-        int HideCursor(OABool hideCursor);
-        int IsCursorHidden(out OABool hideCursor);
     }
 
     public interface IBasicVideo
@@ -185,11 +127,6 @@ namespace DirectShowLib
         int get_Balance(out int plBalance);
     }
 
-    public interface IAMCopyCaptureFileProgress
-    {
-        int Progress(int iProgress);
-    }
-
     [Guid("93E5A4E0-2D50-11d2-ABFA-00A0C9C6E38D")]
     public interface ICaptureGraphBuilder2
     {
@@ -202,14 +139,6 @@ namespace DirectShowLib
     public interface IFileSinkFilter
     {
         int SetFileName(string pszFileName, AMMediaType pmt);
-        int GetCurFile(out string pszFileName, AMMediaType pmt);
-    }
-
-    [Guid("00855B90-CE1B-11d0-BD4F-00A0C911CE86")]
-    public interface IFileSinkFilter2 : IFileSinkFilter
-    {
-        int SetMode(AMFileSinkFlags dwFlags);
-        int GetMode(out AMFileSinkFlags dwFlags);
     }
 
     [Guid("6B652FFF-11FE-4fce-92AD-0266B5D7C78F")]
@@ -320,24 +249,6 @@ namespace DirectShowLib
     public interface ISpecifyPropertyPages
     {
         int GetPages(out DsCAUUID pPages);
-    }
-
-    [Guid("5ACD6AA0-F482-11ce-8B67-00AA00A3F1A6")]
-    public interface IConfigAviMux
-    {
-        int SetMasterStream(int iStream);
-        int GetMasterStream(out int pStream);
-        int SetOutputCompatibilityIndex(bool fOldIndex);
-        int GetOutputCompatibilityIndex(out bool pfOldIndex);
-    }
-
-    [Guid("BEE3D220-157B-11d0-BD23-00A0C911CE86")]
-    public interface IConfigInterleaving
-    {
-        int put_Mode(InterleavingMode mode);
-        int get_Mode(out InterleavingMode pMode);
-        int put_Interleaving(ref long prtInterleave, ref long prtPreroll);
-        int get_Interleaving(out long prtInterleave, out long prtPreroll);
     }
 
     [Guid("31EFAC30-515C-11d0-A9AA-00AA0061BE93")]

@@ -11,13 +11,10 @@ namespace DirectShowLib
 {
     public abstract class VideoRendererBase : StandInFilter, IVideoWindow, IBasicVideo
     {
-        private string caption = "ActiveMovie Window";
         private WindowStyle style = WindowStyle.Overlapped | WindowStyle.Caption | WindowStyle.SysMenu | WindowStyle.ThickFrame;
-        private WindowStyleEx styleEx;
-        private OABool autoShow = OABool.True, visible = OABool.False, fullScreen = OABool.False, cursorHidden = OABool.False;
-        private WindowState windowState = WindowState.Normal;
-        private int left, top, width = 320, height = 240, borderColor;
-        private IntPtr owner, drain;
+        private OABool visible = OABool.False;
+        private int left, top, width = 320, height = 240;
+        private IntPtr owner;
 
         protected VideoRendererBase(string name) : base(name)
         {
@@ -40,63 +37,9 @@ namespace DirectShowLib
 
         protected BitmapInfoHeader Header => Formats.GetVideoInfo(Inputs.First().ConnectedType)?.BmiHeader;
 
-        public int put_Caption(string caption)
-        {
-            this.caption = caption;
-            return 0;
-        }
-
-        public int get_Caption(out string caption)
-        {
-            caption = this.caption;
-            return 0;
-        }
-
         public int put_WindowStyle(WindowStyle windowStyle)
         {
             style = windowStyle;
-            return 0;
-        }
-
-        public int get_WindowStyle(out WindowStyle windowStyle)
-        {
-            windowStyle = style;
-            return 0;
-        }
-
-        public int put_WindowStyleEx(WindowStyleEx windowStyleEx)
-        {
-            styleEx = windowStyleEx;
-            return 0;
-        }
-
-        public int get_WindowStyleEx(out WindowStyleEx windowStyleEx)
-        {
-            windowStyleEx = styleEx;
-            return 0;
-        }
-
-        public int put_AutoShow(OABool autoShow)
-        {
-            this.autoShow = autoShow;
-            return 0;
-        }
-
-        public int get_AutoShow(out OABool autoShow)
-        {
-            autoShow = this.autoShow;
-            return 0;
-        }
-
-        public int put_WindowState(WindowState windowState)
-        {
-            this.windowState = windowState;
-            return 0;
-        }
-
-        public int get_WindowState(out WindowState windowState)
-        {
-            windowState = this.windowState;
             return 0;
         }
 
@@ -106,111 +49,11 @@ namespace DirectShowLib
             return 0;
         }
 
-        public int get_Visible(out OABool visible)
-        {
-            visible = this.visible;
-            return 0;
-        }
-
-        public int put_Left(int left)
-        {
-            this.left = left;
-            return 0;
-        }
-
-        public int get_Left(out int left)
-        {
-            left = this.left;
-            return 0;
-        }
-
-        public int put_Width(int width)
-        {
-            this.width = width;
-            return 0;
-        }
-
-        public int get_Width(out int width)
-        {
-            width = this.width;
-            return 0;
-        }
-
-        public int put_Top(int top)
-        {
-            this.top = top;
-            return 0;
-        }
-
-        public int get_Top(out int top)
-        {
-            top = this.top;
-            return 0;
-        }
-
-        public int put_Height(int height)
-        {
-            this.height = height;
-            return 0;
-        }
-
-        public int get_Height(out int height)
-        {
-            height = this.height;
-            return 0;
-        }
-
         public int put_Owner(IntPtr owner)
         {
             this.owner = owner;
             return 0;
         }
-
-        public int get_Owner(out IntPtr owner)
-        {
-            owner = this.owner;
-            return 0;
-        }
-
-        public int put_MessageDrain(IntPtr drain)
-        {
-            this.drain = drain;
-            return 0;
-        }
-
-        public int get_MessageDrain(out IntPtr drain)
-        {
-            drain = this.drain;
-            return 0;
-        }
-
-        public int get_BorderColor(out int color)
-        {
-            color = borderColor;
-            return 0;
-        }
-
-        public int put_BorderColor(int color)
-        {
-            borderColor = color;
-            return 0;
-        }
-
-        public int get_FullScreenMode(out OABool fullScreenMode)
-        {
-            fullScreenMode = fullScreen;
-            return 0;
-        }
-
-        public int put_FullScreenMode(OABool fullScreenMode)
-        {
-            fullScreen = fullScreenMode;
-            return 0;
-        }
-
-        public int SetWindowForeground(OABool focus) => 0;
-
-        public int NotifyOwnerMessage(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam) => 0;
 
         public int SetWindowPosition(int left, int top, int width, int height)
         {
@@ -218,27 +61,6 @@ namespace DirectShowLib
             this.top = top;
             this.width = width;
             this.height = height;
-            return 0;
-        }
-
-        public int GetWindowPosition(out int left, out int top, out int width, out int height)
-        {
-            left = this.left;
-            top = this.top;
-            width = this.width;
-            height = this.height;
-            return 0;
-        }
-
-        public int HideCursor(OABool hideCursor)
-        {
-            cursorHidden = hideCursor;
-            return 0;
-        }
-
-        public int IsCursorHidden(out OABool hideCursor)
-        {
-            hideCursor = cursorHidden;
             return 0;
         }
 

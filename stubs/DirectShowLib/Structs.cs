@@ -167,41 +167,14 @@ namespace DirectShowLib
     {
         private Guid guid;
 
-        public DsGuid()
-        {
-        }
-
         public DsGuid(Guid g)
         {
             guid = g;
         }
 
-        public DsGuid(string g)
-        {
-            guid = new Guid(g);
-        }
-
-        public override string ToString() => guid.ToString();
-
         public static implicit operator Guid(DsGuid g) => g == null ? Guid.Empty : g.guid;
 
         public static implicit operator DsGuid(Guid g) => new DsGuid(g);
-    }
-
-    public class DsLong
-    {
-        private long value;
-
-        public DsLong(long v)
-        {
-            value = v;
-        }
-
-        public override string ToString() => value.ToString();
-
-        public static implicit operator long(DsLong l) => l.value;
-
-        public static implicit operator DsLong(long l) => new DsLong(l);
     }
 
     [StructLayout(LayoutKind.Sequential)]

@@ -173,7 +173,6 @@ namespace DirectShowLib
         public const int VFW_E_NO_ACCEPTABLE_TYPES = unchecked((int)0x80040207);
         public const int VFW_E_NOT_CONNECTED = unchecked((int)0x80040209);
         public const int VFW_E_NOT_FOUND = unchecked((int)0x80040216);
-        public const int VFW_E_CANNOT_CONNECT = unchecked((int)0x80040217);
         public const int VFW_E_CANNOT_RENDER = unchecked((int)0x80040218);
         public const int VFW_E_TYPE_NOT_ACCEPTED = unchecked((int)0x8004022A);
         public const int VFW_E_WRONG_STATE = unchecked((int)0x80040227);

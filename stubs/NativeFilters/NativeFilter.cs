@@ -85,12 +85,6 @@ namespace VisioForge.NativeFilters
             return 0;
         }
 
-        public int GetCurFile(out string pszFileName, AMMediaType pmt)
-        {
-            pszFileName = fileName;
-            return 0;
-        }
-
         protected void Report(string message)
         {
             Action<string> callback = Get<Action<string>>("ErrorCallback");

@@ -34,13 +34,6 @@ namespace VisioForge.NativeFilters
             return 0;
         }
 
-        public int get_Resolution(out int width, out int height)
-        {
-            width = newWidth;
-            height = newHeight;
-            return 0;
-        }
-
         public int put_ResizeMode(int resizeMode, bool letterBox)
         {
             mode = resizeMode;

@@ -41,12 +41,6 @@ namespace VisioForge.NativeFilters
             return open ? 0 : HResult.E_UNEXPECTED;
         }
 
-        public int Disconnect()
-        {
-            server.Stop();
-            return 0;
-        }
-
         public int Close()
         {
             open = false;

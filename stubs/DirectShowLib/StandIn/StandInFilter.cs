@@ -14,7 +14,6 @@ namespace DirectShowLib.StandIn
         public long StartTime;
         public long EndTime;
         public AMMediaType MediaType;
-        public bool SyncPoint = true;
 
         public MediaSample()
         {
@@ -42,7 +41,6 @@ namespace DirectShowLib.StandIn
     {
         private readonly List<StandInPin> pins = new List<StandInPin>();
         private DateTime runStart;
-        private IReferenceClock clock;
 
         protected readonly object StreamLock = new object();
 
@@ -246,18 +244,6 @@ namespace DirectShowLib.StandIn
             return 0;
         }
 
-        public int SetSyncSource(IReferenceClock pClock)
-        {
-            clock = pClock;
-            return 0;
-        }
-
-        public int GetSyncSource(out IReferenceClock pClock)
-        {
-            pClock = clock;
-            return 0;
-        }
-
         public int EnumPins(out IEnumPins ppEnum)
         {
             ppEnum = new PinEnumerator(Pins.Cast<IPin>().ToArray());
@@ -285,12 +271,6 @@ namespace DirectShowLib.StandIn
             }
 
             return 0;
-        }
-
-        public virtual int QueryVendorInfo(out string pVendorInfo)
-        {
-            pVendorInfo = null;
-            return HResult.E_NOTIMPL;
         }
 
         public override string ToString() => Name;
@@ -374,24 +354,6 @@ namespace DirectShowLib.StandIn
 
             return n == count ? 0 : 1;
         }
-
-        public int Skip(int count)
-        {
-            index += count;
-            return index <= Items.Length ? 0 : 1;
-        }
-
-        public int Reset()
-        {
-            index = 0;
-            return 0;
-        }
-
-        protected TE At<TE>(TE clone) where TE : Enumerator<T>
-        {
-            ((Enumerator<T>)clone).index = index;
-            return clone;
-        }
     }
 
     internal class PinEnumerator : Enumerator<IPin>, IEnumPins
@@ -399,24 +361,12 @@ namespace DirectShowLib.StandIn
         public PinEnumerator(IEnumerable<IPin> items) : base(items)
         {
         }
-
-        public int Clone(out IEnumPins ppEnum)
-        {
-            ppEnum = At(new PinEnumerator(Items));
-            return 0;
-        }
     }
 
     internal class MediaTypeEnumerator : Enumerator<AMMediaType>, IEnumMediaTypes
     {
         public MediaTypeEnumerator(IEnumerable<AMMediaType> items) : base(items, Formats.Copy)
         {
-        }
-
-        public int Clone(out IEnumMediaTypes ppEnum)
-        {
-            ppEnum = At(new MediaTypeEnumerator(Items));
-            return 0;
         }
     }
 }

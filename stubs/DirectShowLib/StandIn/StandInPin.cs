@@ -171,12 +171,6 @@ namespace DirectShowLib.StandIn
             return 0;
         }
 
-        public int QueryId(out string Id)
-        {
-            Id = Name;
-            return 0;
-        }
-
         public int QueryAccept(AMMediaType pmt)
         {
             if (Direction == PinDirection.Input)
@@ -192,19 +186,6 @@ namespace DirectShowLib.StandIn
             ppEnum = new MediaTypeEnumerator(Direction == PinDirection.Output ? Offered() : MediaTypes);
             return 0;
         }
-
-        public int QueryInternalConnections(IPin[] ppPins, ref int nPin)
-        {
-            return HResult.E_NOTIMPL;
-        }
-
-        public int EndOfStream() => 0;
-
-        public int BeginFlush() => 0;
-
-        public int EndFlush() => 0;
-
-        public int NewSegment(long tStart, long tStop, double dRate) => 0;
 
         public int SetFormat(AMMediaType pmt)
         {
