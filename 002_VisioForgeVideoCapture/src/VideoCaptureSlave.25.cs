@@ -814,9 +814,15 @@ namespace VisioForge.VideoCapture
             }
         }
 
+        /// <summary>
+        /// Direct capture writes the device stream as it is and has no preview pin to render.
+        /// </summary>
         private static void RenderToScreen(DSScreen screen, IFilterGraph2 graph, IPin pin)
         {
-            screen.ConnectIn(graph, pin);
+            if (pin != null)
+            {
+                screen.ConnectIn(graph, pin);
+            }
         }
 
         /// <summary>
