@@ -118,6 +118,23 @@ namespace VisioForge.Tests
             }
         }
 
+        [Fact]
+        public void PcmAcmWritesAWaveFileInTheCodecsFormat()
+        {
+            using (Panel panel = new Panel())
+            using (VideoCaptureSlave capture = SlaveRun.Make(panel, VFVideoCaptureMode.AudioCapture, VFVideoCaptureOutputFormat.PCM_ACM))
+            {
+                capture.Audio_Codec_Name = "Virtual ADPCM Audio Encoder";
+                SlaveRun.StartClosingMessageBox(capture);
+                Thread.Sleep(300);
+                capture.Stop();
+                byte[] file = File.ReadAllBytes(capture.Output_Filename);
+                int fmt = BitConverter.ToInt32(file, 16);
+                Assert.Equal("RIFFWAVEfmt data", Encoding.ASCII.GetString(file, 0, 4) + Encoding.ASCII.GetString(file, 8, 8) + Encoding.ASCII.GetString(file, 20 + fmt, 4));
+                Assert.Equal(new[] { file.Length - 8, 2, file.Length - 28 - fmt }, new[] { BitConverter.ToInt32(file, 4), BitConverter.ToInt16(file, 20), BitConverter.ToInt32(file, 24 + fmt) });
+            }
+        }
+
         [Theory]
         [InlineData(VFVideoCaptureOutputFormat.AVI, "01wb")]
         [InlineData(VFVideoCaptureOutputFormat.WMV, "Capture -> WMV Transcoder / Audio Input 01")]
@@ -198,6 +215,27 @@ namespace VisioForge.Tests
                 Assert.True(SlaveRun.WaitFor(() => peak > 0.1 && bytes > 0), peak + " " + bytes);
                 capture.Stop();
                 Assert.True(rate > 0);
+            }
+        }
+
+        [Fact]
+        public void ChosenCaptureFormatIsTheOneTheDeviceDelivers()
+        {
+            using (Panel panel = new Panel())
+            using (VideoCaptureSlave capture = SlaveRun.Make(panel, VFVideoCaptureMode.VideoPreview))
+            {
+                int rate = 0, channels = 0;
+                capture.Audio_CaptureDevice_Formats_Fill();
+                List<string> formats = capture.Audio_CaptureDevice_Formats();
+                Assert.Equal(new[] { "44100 Hz, 16 bits, Stereo", "11025 Hz, 8 bits, Mono" }, new[] { formats[0], formats.Last() });
+                capture.Audio_CaptureFormat_UseBest = false;
+                capture.Audio_CaptureFormat = formats.Last();
+                capture.Audio_Sample_Grabber_Enabled = true;
+                capture.OnAudioFrameBuffer += (s, e) => { rate = e.SampleRate; channels = e.Channels; };
+                capture.Start();
+                Assert.True(SlaveRun.WaitFor(() => rate > 0));
+                capture.Stop();
+                Assert.Equal(new[] { 11025, 1 }, new[] { rate, channels });
             }
         }
 

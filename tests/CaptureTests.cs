@@ -106,6 +106,18 @@ namespace VisioForge.Tests
         }
 
         [Fact]
+        public void AviAudioKeepsTheCodecsTag()
+        {
+            using (var c = Make(VFVideoCaptureOutputFormat.AVI, "a.avi"))
+            {
+                Record(c);
+                byte[] file = File.ReadAllBytes(c.Output_Filename);
+                string text = Encoding.ASCII.GetString(file);
+                Assert.Equal(0x55, BitConverter.ToInt16(file, text.IndexOf("strf", text.IndexOf("auds")) + 8));
+            }
+        }
+
+        [Fact]
         public void WmvGetsItsModeAndProfile()
         {
             string profile = Path.Combine(dir, "p.prx");

@@ -181,12 +181,19 @@ namespace VisioForge.Tests
             WithCamera2(capture =>
             {
                 Assert.False(capture.Video_CaptureDevice_SignalPresent());
+                capture.TVTuner_Name = capture.Video_CaptureDevice_TV_Tuner_Name();
+                capture.Video_CaptureDevice_CrossBar_Init();
+                capture.Video_CaptureDevice_CrossBar_Connect("Tuner", VideoOut, true);
+                Tune(capture, "France", 9);
                 capture.Start();
                 Thread.Sleep(300);
+                bool noStation = capture.Video_CaptureDevice_SignalPresent();
+                Tune(capture, "Germany", 8);
                 bool signal = capture.Video_CaptureDevice_SignalPresent();
                 capture.Video_CaptureDevice_Get_DroppedFramesCountFromDevice(out int dropped, out int delivered);
                 capture.Stop();
 
+                Assert.False(noStation);
                 Assert.True(signal);
                 Assert.Equal(0, dropped);
                 Assert.True(delivered > 0);

@@ -132,6 +132,7 @@ namespace VisioForge.Tests
                 Assert.Empty(Formats(capture, "No Such Camera"));
                 capture.Audio_CaptureDevice = "No Such Microphone";
                 capture.Audio_CaptureDevice_Formats_Fill();
+                Assert.Empty(capture.Audio_CaptureDevice_Formats());
                 Assert.Equal((VFDeviceType)0, capture.Video_CaptureDevice_Detect_Type());
                 Assert.False(capture.Video_CaptureDevice_HasInternalAudioOutput());
                 Assert.Equal(string.Empty, capture.Video_CaptureDevice_TV_Tuner_Name());

@@ -258,21 +258,22 @@ namespace VisioForge.Tests
         }
 
         [Fact]
-        public void RtspStreamerGetsItsCodecsAndPort()
+        public void RtspStreamerGetsItsCodecsAndPortWhileTheAviRecords()
         {
             int port = FreePort();
-            using (var c = Make(VFVideoCaptureMode.VideoPreview))
+            using (var c = Make(VFVideoCaptureMode.VideoCapture))
             {
                 c.Network_Streaming_Enabled = true;
                 c.Network_Streaming_Format = (VFNetworkStreamingFormat)1;
                 c.Network_Streaming_Network_Port = port;
-                c.Network_Streaming_RTSP_Video_Codec = "Virtual H.264 Video Encoder";
+                c.Network_Streaming_RTSP_Video_Codec = c.Video_Codec;
                 c.Network_Streaming_RTSP_Audio_Codec = "Virtual MP3 Encoder";
                 c.Network_Streaming_Audio_Enabled = true;
                 c.Start();
-                Assert.Equal(new object[] { port, "Virtual H.264 Video Encoder", "Virtual MP3 Encoder", true }, new[] { "Port", "VideoCodec", "AudioCodec", "AudioEnabled" }.Select(n => CaptureTests.Setting(c, n)));
+                Assert.Equal(new object[] { port, "Virtual MJPEG Video Encoder", "Virtual MP3 Encoder", true }, new[] { "Port", "VideoCodec", "AudioCodec", "AudioEnabled" }.Select(n => CaptureTests.Setting(c, n)));
                 Assert.StartsWith("RTSP/1.0 200 OK", Ask(port, "PLAY rtsp://127.0.0.1:" + port + "/stream RTSP/1.0\r\nCSeq: 1\r\n\r\n"));
                 Assert.Equal("rtsp://localhost:" + port + "/stream", c.Network_Streaming_URL);
+                Assert.True(SlaveRun.WaitFor(() => Encoding.ASCII.GetString(File.ReadAllBytes(c.Output_Filename)).Contains("00dc")));
                 c.Stop();
                 Assert.ThrowsAny<SocketException>(() => new TcpClient("127.0.0.1", port));
             }

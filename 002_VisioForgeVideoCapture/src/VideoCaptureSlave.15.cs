@@ -440,6 +440,16 @@ namespace VisioForge.VideoCapture
         }
 
         /// <summary>
+        /// Gets the audio format list filled by Audio_CaptureDevice_Formats_Fill.
+        /// </summary>
+        /// <returns>The audio formats.</returns>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public List<string> Audio_CaptureDevice_Formats()
+        {
+            return this.audioFormats;
+        }
+
+        /// <summary>
         /// Add new filter for filtering.
         /// </summary>
         /// <param name="filter">The filter name.</param>

@@ -91,6 +91,10 @@ namespace VisioForge.VideoCapture
             // must match the device name exactly.
             audioInput.Filter = FilterGraphTools.AddFilterByName(filterGraph, FilterCategory.AudioInputDevice, Audio_CaptureDevice);
             audioInput.FindOutput(out audioInPin);
+            if (!Audio_CaptureFormat_UseBest && !string.IsNullOrEmpty(Audio_CaptureFormat))
+            {
+                audioInput.SetAudioFormat(audioInPin, Audio_CaptureFormat);
+            }
 
             // The volume goes to the mixer of the selected line, or to the device's own mixer.
             IPin line = string.IsNullOrEmpty(Audio_CaptureLine) || audioInput.Filter == null ? null : DsFindPin.ByName(audioInput.Filter, Audio_CaptureLine);

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using DirectShowLib;
 using VisioForge.MediaFramework.DS;
 
@@ -23,6 +24,40 @@ namespace VisioForge.MediaFramework.Classes
             }
 
             return true;
+        }
+
+        public void SetAudioFormat(IPin pin, string format)
+        {
+            if (!(pin is IAMStreamConfig config) || config.GetNumberOfCapabilities(out int count, out int size) != 0)
+            {
+                return;
+            }
+
+            IntPtr caps = Marshal.AllocCoTaskMem(Math.Max(size, Marshal.SizeOf(typeof(AudioStreamConfigCaps))));
+            try
+            {
+                for (int i = 0; i < count; i++)
+                {
+                    if (config.GetStreamCaps(i, out AMMediaType mt, caps) == 0 && mt != null)
+                    {
+                        bool match = VFEnumMediaType.Describe(mt) == format;
+                        if (match && config.SetFormat(mt) < 0)
+                        {
+                            RaiseError("Unable to set audio format " + format);
+                        }
+
+                        DsUtils.FreeAMMediaType(mt);
+                        if (match)
+                        {
+                            return;
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                Marshal.FreeCoTaskMem(caps);
+            }
         }
     }
 }

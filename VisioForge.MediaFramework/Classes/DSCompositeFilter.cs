@@ -48,7 +48,7 @@ namespace VisioForge.MediaFramework.Classes
         protected IBaseFilter AddPart(IFilterGraph2 graph, Guid clsid, string name)
         {
             IBaseFilter filter = DSHelper.CreateFilter(clsid) as IBaseFilter;
-            if (filter == null || graph.AddFilter(filter, name) != 0)
+            if (filter == null || graph.AddFilter(filter, name) < 0)
             {
                 RaiseError("Unable to add filter " + name);
                 return null;
@@ -166,31 +166,18 @@ namespace VisioForge.MediaFramework.Classes
         protected void SetAudioFormat(IBaseFilter filter, int bitsPerSample, int channels, int sampleRate, string codecName)
         {
             IAMStreamConfig config = FreePin(filter, PinDirection.Output, Guid.Empty) as IAMStreamConfig;
-            if (config == null || channels <= 0 || sampleRate <= 0)
+            AMMediaType type = null;
+            if (config == null || channels <= 0 || sampleRate <= 0 || config.GetFormat(out type) != 0 || type.formatType != FormatType.WaveEx)
             {
+                DsUtils.FreeAMMediaType(type);
                 return;
             }
 
-            int bits = bitsPerSample > 0 ? bitsPerSample : 16;
-            WaveFormatEx format = new WaveFormatEx
-            {
-                wFormatTag = 1,
-                nChannels = (short)channels,
-                nSamplesPerSec = sampleRate,
-                wBitsPerSample = (short)bits,
-                nBlockAlign = (short)(channels * bits / 8),
-                nAvgBytesPerSec = sampleRate * channels * bits / 8
-            };
-            AMMediaType type = new AMMediaType
-            {
-                majorType = MediaType.Audio,
-                subType = MediaSubType.PCM,
-                formatType = FormatType.WaveEx,
-                fixedSizeSamples = true,
-                sampleSize = format.nBlockAlign,
-                formatSize = Marshal.SizeOf(format),
-                formatPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(format))
-            };
+            // The pin's own type (tag, subtype) stays; only channels, rate and bits are set.
+            WaveFormatEx format = (WaveFormatEx)Marshal.PtrToStructure(type.formatPtr, typeof(WaveFormatEx));
+            format.nChannels = (short)channels;
+            format.nSamplesPerSec = sampleRate;
+            format.wBitsPerSample = (short)(bitsPerSample > 0 ? bitsPerSample : 16);
             Marshal.StructureToPtr(format, type.formatPtr, false);
             if (config.SetFormat(type) != 0)
             {

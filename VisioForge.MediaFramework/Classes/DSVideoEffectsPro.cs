@@ -304,12 +304,12 @@ namespace VisioForge.MediaFramework.Classes
             Marshal.Copy(converted, 0, convBuffer, converted.Length);
             var e = new VideoFrameBufferEventArgs2(convBuffer, converted.Length, width, height, format);
             handler(this, e);
-            if (e.UpdateData)
-            {
-                Marshal.Copy(convBuffer, converted, 0, converted.Length);
-                ConvertRgb(converted, wanted, source, bitCount, width, height);
-                Marshal.Copy(source, 0, buffer, bufferLen);
-            }
+
+            // What the handler wrote into the converted copy goes back to the sample, as it would on a frame of the
+            // wanted bit depth.
+            Marshal.Copy(convBuffer, converted, 0, converted.Length);
+            ConvertRgb(converted, wanted, source, bitCount, width, height);
+            Marshal.Copy(source, 0, buffer, bufferLen);
         }
 
         private static void ConvertRgb(byte[] src, int srcBits, byte[] dst, int dstBits, int width, int height)

@@ -3,8 +3,8 @@ using System.Drawing.Imaging;
 
 namespace VisioForge.MediaFramework.Classes
 {
-    // A video frame in native memory (bottom-up RGB). A handler that writes into Buffer sets UpdateData so the change
-    // goes downstream.
+    // A video frame in native memory (bottom-up RGB). What a handler writes into Buffer goes downstream; UpdateData
+    // tells that it wrote.
     public class VideoFrameBufferEventArgs2 : EventArgs
     {
         public VideoFrameBufferEventArgs2(IntPtr buffer, int bufferLen, int width, int height, PixelFormat pixelFormat)

@@ -2,6 +2,7 @@
 // DV encoder), simple sources and processors, DMO video effects. They keep their settings, relabel the media type and
 // pass the sample bytes on unchanged; nothing is encoded.
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using DirectShowLib.StandIn;
 
@@ -104,6 +105,12 @@ namespace DirectShowLib
             wf.wFormatTag = formatTag;
             Formats.SetFormat(mt, wf);
             return mt;
+        }
+
+        // Before its input is connected the output offers the codec's own type over the default PCM format.
+        protected internal override IList<AMMediaType> GetOutputTypes(StandInPin pin)
+        {
+            return pin == Output && !Input.IsConnected ? new[] { OutputType(Formats.Audio(44100, 2, 16)) } : base.GetOutputTypes(pin);
         }
 
         public int GetPages(out DsCAUUID pPages) => PropertyPages.Get(out pPages, ClassId);

@@ -209,7 +209,7 @@ namespace DirectShowLib
 
         public int get_HorizontalLocked(out bool plLocked)
         {
-            plLocked = true;
+            plLocked = !VirtualCrossbar.VideoFromTuner || VirtualTVTuner.Signal;
             return 0;
         }
     }
@@ -242,6 +242,9 @@ namespace DirectShowLib
         }
 
         private static bool IsVideo(PhysicalConnectorType t) => (int)t < 0x1000;
+
+        // Whether the video decoder output is routed to the tuner input.
+        internal static bool VideoFromTuner => routes[0] == 0;
 
         public int get_PinCounts(out int OutputPinCount, out int InputPinCount)
         {
@@ -371,10 +374,12 @@ namespace DirectShowLib
             return 0;
         }
 
+        // Whether a station is on the current channel (TV) or frequency (FM).
+        internal static bool Signal => mode == AMTunerModeType.TV ? SignalChannels.Contains(channel) : fmFrequency % 1000000 == 0;
+
         public int SignalPresent(out AMTunerSignalStrength plSignalStrength)
         {
-            bool present = mode == AMTunerModeType.TV ? SignalChannels.Contains(channel) : fmFrequency % 1000000 == 0;
-            plSignalStrength = present ? AMTunerSignalStrength.SignalPresent : AMTunerSignalStrength.NoSignal;
+            plSignalStrength = Signal ? AMTunerSignalStrength.SignalPresent : AMTunerSignalStrength.NoSignal;
             return 0;
         }
 

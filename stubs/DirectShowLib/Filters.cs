@@ -325,7 +325,7 @@ namespace DirectShowLib
 
         protected FileWriter(string name) : base(name)
         {
-            Input = AddInputPin("in");
+            Input = AddPin(new WriterPin(this));
         }
 
         public StandInPin Input { get; }
@@ -376,6 +376,51 @@ namespace DirectShowLib
 
             fileName = pszFileName;
             return 0;
+        }
+
+        // The input pin's IStream lets the upstream filter seek and rewrite what it wrote (the WAV header on Stop).
+        private class WriterPin : StandInPin, System.Runtime.InteropServices.ComTypes.IStream
+        {
+            private readonly FileWriter writer;
+
+            public WriterPin(FileWriter writer) : base(writer, "in", PinDirection.Input)
+            {
+                this.writer = writer;
+            }
+
+            public void Seek(long dlibMove, int dwOrigin, IntPtr plibNewPosition)
+            {
+                lock (writer.StreamLock)
+                {
+                    writer.stream?.Seek(dlibMove, (SeekOrigin)dwOrigin);
+                }
+            }
+
+            public void Write(byte[] pv, int cb, IntPtr pcbWritten)
+            {
+                lock (writer.StreamLock)
+                {
+                    writer.stream?.Write(pv, 0, cb);
+                }
+            }
+
+            public void Read(byte[] pv, int cb, IntPtr pcbRead) => throw new NotImplementedException();
+
+            public void SetSize(long libNewSize) => throw new NotImplementedException();
+
+            public void CopyTo(System.Runtime.InteropServices.ComTypes.IStream pstm, long cb, IntPtr pcbRead, IntPtr pcbWritten) => throw new NotImplementedException();
+
+            public void Commit(int grfCommitFlags) => throw new NotImplementedException();
+
+            public void Revert() => throw new NotImplementedException();
+
+            public void LockRegion(long libOffset, long cb, int dwLockType) => throw new NotImplementedException();
+
+            public void UnlockRegion(long libOffset, long cb, int dwLockType) => throw new NotImplementedException();
+
+            public void Stat(out System.Runtime.InteropServices.ComTypes.STATSTG pstatstg, int grfStatFlag) => throw new NotImplementedException();
+
+            public void Clone(out System.Runtime.InteropServices.ComTypes.IStream ppstm) => throw new NotImplementedException();
         }
     }
 
