@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using DirectShowLib;
 using VisioForge.MediaFramework.DS;
 
@@ -28,35 +27,27 @@ namespace VisioForge.MediaFramework.Classes
 
         public void SetAudioFormat(IPin pin, string format)
         {
-            if (!(pin is IAMStreamConfig config) || config.GetNumberOfCapabilities(out int count, out int size) != 0)
+            if (!(pin is IAMStreamConfig config))
             {
                 return;
             }
 
-            IntPtr caps = Marshal.AllocCoTaskMem(Math.Max(size, Marshal.SizeOf(typeof(AudioStreamConfigCaps))));
-            try
+            // The names are those Audio_CaptureDevice_Formats_Fill lists from the same pin's media types.
+            using (var types = new VFEnumMediaType())
             {
-                for (int i = 0; i < count; i++)
+                types.AcquirePinTypes(pin);
+                for (int i = 0; i < types.Count; i++)
                 {
-                    if (config.GetStreamCaps(i, out AMMediaType mt, caps) == 0 && mt != null)
+                    if (types[i] == format)
                     {
-                        bool match = VFEnumMediaType.Describe(mt) == format;
-                        if (match && config.SetFormat(mt) < 0)
+                        if (config.SetFormat(types.Items(i)) < 0)
                         {
                             RaiseError("Unable to set audio format " + format);
                         }
 
-                        DsUtils.FreeAMMediaType(mt);
-                        if (match)
-                        {
-                            return;
-                        }
+                        return;
                     }
                 }
-            }
-            finally
-            {
-                Marshal.FreeCoTaskMem(caps);
             }
         }
     }
