@@ -205,7 +205,10 @@ namespace VisioForge.Tests
         {
             using (var c = Make(VFVideoCaptureOutputFormat.AVI, "missing/a.avi"))
             {
+                int started = 0;
+                c.OnStart += (s, e) => started++;
                 c.Start();
+                Assert.Equal(0, started);
                 Assert.NotEqual(VFVideoCaptureStatus.Started, c.Status);
                 Assert.Null(Graph(c));
                 Assert.Equal(new[] { "Unable to write to the output file" }, errors);
@@ -231,6 +234,7 @@ namespace VisioForge.Tests
                 Assert.True(c.OutputFilename_ChangeOnTheFly(second));
                 Assert.True(Grows(second));
                 Assert.False(Grows(c.Output_Filename));
+                Assert.False(c.OutputFilename_ChangeOnTheFly(Path.Combine(second, "c.avi")), "a file cannot hold a folder");
                 c.Stop();
                 Assert.True(Size(c.Output_Filename) > 0);
             }

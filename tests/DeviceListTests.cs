@@ -99,6 +99,10 @@ namespace VisioForge.Tests
                 capture.Start();
                 List<string> whileRunning = Formats(capture, "Virtual Camera 2");
                 string tunerWhileRunning = capture.Video_CaptureDevice_TV_Tuner_Name();
+                IFilterGraph2 graph = SlaveRun.Field<IFilterGraph2>(capture, "filterGraph");
+                capture.Video_CaptureDevice_IsAudioSource = true;
+                capture.Audio_CaptureDevice_Formats_Fill();
+                Assert.Same(graph, SlaveRun.Field<IFilterGraph2>(capture, "filterGraph"));
                 capture.Stop();
 
                 Assert.Empty(whileRunning);

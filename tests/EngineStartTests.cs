@@ -44,6 +44,12 @@ namespace VisioForge.Tests
                 capture.Stop();
                 Assert.Equal(1, stopped);
                 Assert.NotEqual(VFVideoCaptureStatus.Started, capture.Status);
+
+                string error = null;
+                capture.OnError += (s, e) => error = e.Message;
+                capture.OnStart += (s, e) => throw new InvalidOperationException("start handler failed");
+                capture.Start();
+                Assert.Equal("start handler failed", error);
             }
         }
     }

@@ -32,9 +32,12 @@ namespace VisioForge.Tests
             using (Panel panel = new Panel())
             using (VideoCaptureSlave capture = Preview(panel))
             {
+                var errors = new List<string>();
+                capture.OnError += (s, e) => errors.Add(e.Message);
                 capture.Start();
                 Assert.True(SlaveRun.WaitFor(() => capture.Frame_GetCurrentAsBuffer() != null));
                 Bitmap frame = new Bitmap(capture.Frame_GetCurrent());
+                Assert.NotSame(capture.Frame_GetCurrent(), capture.Frame_GetCurrent());
                 Assert.Equal(new Size(640, 480), frame.Size);
                 Assert.Equal(640 * 3 * 480, capture.Frame_GetCurrentAsBuffer().Length);
                 Assert.True(Enumerable.Range(0, 64).Select(x => frame.GetPixel(x * 10, 240)).Distinct().Count() > 2, "the frame holds the camera's picture");
@@ -56,6 +59,17 @@ namespace VisioForge.Tests
                 capture.Frame_Save_Resize_Height = 100;
                 string small = SlaveRun.Temp("frame-small.png");
                 capture.Frame_Save(small, VFImageFormat.PNG, 85);
+                capture.Frame_Save(Path.Combine(SlaveRun.Temp("no-such-folder"), "frame.png"), VFImageFormat.PNG, 85);
+                Assert.Single(errors);
+
+                // A network path keeps its leading pair; here, on Linux, it names a file in the working folder.
+                string share = @"\\vf-tests-server\frame.png", cwd = Environment.CurrentDirectory;
+                Environment.CurrentDirectory = Path.GetTempPath();
+                capture.Frame_Save(share, VFImageFormat.PNG, 85);
+                bool shareSaved = File.Exists(share);
+                File.Delete(share);
+                Environment.CurrentDirectory = cwd;
+                Assert.True(shareSaved);
                 Clipboard.SetText("before");
                 capture.Frame_CopyToClipboard();
                 bool copied = Clipboard.ContainsImage();

@@ -99,7 +99,8 @@ namespace VisioForge.Tests
                 Assert.Equal(new[] { "Tuner", "Composite", "SVideo" }, capture.PIP_Devices_GetCrossbarInputs());
                 Assert.True(capture.PIP_Devices_Add("Virtual Camera 1", "320x240 RGB24", false, 0));
                 capture.PIP_Devices_Clear();
-                Assert.True(capture.PIP_Devices_Add_Ex("Virtual Camera 2", "320x240 RGB24", false, 0, "Composite", 160, 120, 160, 120));
+                Assert.True(capture.PIP_Devices_Add_Ex("Virtual Camera 2", "320x240 RGB24", false, 0, "Composite", 0, 0, 80, 60));
+                Assert.True(capture.PIP_Devices_SetPosition("Virtual Camera 2", 160, 120, 160, 120));
                 capture.Start();
 
                 Assert.Contains("VMR Input1 -> Virtual Camera 2 / Capture", SlaveRun.Graph(capture));
@@ -111,6 +112,7 @@ namespace VisioForge.Tests
 
                 capture.PIP_MainScreen_SetRect(0, 0, 160, 120, true);
                 Assert.True(capture.PIP_Devices_SetPosition("Virtual Camera 2", 160, 0, 160, 120));
+                Assert.Equal(new NormalizedRect(0.5f, 0, 1, 0.5f), Rect(capture, 1));
                 capture.Screen_Update();
                 Assert.Equal(new NormalizedRect(0, 0, 0.5f, 0.5f), Rect(capture, 0));
                 Assert.Equal(new NormalizedRect(0.5f, 0, 1, 0.5f), Rect(capture, 1));

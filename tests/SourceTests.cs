@@ -248,7 +248,6 @@ namespace VisioForge.Tests
                 string temp = ((DSWMVEncoder)typeof(VideoCaptureSlave).GetField("WMVEncoder", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c)).Filename;
                 c.Stop();
                 File.Delete(temp);
-                File.Delete(temp.Replace("_netstream", string.Empty));
                 Assert.Equal("http://127.0.0.1:" + port + "/", c.Network_Streaming_URL);
                 Assert.StartsWith("HTTP/1.0 200 OK", first);
                 Assert.Equal(string.Empty, second);

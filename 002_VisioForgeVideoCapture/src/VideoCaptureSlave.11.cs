@@ -74,15 +74,15 @@ namespace VisioForge.VideoCapture
                 hr = 0;
             }
 
-            // In the running case, hr holds the FindInterface result for IAMTVTuner. The stopped
-            // branch sets hr to 0 so that only the null check applies there.
-            if (hr != 0 || tuner == null)
-            {
-                return;
-            }
-
             try
             {
+                // In the running case, hr holds the FindInterface result for IAMTVTuner. The
+                // stopped branch sets hr to 0 so that only the null check applies there.
+                if (hr != 0 || tuner == null)
+                {
+                    return;
+                }
+
                 int value;
                 tuner.get_CountryCode(out value);
 
@@ -215,9 +215,17 @@ namespace VisioForge.VideoCapture
                         }
                     }
                 }
-
-                // Only objects created in the running case are released. Interfaces from the
-                // capture source belong to the main graph and must stay alive.
+            }
+            catch
+            {
+                // Any exception from the tuner calls above is reported once, and the method
+                // returns without rethrowing.
+                MessageBoxOnce(Resources.Resources.Unable_to_apply_TV_tuner_parameters);
+            }
+            finally
+            {
+                // Only objects created in the running case are released, on every path.
+                // Interfaces from the capture source belong to the main graph and must stay alive.
                 if (ownGraph)
                 {
                     DSHelper.ReleaseCOM(tunerFilter);
@@ -227,12 +235,6 @@ namespace VisioForge.VideoCapture
                     DSHelper.ReleaseCOM(graph);
                     DSHelper.ReleaseCOM(builder);
                 }
-            }
-            catch
-            {
-                // Any exception from the tuner calls above is reported once, and the method
-                // returns without rethrowing.
-                MessageBoxOnce(Resources.Resources.Unable_to_apply_TV_tuner_parameters);
             }
         }
 
@@ -323,13 +325,13 @@ namespace VisioForge.VideoCapture
                 this.captureSource.GetTVTunerInterfaces(this.captureGraphBuilder, out tuner);
             }
 
-            if (tuner == null)
-            {
-                return;
-            }
-
             try
             {
+                if (tuner == null)
+                {
+                    return;
+                }
+
                 tuner.get_VideoFrequency(out this.tunerVideoFrequency);
                 tuner.get_AudioFrequency(out this.tunerAudioFrequency);
 
@@ -448,19 +450,21 @@ namespace VisioForge.VideoCapture
                 tuner.get_TVFormat(out format);
                 // The read-back format is cast by numeric value into VFTVTunerVideoFormat.
                 this.TVTuner_TVFormat = (VFTVTunerVideoFormat)format;
-
-                // Only the separate graph's objects are released. Interfaces from the capture
-                // source stay with the main graph.
+            }
+            catch
+            {
+                MessageBoxOnce(Resources.Resources.Unable_to_read_TV_tuner_information);
+            }
+            finally
+            {
+                // Only the separate graph's objects are released, on every path. Interfaces from
+                // the capture source stay with the main graph.
                 if (ownGraph)
                 {
                     DSHelper.ReleaseCOM(tuner);
                     DSHelper.ReleaseCOM(tunerFilter);
                     DSHelper.ReleaseCOM(graph);
                 }
-            }
-            catch
-            {
-                MessageBoxOnce(Resources.Resources.Unable_to_read_TV_tuner_information);
             }
         }
 

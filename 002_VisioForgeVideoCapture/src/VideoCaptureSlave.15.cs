@@ -337,11 +337,13 @@ namespace VisioForge.VideoCapture
                         }
                         catch
                         {
+                            this.RaiseOnError(Resources.Resources.Error_while_reading_audio_capture_format);
+                            return;
                         }
 
                         // Formats are read lazily: the input pin is filled and the settings
                         // queried only when the cached list is empty. A failure in the rebuild
-                        // above is swallowed, so this can run on the previous source.
+                        // above is reported and ends the call, so no half-built source is read.
                         if (this.videoCaptureSource.AudioFormats.Count == 0)
                         {
                             this.videoCaptureSource.FillAudioInputPin();
@@ -421,13 +423,14 @@ namespace VisioForge.VideoCapture
                         capFilterPins.Dispose();
                         mt.Dispose();
 
-                        // Both the filter and the temporary graph are released only when a filter
-                        // was created.
+                        // The filter is released when one was created, and the temporary graph
+                        // always.
                         if (baseSourceFilter != null)
                         {
                             DSHelper.ReleaseCOM(baseSourceFilter);
-                            DSHelper.ReleaseCOM(capGraph);
                         }
+
+                        DSHelper.ReleaseCOM(capGraph);
                     }
                 }
             }

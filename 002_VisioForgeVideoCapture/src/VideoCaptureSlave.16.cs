@@ -384,10 +384,11 @@ namespace VisioForge.VideoCapture
         {
             Guid cat = new Guid("{FA10746C-9B63-4b6c-BC49-FC300EA5F256}");
             bool res = false;
+            IFilterGraph2 graph = null;
 
             try
             {
-                IFilterGraph2 graph = (IFilterGraph2)new FilterGraph();
+                graph = (IFilterGraph2)new FilterGraph();
                 IBaseFilter filter = FilterGraphTools.AddFilterFromClsid(graph, cat, "VideoFXEVR");
 
                 if (filter != null)
@@ -402,6 +403,7 @@ namespace VisioForge.VideoCapture
             catch
             {
                 res = false;
+                DSHelper.ReleaseCOM(graph);
             }
 
             return res;
@@ -415,12 +417,13 @@ namespace VisioForge.VideoCapture
         /// </returns>
         public static bool Filter_Supported_VMR9()
         {
-            Guid cat = new Guid("{5A804648-4F66-4867-9C43-4F5C822CF1B8}");
+            Guid cat = new Guid("{51B4ABF3-748F-4E3B-A276-C828330E926A}");
             bool res = false;
+            IFilterGraph2 graph = null;
 
             try
             {
-                IFilterGraph2 graph = (IFilterGraph2)new FilterGraph();
+                graph = (IFilterGraph2)new FilterGraph();
                 IBaseFilter filter = FilterGraphTools.AddFilterFromClsid(graph, cat, "Video Mixing Renderer 9");
 
                 if (filter != null)
@@ -434,6 +437,7 @@ namespace VisioForge.VideoCapture
             }
             catch
             {
+                DSHelper.ReleaseCOM(graph);
                 return false;
             }
 
@@ -467,7 +471,9 @@ namespace VisioForge.VideoCapture
             
                 ImageHelper.ByteArrayToBitmap(frameBuffer, frameWidth, frameHeight, framePixelFormat, ref currentFrame);
 
-                bmp = currentFrame;
+                // The caller gets a copy of its own, so a later frame or size change does not
+                // overwrite or dispose the bitmap it holds.
+                bmp = (Bitmap)currentFrame.Clone();
             }
             catch
             {     
@@ -504,8 +510,10 @@ namespace VisioForge.VideoCapture
 
                 System.Windows.Forms.Clipboard.SetImage(currentFrame);
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                RaiseOnError(ex.Message);
+            }
 #endif
         }
 

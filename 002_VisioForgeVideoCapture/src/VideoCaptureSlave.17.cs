@@ -21,16 +21,16 @@ namespace VisioForge.VideoCapture
             try
             {
                 // With no frame received yet, or with no target name, the call returns without
-                // writing anything. Any failure later in the method is also swallowed, so the
-                // caller gets no error signal.
+                // writing anything. A failure later in the method is reported through OnError.
                 if (frameBuffer == null || string.IsNullOrEmpty(filename))
                 {
                     return;
                 }
 
-                // Doubled backslashes are collapsed to single ones. For example, "C:\\\\a.jpg" as
-                // typed text becomes "C:\\a.jpg".
-                filename = filename.Replace(@"\\", @"\");
+                // Doubled backslashes after the first character are collapsed to single ones. For
+                // example, "C:\\\\a.jpg" as typed text becomes "C:\\a.jpg", while the leading pair of
+                // a network path such as "\\\\server\\share\\a.jpg" stays.
+                filename = filename.Substring(0, 1) + filename.Substring(1).Replace(@"\\", @"\");
 
                 try
                 {
@@ -112,13 +112,14 @@ namespace VisioForge.VideoCapture
                     {
                         ImageCodecInfo ici = ImageHelper.GetEncoderInfo("image/jpeg");
                         System.Drawing.Imaging.Encoder ie = System.Drawing.Imaging.Encoder.Quality;
-                        EncoderParameters ieps = new EncoderParameters(1);
-                        // The quality value is passed to the GDI+ JPEG encoder unchanged, and that
-                        // encoder accepts values from 0 to 100.
-                        EncoderParameter iep = new EncoderParameter(ie, (long)quality);
-                        ieps.Param[0] = iep;
-                        output2.Save(filename, ici, ieps);
-                        ((IDisposable)ieps).Dispose();
+                        using (EncoderParameters ieps = new EncoderParameters(1))
+                        {
+                            // The quality value is passed to the GDI+ JPEG encoder unchanged, and
+                            // that encoder accepts values from 0 to 100.
+                            EncoderParameter iep = new EncoderParameter(ie, (long)quality);
+                            ieps.Param[0] = iep;
+                            output2.Save(filename, ici, ieps);
+                        }
                     }
                 }
                 finally
@@ -128,8 +129,9 @@ namespace VisioForge.VideoCapture
                     if (output != null) ((IDisposable)output).Dispose();
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                RaiseOnError(ex.Message);
             }
         }
 
@@ -223,13 +225,13 @@ namespace VisioForge.VideoCapture
 
             EventCode code;
             this.mediaEvent.WaitForCompletion(-1, out code);
-            // The results of Stop, ChangeFilename and Run are not checked. Once the three objects
-            // are present, true is returned regardless of whether the switch succeeded.
-            res = aviEncoder.ChangeFilename(filename);
+            // The graph is run again either way; true is returned only when the encoder took the
+            // new name and the graph runs.
+            bool changed = aviEncoder.ChangeFilename(filename) == 0;
 
             res = this.mediaControl.Run();
 
-            return true;
+            return changed && res >= 0;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -229,13 +229,6 @@ namespace VisioForge.VideoCapture
                     }
                 }
 
-                // The started handler fires before the output file is checked and before the graph
-                // exists. Handlers therefore cannot rely on the graph running yet.
-                if (startedHandler != null)
-                {
-                    startedHandler(this, new EventArgs());
-                }
-
                 // Only modes that write a file are probed. Preview modes skip straight to building
                 // the graph.
                 if ((Mode == VFVideoCaptureMode.VideoCapture) || (Mode == VFVideoCaptureMode.AudioCapture) || (Mode == VFVideoCaptureMode.ScreenCapture) || (Mode == VFVideoCaptureMode.IPCapture))
@@ -250,8 +243,7 @@ namespace VisioForge.VideoCapture
                     {
                         // This write probe proves the output path can be created and written
                         // before any graph is built. If it fails, the error is reported and Start
-                        // returns without calling the started handler a second time or touching
-                        // the graphs.
+                        // returns without calling the started handler or touching the graphs.
                         FileInfo fileInfo = new FileInfo(Output_Filename);
                         StreamWriter writer = fileInfo.CreateText();
                         writer.WriteLine("test");
@@ -271,13 +263,21 @@ namespace VisioForge.VideoCapture
                     }
                 }
 
+                // The started handler fires after the output file is checked but before the graph
+                // exists. Handlers therefore cannot rely on the graph running yet.
+                if (startedHandler != null)
+                {
+                    startedHandler(this, new EventArgs());
+                }
+
                 // The old graph is torn down before the new one is built, so a second Start never
                 // leaves two graphs running.
                 TearDownCapture();
                 BuildAndRunGraph();
             }
-            catch
+            catch (Exception exception)
             {
+                ReportError(exception.Message);
             }
         }
 
@@ -483,8 +483,8 @@ namespace VisioForge.VideoCapture
                 crossBarConnections.Add(pair);
 
                 // The related pair, for example the audio route matching a video route, is
-                // connected as well. If its output is not found, false is returned but the first
-                // connection stays in place.
+                // connected as well. If its output or input is not found, false is returned but the
+                // first connection stays in place.
                 if (connectRelated)
                 {
                     String videoOutput;
@@ -498,6 +498,7 @@ namespace VisioForge.VideoCapture
                         return false;
                     }
 
+                    ia = -1;
                     for (int i = 0; i < crossBarInputPins.Count; i++)
                     {
                         if (videoInput == crossBarInputPins[i].Name)
@@ -505,6 +506,11 @@ namespace VisioForge.VideoCapture
                             ia = i;
                             break;
                         }
+                    }
+
+                    if (ia == -1)
+                    {
+                        return false;
                     }
 
                     ConnectCrossBarPins(crossBarOutputPins[index], ia);

@@ -469,11 +469,12 @@ namespace VisioForge.VideoCapture
         {
             var result = false;
             DirectShowLib.IBaseFilter pBaseFilter = null;
+            DirectShowLib.IFilterGraph2 graph = null;
             try
             {
-                // A separate graph is used only to look up the filter by name. It is released at
-                // the end of the try block.
-                DirectShowLib.IFilterGraph2 graph = (DirectShowLib.IFilterGraph2) new DirectShowLib.FilterGraph();
+                // A separate graph is used only to look up the filter by name. It is released
+                // with the filter once the try block ends, whether or not it threw.
+                graph = (DirectShowLib.IFilterGraph2) new DirectShowLib.FilterGraph();
 
                 if (!string.IsNullOrEmpty(Video_CaptureDevice))
                 {
@@ -515,12 +516,14 @@ namespace VisioForge.VideoCapture
                     pinlist.Clear();
                     pinmt.FreeFormatBlock();
                 }
-
-                MediaFramework.DS.DSHelper.ReleaseCOM(pBaseFilter);
-                MediaFramework.DS.DSHelper.ReleaseCOM(graph);
             }
             catch
             {
+            }
+            finally
+            {
+                MediaFramework.DS.DSHelper.ReleaseCOM(pBaseFilter);
+                MediaFramework.DS.DSHelper.ReleaseCOM(graph);
             }
             return result;
         }

@@ -140,8 +140,8 @@ namespace VisioForge.VideoCapture
 
 							hr = vidProcAmp.GetRange(vidProp, out min, out max, out steppingDelta, out @default, out aFlag);
 
-							// Any flag other than None reports auto as true.
-							if (aFlag != VideoProcAmpFlags.None)
+							// Auto is reported only when the Auto flag is among the capability flags.
+							if ((aFlag & VideoProcAmpFlags.Auto) != 0)
 							{
 								auto = true;
 							}
@@ -164,6 +164,10 @@ namespace VisioForge.VideoCapture
 
 							return false;
 						}
+					}
+					else
+					{
+						DSHelper.ReleaseCOM(graph);
 					}
 				}
 			}

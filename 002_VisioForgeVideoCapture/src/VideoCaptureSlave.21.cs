@@ -59,6 +59,14 @@ namespace VisioForge.VideoCapture
                 aviEncoder.VideoCodec = Video_Codec;
             }
 
+            // Screen capture forces the encoder's video format and frame rate, with or without
+            // audio, since both paths read the forced size back after building.
+            if (Mode == ScreenCaptureMode)
+            {
+                aviEncoder.ForceVideoFormat = true;
+                aviEncoder.ForcedVideoFrameRate = Screen_Capture_FrameRate;
+            }
+
             if (Audio_RecordAudio)
             {
                 aviEncoder.AudioBPS = Audio_Codec_BPS;
@@ -67,15 +75,6 @@ namespace VisioForge.VideoCapture
                 aviEncoder.AudioCodec = Audio_Codec_Name;
                 aviEncoder.AudioUseCompression = Audio_Use_Compression;
                 aviEncoder.AudioUseLame = Audio_LAME_UseInAVI;
-
-                // Screen capture forces the encoder's video format and frame rate; this is set
-                // only when audio is recorded, because the no-audio path reads the forced size
-                // after building instead.
-                if (Mode == ScreenCaptureMode)
-                {
-                    aviEncoder.ForceVideoFormat = true;
-                    aviEncoder.ForcedVideoFrameRate = Screen_Capture_FrameRate;
-                }
 
                 // LAME settings are applied only when audio is recorded and LAME is chosen for
                 // AVI; otherwise they keep the encoder's defaults.
@@ -196,11 +195,17 @@ namespace VisioForge.VideoCapture
             customEncoder = o;
             InitCustomEncoder(customEncoder, audioGraph);
 
-            // The capture pin is released whether or not the connection succeeds, since no result
-            // is checked here.
-            customEncoder.ConnectVideoIn(audioGraph, capturePin);
-            DSHelper.ReleaseCOM(capturePin);
-            capturePin = null;
+            // The capture pin is released only when the video connection returns 0; on failure
+            // an error is reported instead, as for the AVI encoder.
+            if (customEncoder.ConnectVideoIn(audioGraph, capturePin) == 0)
+            {
+                DSHelper.ReleaseCOM(capturePin);
+                capturePin = null;
+            }
+            else
+            {
+                ReportError("Unable to connect custom encoder video input.");
+            }
 
             if (!Audio_RecordAudio)
             {
@@ -254,12 +259,13 @@ namespace VisioForge.VideoCapture
                 Audio_Codec_BPS = 0;
                 Audio_Codec_Channels = DV_Capture_Audio_Channels;
                 Audio_Codec_SampleRate = DV_Capture_Audio_SampleRate;
+            }
 
-                if (Mode == ScreenCaptureMode)
-                {
-                    dvEncoder.ForceVideoFormat = true;
-                    dvEncoder.ForcedVideoFrameRate = Screen_Capture_FrameRate;
-                }
+            // As for AVI, screen capture forces the video format with or without audio.
+            if (Mode == ScreenCaptureMode)
+            {
+                dvEncoder.ForceVideoFormat = true;
+                dvEncoder.ForcedVideoFrameRate = Screen_Capture_FrameRate;
             }
 
             if (dvEncoder.Init(audioGraph))

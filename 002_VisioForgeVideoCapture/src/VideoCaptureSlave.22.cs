@@ -393,8 +393,9 @@ namespace VisioForge.VideoCapture
 						}
 					}
 				}
-				catch
+				catch (Exception exception)
 				{
+					ReportError(exception.Message);
 				}
 			}
 

@@ -313,6 +313,7 @@ namespace VisioForge.VideoCapture
                     else
                     {
                         ShowMessage(Resources.Resources.Unable_to_connect_3rd_party_DirectShow_filter);
+                        DSHelper.ReleaseCOM(filterin);
                     }
 
                     // Only the first device matching a name is used.

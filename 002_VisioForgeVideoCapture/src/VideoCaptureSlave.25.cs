@@ -229,7 +229,7 @@ namespace VisioForge.VideoCapture
                     }
                 } 
                 
-                int num;
+                int num = 0;
 
                 // For streaming, an infinite tee goes after the video pin. Output 1 feeds the
                 // network encoder, and later outputs feed capture and preview.
@@ -408,7 +408,9 @@ namespace VisioForge.VideoCapture
                         }
                     }
 
-                    if (Output_Format != VFVideoCaptureOutputFormat.DirectCapture_DV && Output_Format != VFVideoCaptureOutputFormat.DirectCapture_MPEG && Network_Streaming_Enabled == false)
+                    // The capture pin moves to the smart tee's capture output only when the tee took
+                    // it; otherwise it stays the device pin.
+                    if (Output_Format != VFVideoCaptureOutputFormat.DirectCapture_DV && Output_Format != VFVideoCaptureOutputFormat.DirectCapture_MPEG && Network_Streaming_Enabled == false && num == 0)
                     { 
                         DSHelper.ReleaseCOM(capturePin);
                         capturePin = null;
@@ -748,8 +750,9 @@ namespace VisioForge.VideoCapture
                 } 
                  
                 // Run is called only after every filter is connected. Filters added after this
-                // point would need the graph to be stopped first.
-                mediaControl.Run();
+                // point would need the graph to be stopped first. A failure code is thrown into
+                // the error handling below.
+                System.Runtime.InteropServices.Marshal.ThrowExceptionForHR(mediaControl.Run());
                  
                 // The separate capture graph is started only after the main graph runs, because it
                 // is fed from that graph through the bridge.
@@ -761,7 +764,7 @@ namespace VisioForge.VideoCapture
                 if (Debug_Mode)
                     Log(Resources.Resources.SVCGS);
 
-                // Started is set only if Run did not throw.
+                // Started is set only if Run did not fail.
                 Status = VFVideoCaptureStatus.Started;
 
                 try

@@ -229,9 +229,10 @@ namespace VisioForge.VideoCapture
                 Bitmap im = new Bitmap(filename);
 
                 ImageAttributes ia = new ImageAttributes();
+                bool drawn = true;
 
-                // Any failure while drawing, such as an invalid id, is swallowed, and the method
-                // still returns true. It returns false only if the file cannot be loaded.
+                // Any failure while drawing, such as an invalid id, makes the method return false,
+                // as does a file that cannot be loaded.
                 try
                 {
                     VFOSDLayer layer = osdLayers[id];
@@ -278,6 +279,7 @@ namespace VisioForge.VideoCapture
                 }
                 catch
                 {
+                    drawn = false;
                 }
 
                 im.Dispose();
@@ -287,7 +289,7 @@ namespace VisioForge.VideoCapture
                     ia.Dispose();
                 }
 
-                return true;
+                return drawn;
             }
             catch
             {
@@ -436,10 +438,10 @@ namespace VisioForge.VideoCapture
                             return;
                         }
 
-                        // The main capture pin is now consumed by the PIP filter's first input;
-                        // clearing it here means a failure before GetOut leaves no capture pin for
-                        // later graph building.
-                        capturePin = null;
+                        // The main capture pin is now consumed by the PIP filter's first input, and
+                        // the filter's output takes its place at once, so a failure below still
+                        // leaves the main video for later graph building.
+                        pipSource.GetOut(out capturePin);
 
                         pip.dsDevice.Name = pip.Name;
 
@@ -520,6 +522,7 @@ namespace VisioForge.VideoCapture
 
                         // From here on the PIP filter's output replaces the main capture pin, so
                         // every downstream filter receives the combined picture.
+                        DSHelper.ReleaseCOM(capturePin);
                         pipSource.GetOut(out capturePin);
 
                         // Only the mode mapped to PIPMode.Dynamic uses an explicit rectangle,
@@ -555,19 +558,21 @@ namespace VisioForge.VideoCapture
                             VideoInWidth += pipDevices[0].dsDevice.VideoInWidth;
                         }
                     }
-                    catch
+                    catch (Exception exception)
                     {
+                        RaiseOnError(exception.Message);
                     }
                 }
             }
             catch
             {
             }
-
-            // The crossbar is released on every exit path that reaches this line, including after
-            // the swallowed exceptions; the early returns inside the inner try also fall through
-            // to it.
-            DSHelper.ReleaseCOM(pCrossbar);
+            finally
+            {
+                // The crossbar is released on every exit path, the early returns inside the inner
+                // try and the swallowed exceptions included.
+                DSHelper.ReleaseCOM(pCrossbar);
+            }
         }
     }
 }

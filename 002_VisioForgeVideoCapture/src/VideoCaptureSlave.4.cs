@@ -48,6 +48,11 @@ namespace VisioForge.VideoCapture
                             // not stop the devices after it.
                             try
                             {
+                                // The previous device's crossbar is released before Init hands
+                                // out this device's one.
+                                DSHelper.ReleaseCOM(crossbar);
+                                crossbar = null;
+
                                 // get original video device
                                 VFPIP pip = pipDevices[i];
 
@@ -135,8 +140,9 @@ namespace VisioForge.VideoCapture
                                     ReportError(Resources.Resources.Unable_to_connect_PIP_video_out_to_Video_Renderer);
                                 }
                             }
-                            catch
+                            catch (Exception exception)
                             {
+                                ReportError(exception.Message);
                             }
                         }
                     }
@@ -424,8 +430,8 @@ namespace VisioForge.VideoCapture
 
             try
             {
-                // check if it's runtime changes
-                if (Status == VFVideoCaptureStatus.Running)
+                // While no capture runs, only the stored position changes; Start applies it.
+                if (Status != VFVideoCaptureStatus.Running)
                 {
                     // go trought PIP devices
                     for (int i = 0; i < pipDevices.Count; i++)
@@ -447,9 +453,9 @@ namespace VisioForge.VideoCapture
                 {
                     try
                     {
-                        // Layer-based PIP moves the single pipSource regardless of the device
-                        // name. Only the VMR-9 path looks the device up by name.
-                        if (PIP_Type != VFPIPType.VMR9)
+                        // Layer-based (stream) PIP moves the single pipSource regardless of the
+                        // device name. The mixer path (VMR9 and Simple) looks the device up by name.
+                        if (PIP_Type == VFPIPType.Stream)
                         {
                             if (pipSource != null && pipSource.BaseFilter != null)
                             {

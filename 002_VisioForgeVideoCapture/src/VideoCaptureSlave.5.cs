@@ -529,6 +529,7 @@ namespace VisioForge.VideoCapture
 					IBaseFilter vCapFilter = DSHelper.GetDSDeviceFilter(fgTemp, FilterCategory.VideoInputDevice, deviceName) as IBaseFilter;
 					if (vCapFilter == null)
 					{
+						DsUtils.FreeCOMObject(fgTemp);
 						return false;
 					}
 
@@ -553,9 +554,8 @@ namespace VisioForge.VideoCapture
 
 					int hr = videoProcAmp.GetRange(adjustProperty, out min, out max, out steppingDelta, out @default, out flags);
 
-					// Any flag bit counts as auto, so a range that reports both auto and manual
-					// still gives auto = true.
-					if (flags != VideoProcAmpFlags.None)
+					// Auto is reported only when the Auto flag is among the capability flags.
+					if ((flags & VideoProcAmpFlags.Auto) != 0)
 					{
 						auto = true;
 					}

@@ -108,7 +108,8 @@ namespace VisioForge.VideoCapture
             }
 
             // The suffix makes the encoder write a different path from the empty file
-            // GetTempFileName created, and that file remains in the temp folder.
+            // GetTempFileName created, so that file is deleted.
+            File.Delete(tempFile);
             tempFile = tempFile + "_netstream";
             WMVEncoder.Filename = tempFile;
 
@@ -400,8 +401,8 @@ namespace VisioForge.VideoCapture
                 return;
             }
 
-            // Connect filters
-            if (wmvEncoder.ConnectVideoIn(this.audioGraph, this.capturePin) != 0)
+            // Connect filters; video only when the encoder has a video stream.
+            if (wmvEncoder.VideoPresent && wmvEncoder.ConnectVideoIn(this.audioGraph, this.capturePin) != 0)
             {
                 this.ShowErrorMessage(Resources.Resources.Unable_to_connect_WMV_Encoder_to_video_source);
                 return;

@@ -239,9 +239,10 @@ namespace VisioForge.VideoCapture
             {
                 if (this.Audio_RecordAudio || this.Mode == VFVideoCaptureMode.AudioPreview)
                 {
-                    // Input 2 is the audio stream; this assumes the video stream was added as
-                    // input 1.
-                    int hr = bridgeSinkFilter.ConnectInX(filterGraph, 2, audioInPin);
+                    // The audio stream is input 2 in the capture modes, where InitializeGMFBridge
+                    // added the video stream as input 1, and input 1 otherwise.
+                    bool video = this.Mode == VFVideoCaptureMode.VideoCapture || this.Mode == VFVideoCaptureMode.ScreenCapture || this.Mode == VFVideoCaptureMode.IPCapture || this.Mode == VFVideoCaptureMode.BDA_Capture;
+                    int hr = bridgeSinkFilter.ConnectInX(filterGraph, video ? 2 : 1, audioInPin);
                     if (hr != 0)
                     {
                         this.RaiseOnError(VisioForge.VideoCapture.Resources.Resources.Unable_to_connect_GMF_bridge_to_audio_output_pin);

@@ -522,6 +522,7 @@ namespace VisioForge.VideoCapture
             VFOSDLayer layer;
             var height = 0;
             Bitmap bitmap = null;
+            Graphics g = null;
 
             var fResult = false;
 
@@ -558,7 +559,7 @@ namespace VisioForge.VideoCapture
                 bitmap = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
                 // Create the graphics interface.
-                var g = Graphics.FromImage(bitmap);
+                g = Graphics.FromImage(bitmap);
 
                 // The layer image is drawn at its own location and size; anything outside the
                 // even-sized bitmap is clipped.
@@ -650,6 +651,10 @@ namespace VisioForge.VideoCapture
             catch
             {
                 fResult = false;
+
+                // A failed draw or fill still frees the bitmap and its graphics.
+                g?.Dispose();
+                bitmap?.Dispose();
             }
             return fResult;
         }

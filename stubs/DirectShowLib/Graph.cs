@@ -238,30 +238,33 @@ namespace DirectShowLib
                 return 0;
             }
 
-            if (state == FilterState.Stopped)
+            int hr = state == FilterState.Stopped ? Pause() : 0;
+            if (hr < 0)
             {
-                Pause();
+                return hr;
             }
 
             completion.Reset();
             state = FilterState.Running;
             foreach (var f in Ordered(false))
             {
-                f.Run(0);
+                hr = Math.Min(hr, f.Run(0));
             }
 
-            return 0;
+            // A failing filter's HRESULT comes back to the caller, as from the real graph manager.
+            return hr;
         }
 
         public int Pause()
         {
+            int hr = 0;
             state = FilterState.Paused;
             foreach (var f in Ordered(true))
             {
-                f.Pause();
+                hr = Math.Min(hr, f.Pause());
             }
 
-            return 0;
+            return hr;
         }
 
         public int Stop()

@@ -246,12 +246,6 @@ namespace DirectShowLib
         public int SetDeinterlacePrefs(VMR9DeinterlacePrefs dwDeinterlacePrefs) => 0;
     }
 
-    [Guid("5a804648-4f66-4867-9c43-4f5c822cf1b8")]
-    [StandInFilter("Video Mixing Renderer 9", null)]
-    public class VideoMixingRenderer9Config : VideoMixingRenderer9
-    {
-    }
-
     public abstract class AudioRendererBase : StandInFilter, IBasicAudio
     {
         private int volume, balance;

@@ -220,7 +220,15 @@ namespace DirectShowLib.StandIn
             if (State != FilterState.Paused)
             {
                 State = FilterState.Paused;
-                OnPause();
+                try
+                {
+                    OnPause();
+                }
+                catch (Exception)
+                {
+                    // As across COM, a failure comes back as an HRESULT, not as an exception.
+                    return HResult.E_FAIL;
+                }
             }
 
             return 0;
@@ -232,7 +240,14 @@ namespace DirectShowLib.StandIn
             {
                 runStart = DateTime.UtcNow;
                 State = FilterState.Running;
-                OnRun();
+                try
+                {
+                    OnRun();
+                }
+                catch (Exception)
+                {
+                    return HResult.E_FAIL;
+                }
             }
 
             return 0;
