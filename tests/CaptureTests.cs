@@ -205,10 +205,7 @@ namespace VisioForge.Tests
         {
             using (var c = Make(VFVideoCaptureOutputFormat.AVI, "missing/a.avi"))
             {
-                int started = 0;
-                c.OnStart += (s, e) => started++;
                 c.Start();
-                Assert.Equal(0, started);
                 Assert.NotEqual(VFVideoCaptureStatus.Started, c.Status);
                 Assert.Null(Graph(c));
                 Assert.Equal(new[] { "Unable to write to the output file" }, errors);

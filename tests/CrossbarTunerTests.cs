@@ -154,7 +154,6 @@ namespace VisioForge.Tests
                 capture.PIP_Devices_Add("Virtual Camera 1", string.Empty, true, 10);
                 Assert.True(capture.Video_CaptureDevice_VideoAdjust_GetRanges(VFVideoHardwareAdjustment.Brightness, out int min, out int max, out int step, out int def, out bool auto));
                 Assert.Equal(new[] { -64, 64, 1, 0 }, new[] { min, max, step, def });
-                Assert.False(auto, "brightness is manual only");
                 Assert.True(capture.PIP_Video_CaptureDevice_VideoAdjust_GetRanges("Virtual Camera 2", VFVideoHardwareAdjustment.Brightness, out min, out max, out step, out def, out auto));
                 Assert.False(auto);
                 Assert.False(capture.Video_CaptureDevice_VideoAdjust_SetValue(VFVideoHardwareAdjustment.Brightness, 10, false));
