@@ -7,13 +7,13 @@ namespace VisioForge.MediaInfo
 	/// </summary>
 	public class VFAudioStreamInfo
 	{
-		private int abr=0;
+		private int abitrate=0;
 		/// <summary>
 		/// Bitrate in KBPS
 		/// </summary>
 		public int Bitrate {
-			get { return abr; }
-			set { abr = value; }
+			get { return abitrate; }
+			set { abitrate = value; }
 		}
 		private int achannels=0;
 		/// <summary>

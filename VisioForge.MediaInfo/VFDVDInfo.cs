@@ -56,18 +56,18 @@ namespace VisioForge.MediaInfo
 			set { fAttributes = value; }
 		}
 
-		private bool fIsDefaultAudioStreamEnabled = false;
+		private bool fIsAudioStreamEnabled = false;
 		/// <summary>
-		/// Gets or sets the isdefaultaudiostreamenabled.
+		/// Gets or sets whether the audio stream is enabled.
 		/// </summary>
 		public bool IsAudioStreamEnabled {
-			get { return fIsDefaultAudioStreamEnabled; }
-			set { fIsDefaultAudioStreamEnabled = value; }
+			get { return fIsAudioStreamEnabled; }
+			set { fIsAudioStreamEnabled = value; }
 		}
 
 		private DvdKaraokeAttributes fKaraoke;
 		/// <summary>
-		/// Gets or sets the attributesext.
+		/// Gets or sets the karaoke attributes.
 		/// </summary>
 		public DvdKaraokeAttributes KaraokeAttributes {
 			get { return fKaraoke; }

@@ -11,14 +11,14 @@ namespace VisioForge.MediaInfo
 		/// Bitrate is a double here but an int in the audio stream class. All numeric values start
 		/// at 0 until set.
 		/// </summary>
-		private double vbr=0;
+		private double vbitrate=0;
 
 		/// <summary>
 		/// Bitrate in KBPS
 		/// </summary>
 		public double Bitrate {
-			get { return vbr; }
-			set { vbr = value; }
+			get { return vbitrate; }
+			set { vbitrate = value; }
 		}
 
 		private double vframerate=0;
