@@ -20,7 +20,7 @@ namespace VisioForge.VideoCapture
         List<VFCrossBarOutputPin> crossBar = new List<VFCrossBarOutputPin>();
         List<VFCrossBarConnections> crossBarConnections = new List<VFCrossBarConnections>();
         List<VFCrossBarInputPin> crossbarInputs = new List<VFCrossBarInputPin>();
-        List<string> crossBarTVs = new List<string>();
+        List<string> crossBarOutputNames = new List<string>();
         
         DSVideoCaptureSource device = new DSVideoCaptureSource();
         double frameRate;
@@ -197,12 +197,12 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.crossBarTVs;
+                return this.crossBarOutputNames;
             }
 
             set
             {
-                this.crossBarTVs = value;
+                this.crossBarOutputNames = value;
             }
         }
 

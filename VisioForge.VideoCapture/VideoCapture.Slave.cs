@@ -111,7 +111,7 @@ namespace VisioForge.VideoCapture
             {
                 if (Debug_Mode)
                 {
-                    ShowError(string.Format(Resources.Resources.E_Video_Effects_Deinterlace_Blend, ex.Message));
+                    RaiseOnError(string.Format(Resources.Resources.E_Video_Effects_Deinterlace_Blend, ex.Message));
                 }
             }
         }
@@ -178,7 +178,7 @@ namespace VisioForge.VideoCapture
             {
                 if (Debug_Mode)
                 {
-                    ShowError(string.Format(Resources.Resources.E_Video_Effects_Deinterlace_CAVT, ex.Message));
+                    RaiseOnError(string.Format(Resources.Resources.E_Video_Effects_Deinterlace_CAVT, ex.Message));
                 }
             }
         }
@@ -241,7 +241,7 @@ namespace VisioForge.VideoCapture
             {
                 if (Debug_Mode)
                 {
-                    ShowError(string.Format(Resources.Resources.E_Video_Effects_Denoise_Mosquito, ex.Message));
+                    RaiseOnError(string.Format(Resources.Resources.E_Video_Effects_Denoise_Mosquito, ex.Message));
                 }
             }
         }
@@ -305,7 +305,7 @@ namespace VisioForge.VideoCapture
             {
                 if (Debug_Mode)
                 {
-                    ShowError(string.Format(Resources.Resources.E_Video_Effects_Deinterlace_Triangle, ex.Message));
+                    RaiseOnError(string.Format(Resources.Resources.E_Video_Effects_Deinterlace_Triangle, ex.Message));
                 }
             }
         }
@@ -373,7 +373,7 @@ namespace VisioForge.VideoCapture
             {
                 if (Debug_Mode)
                 {
-                    ShowError(string.Format(Resources.Resources.E_Video_Effects_Denoise_Adaptive, ex.Message));
+                    RaiseOnError(string.Format(Resources.Resources.E_Video_Effects_Denoise_Adaptive, ex.Message));
                 }
             }
         }
@@ -461,7 +461,7 @@ namespace VisioForge.VideoCapture
                 // Errors stay silent unless Debug_Mode is on.
                 if (Debug_Mode)
                 {
-                    ShowError(string.Concat(Resources.Resources.E_Video_Effects_Denoise_CAST, ex.Message));
+                    RaiseOnError(string.Concat(Resources.Resources.E_Video_Effects_Denoise_CAST, ex.Message));
                 }
             }
         }

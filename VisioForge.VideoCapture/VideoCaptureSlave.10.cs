@@ -351,13 +351,13 @@ namespace VisioForge.VideoCapture
             // height of 480.
             this.Screen_Capture_Right = 640;
             this.Screen_Capture_Bottom = 480;
-            this.zoomMode = 0;
+            this.screenZoomRatio = 0;
             this.zoomShiftX = 0;
             this.zoomShiftY = 0;
             this.ChromaKey_Enabled = false;
             this.chromaKeyColor = VFChromaColor.Red;
-            this.effectParameterOne = 70;
-            this.effectParameterTwo = 110;
+            this.chromaKeyContrastHigh = 70;
+            this.chromaKeyContrastLow = 110;
             this.Video_CaptureFormat_UseBest = true;
             this.Audio_CaptureFormat_UseBest = true;
             // VMR9 is chosen only when the filter check passes. Otherwise the renderer falls back

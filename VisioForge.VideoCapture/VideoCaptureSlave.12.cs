@@ -111,7 +111,7 @@ namespace VisioForge.VideoCapture
                 // Failures are swallowed. They are reported only when Debug_Mode is on, and the
                 // caller gets no error either way.
                 if (Debug_Mode)
-                    MyDebug(Resources.Resources.E_Video_Effects_Picture_Logo + ex.Message);
+                    RaiseOnError(Resources.Resources.E_Video_Effects_Picture_Logo + ex.Message);
             }
         }
 
@@ -209,7 +209,7 @@ namespace VisioForge.VideoCapture
             catch (Exception ex)
             {
                 if (Debug_Mode)
-                    MyDebug(Resources.Resources.E_Video_Effects_Text_Logo + ex.Message);
+                    RaiseOnError(Resources.Resources.E_Video_Effects_Text_Logo + ex.Message);
             }
         }
 
@@ -245,7 +245,7 @@ namespace VisioForge.VideoCapture
 			catch (Exception ex)
 			{
 				if (Debug_Mode)
-                    MyDebug(Resources.Resources.E_Video_Effects_Remove + ex.Message);
+                    RaiseOnError(Resources.Resources.E_Video_Effects_Remove + ex.Message);
 			}
         }
 
@@ -352,7 +352,7 @@ namespace VisioForge.VideoCapture
             catch (Exception ex)
             {
                 if (Debug_Mode)
-                    MyDebug(Resources.Resources.E_Video_Effects_Denoise_Parameters + ex.Message);
+                    RaiseOnError(Resources.Resources.E_Video_Effects_Denoise_Parameters + ex.Message);
             }
         }
 
@@ -461,7 +461,7 @@ namespace VisioForge.VideoCapture
             catch (Exception ex)
             {
                 if (Debug_Mode)
-                    MyDebug(Resources.Resources.E_Video_Effects_Picture_Logo_Ex + ex.Message);
+                    RaiseOnError(Resources.Resources.E_Video_Effects_Picture_Logo_Ex + ex.Message);
             }
         }
 

@@ -251,7 +251,7 @@ namespace VisioForge.VideoCapture
                     }
                     catch
                     {
-                        ReportError(ResourceStrings.OutputFileError);
+                        RaiseOnError(ResourceStrings.OutputFileError);
                         return;
                     }
 
@@ -277,7 +277,7 @@ namespace VisioForge.VideoCapture
             }
             catch (Exception exception)
             {
-                ReportError(exception.Message);
+                RaiseOnError(exception.Message);
             }
         }
 
@@ -306,9 +306,9 @@ namespace VisioForge.VideoCapture
 
                 isStopping = true;
 
-                if ((Video_Renderer == VFVideoRenderer.VFDirectX) && (renderHandler != null))
+                if ((Video_Renderer == VFVideoRenderer.VFDirectX) && (wpfCloseHandler != null))
                 {
-                    renderHandler(this, new EventArgs());
+                    wpfCloseHandler(this, new EventArgs());
                 }
 
                 try
@@ -444,7 +444,7 @@ namespace VisioForge.VideoCapture
                 // and changes nothing.
                 if (Status == VFVideoCaptureStatus.Started)
                 {
-                    ReportError(ResourceStrings.CrossBarConnectError);
+                    RaiseOnError(ResourceStrings.CrossBarConnectError);
                     return false;
                 }
 

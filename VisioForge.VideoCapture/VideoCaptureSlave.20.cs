@@ -492,7 +492,7 @@ namespace VisioForge.VideoCapture
 						if (hr != 0)
 						{
 							error = Resources.Resources.Unable_to_run_GMF_graph;
-							DebugMessage(error);
+							Log(error);
 						}
 
 						// The graph is run before it is bridged. Start connects the sink to the
@@ -503,7 +503,7 @@ namespace VisioForge.VideoCapture
 						if (hr != 0)
 						{
 							error = Resources.Resources.Unable_to_bridge_graphs_in_GMF;
-							DebugMessage(error);
+							Log(error);
 						}
 
 						// Run and bridge failures are only logged, so this still returns true once
@@ -523,7 +523,7 @@ namespace VisioForge.VideoCapture
 			catch (Exception e)
 			{
 				string s = Resources.Resources.Exception_Generic;
-				DebugMessage(s);
+				Log(s);
 
 				result = false;
 			}
@@ -552,7 +552,7 @@ namespace VisioForge.VideoCapture
 						if (hr != 0)
 						{
 							error = Resources.Resources.Unable_to_bridge_graphs_in_GMF;
-							DebugMessage(error);
+							Log(error);
 						}
 
 						DirectShowUtils.StopIfGraphRunning(separateControl);
@@ -563,7 +563,7 @@ namespace VisioForge.VideoCapture
 			catch (Exception e)
 			{
 				string s = Resources.Resources.Exception_Generic;
-				DebugMessage(s);
+				Log(s);
 
 				return false;
 			}
@@ -599,7 +599,7 @@ namespace VisioForge.VideoCapture
 				string s;
 
 				s = Resources.Resources.Unable_to_pause_separate_capture;
-				DebugMessage(s);
+				Log(s);
 
 				result = false;
 			}
@@ -634,7 +634,7 @@ namespace VisioForge.VideoCapture
 				string s;
 
 				s = Resources.Resources.Unable_to_resume_separate_capture;
-				DebugMessage(s);
+				Log(s);
 
 				result = false;
 			}

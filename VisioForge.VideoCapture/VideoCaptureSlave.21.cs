@@ -114,7 +114,7 @@ namespace VisioForge.VideoCapture
                 }
                 else
                 {
-                    ReportError((string)GetAviConnectErrorText());
+                    RaiseOnError((string)GetAviConnectErrorText());
                 }
             }
 
@@ -204,7 +204,7 @@ namespace VisioForge.VideoCapture
             }
             else
             {
-                ReportError("Unable to connect custom encoder video input.");
+                RaiseOnError("Unable to connect custom encoder video input.");
             }
 
             if (!Audio_RecordAudio)
@@ -277,7 +277,7 @@ namespace VisioForge.VideoCapture
                 }
                 else
                 {
-                    ReportError((string)GetDvConnectErrorText());
+                    RaiseOnError((string)GetDvConnectErrorText());
                 }
             }
 
@@ -315,7 +315,7 @@ namespace VisioForge.VideoCapture
 
             if (IsUrlMissing(IP_Camera_URL))
             {
-                ReportError(Resources.Resources.IP_Camera_URL_is_incorrect);
+                RaiseOnError(Resources.Resources.IP_Camera_URL_is_incorrect);
                 return;
             }
 
@@ -327,7 +327,7 @@ namespace VisioForge.VideoCapture
 
             if (!networkSource.Init(filterGraph))
             {
-                ReportError(string.Concat(GetIpInitErrorText(), '(', IP_Camera_Type, ')'));
+                RaiseOnError(string.Concat(GetIpInitErrorText(), '(', IP_Camera_Type, ')'));
                 return;
             }
 
@@ -376,7 +376,7 @@ namespace VisioForge.VideoCapture
             // and it must succeed before pins are queried.
             if (!networkSource.InitIntf())
             {
-                ReportError(string.Concat(GetIpInterfaceErrorText(), '(', IP_Camera_Type, ')'));
+                RaiseOnError(string.Concat(GetIpInterfaceErrorText(), '(', IP_Camera_Type, ')'));
                 return;
             }
 
@@ -388,7 +388,7 @@ namespace VisioForge.VideoCapture
             capturePin = ((DSBaseFilter)networkSource).GetFreePinByMediaType(PinDirection.Output, MediaType.Video);
             if (capturePin == null)
             {
-                ReportError((string)GetIpNoVideoPinErrorText());
+                RaiseOnError((string)GetIpNoVideoPinErrorText());
                 return;
             }
 
@@ -415,7 +415,7 @@ namespace VisioForge.VideoCapture
             int hr = ConnectCatFilter(catFilter, filterGraph, capturePin);
             if (hr != 0)
             {
-                ReportError(FeatureFlags.FeatureFlags.GetString(2326));
+                RaiseOnError(FeatureFlags.FeatureFlags.GetString(2326));
                 return;
             }
 

@@ -225,7 +225,7 @@ namespace VisioForge.VideoCapture
 			// chain continues without it.
 			if (((DSBaseFilter)sampleGrabber).ConnectIn(filterGraph, audioInPin) != 0)
 			{
-				WriteLog((string)SampleGrabberConnectFailedMessage());
+				Log((string)SampleGrabberConnectFailedMessage());
 			}
 			else
 			{
@@ -313,7 +313,7 @@ namespace VisioForge.VideoCapture
 
 			if (Debug_Mode)
 			{
-				WriteLog((string)CaptureSourceInitializedMessage());
+				Log((string)CaptureSourceInitializedMessage());
 			}
 
 			// Crossbar routes are applied in list order before device init, so input selection is
@@ -329,14 +329,14 @@ namespace VisioForge.VideoCapture
 				}
 				catch
 				{
-					WriteLog((string)CrossbarRoutingFailedMessage());
+					Log((string)CrossbarRoutingFailedMessage());
 				}
 			}
 
 			captureSource.InitDevice(filterGraph, out extTransport, Video_CaptureFormat);
 			if (Debug_Mode)
 			{
-				WriteLog((string)DeviceInitializedMessage());
+				Log((string)DeviceInitializedMessage());
 			}
 
 			if (captureSource.DVAvailable)
@@ -350,14 +350,14 @@ namespace VisioForge.VideoCapture
 			this.capturePin = (IPin)captureSource.GetCompressorOutPin();
 			if (Debug_Mode)
 			{
-				WriteLog(Resources.Resources.We_got_video_output_pin);
+				Log(Resources.Resources.We_got_video_output_pin);
 			}
 
 			if (capturePin == null)
 			{
 				if (!captureSource.FindVideoOutputPin())
 				{
-					WriteLog(Resources.Resources.Unknown_input_media_format);
+					Log(Resources.Resources.Unknown_input_media_format);
 				}
 
 				capturePin = captureSource.dsVideoOutputPin;
@@ -379,7 +379,7 @@ namespace VisioForge.VideoCapture
 						{
 							if (Debug_Mode)
 							{
-								WriteLog(Resources.Resources.Applying_video_format);
+								Log(Resources.Resources.Applying_video_format);
 							}
 
 							captureSource.SetVideoFormat(Video_CaptureFormat, Video_CaptureFormat_UseBest, Video_FrameRate);
@@ -388,14 +388,14 @@ namespace VisioForge.VideoCapture
 
 							if (Debug_Mode)
 							{
-								WriteLog((string)VideoFormatAppliedMessage());
+								Log((string)VideoFormatAppliedMessage());
 							}
 						}
 					}
 				}
 				catch (Exception exception)
 				{
-					ReportError(exception.Message);
+					RaiseOnError(exception.Message);
 				}
 			}
 

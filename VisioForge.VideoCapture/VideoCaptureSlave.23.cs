@@ -112,7 +112,7 @@ namespace VisioForge.VideoCapture
                     }
                     else
                     {
-                        ShowMessage(Resources.Resources.Unable_to_init_OpenCL);
+                        RaiseOnError(Resources.Resources.Unable_to_init_OpenCL);
                         return false;
                     }
                 }
@@ -121,7 +121,7 @@ namespace VisioForge.VideoCapture
             }
             catch
             {
-                ShowMessage(Resources.Resources.Unable_to_init_OpenCL);
+                RaiseOnError(Resources.Resources.Unable_to_init_OpenCL);
                 return false;
             }
         }
@@ -141,7 +141,7 @@ namespace VisioForge.VideoCapture
             // previous stage, so the chain continues without effects.
             if (!this.videoEffects.Init(this.filterGraph))
             {
-                ShowMessage(Resources.Resources.nable_to_add_Video_Effects_Pro_filter);
+                RaiseOnError(Resources.Resources.nable_to_add_Video_Effects_Pro_filter);
                 return;
             }
 
@@ -156,7 +156,7 @@ namespace VisioForge.VideoCapture
             }
             else
             {
-                ShowMessage(Resources.Resources.Unable_to_get_Capture_Filter_output_pin);
+                RaiseOnError(Resources.Resources.Unable_to_get_Capture_Filter_output_pin);
             }
 
             this.videoEffects.Update();
@@ -216,8 +216,8 @@ namespace VisioForge.VideoCapture
             // below.
             this.videoEffects.Motion_Update();
 
-            this.videoEffects.FrameRate = this.effectParameterOne;
-            this.videoEffects.Rotation = this.effectParameterTwo;
+            this.videoEffects.FrameRate = this.chromaKeyContrastHigh;
+            this.videoEffects.Rotation = this.chromaKeyContrastLow;
             this.videoEffects.ChromaKeyColor = this.chromaKeyColor;
 
             this.videoEffects.ChromaKeyImageFilename = this.ChromaKey_ImageFilename;
@@ -277,7 +277,7 @@ namespace VisioForge.VideoCapture
 
                     if (filter == null)
                     {
-                        ShowMessage(Resources.Resources.Unable_to_add_3rd_party_DirectShow_filter);
+                        RaiseOnError(Resources.Resources.Unable_to_add_3rd_party_DirectShow_filter);
                         // On a failure the inner loop is left, but the outer loop continues, so
                         // later filters connect to whatever capturePin currently is.
                         break;
@@ -287,7 +287,7 @@ namespace VisioForge.VideoCapture
 
                     if (filterin == null)
                     {
-                        ShowMessage(Resources.Resources.Unable_to_get_3rd_party_DirectShow_filter_input_pin);
+                        RaiseOnError(Resources.Resources.Unable_to_get_3rd_party_DirectShow_filter_input_pin);
                         break;
                     }
 
@@ -307,12 +307,12 @@ namespace VisioForge.VideoCapture
 
                         if (this.capturePin == null)
                         {
-                            ShowMessage(Resources.Resources.Unable_to_get_3rd_party_DirectShow_filter_output_pin);
+                            RaiseOnError(Resources.Resources.Unable_to_get_3rd_party_DirectShow_filter_output_pin);
                         }
                     }
                     else
                     {
-                        ShowMessage(Resources.Resources.Unable_to_connect_3rd_party_DirectShow_filter);
+                        RaiseOnError(Resources.Resources.Unable_to_connect_3rd_party_DirectShow_filter);
                         DSHelper.ReleaseCOM(filterin);
                     }
 

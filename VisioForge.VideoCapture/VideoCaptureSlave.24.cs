@@ -35,8 +35,8 @@ namespace VisioForge.VideoCapture
                 {
                     // Only the QuickTime renderer raises the change notification here; the other
                     // renderers do not.
-                    if (changedHandler != null)
-                        changedHandler(this, new EventArgs());
+                    if (wpfPropertiesChangedHandler != null)
+                        wpfPropertiesChangedHandler(this, new EventArgs());
                 }
             }
             else if (capturePin != null)
@@ -64,8 +64,8 @@ namespace VisioForge.VideoCapture
                 dsMainScreen.OnError += errorHandler;
             }
 
-            if (infoHandler != null)
-                infoHandler(this, new EventArgs());
+            if (wpfFillParametersHandler != null)
+                wpfFillParametersHandler(this, new EventArgs());
 
             dsMainScreen.SetScreenFlags(false);
             dsMainScreen.SetFlipXImage(Screen_Flip_Horizontal);
@@ -88,7 +88,7 @@ namespace VisioForge.VideoCapture
 
             dsMainScreen.SetStretchMode(Screen_Stretch);
 
-            dsMainScreen.ZoomValue = zoomMode;
+            dsMainScreen.ZoomValue = screenZoomRatio;
             dsMainScreen.ZoomShiftX = zoomShiftX;
             dsMainScreen.ZoomShiftY = zoomShiftY;
 

@@ -464,7 +464,7 @@ namespace VisioForge.VideoCapture
                 if (Video_Renderer == VFVideoRenderer.WPF && WPFMap != IntPtr.Zero)
                 {
                     DSHelper.CopyMemory(WPFMap, e.Buffer, e.BufferLen);
-                    lufVAOW5Ox?.Invoke(this, new EventArgs());
+                    wpfNewFrameArrivedHandler?.Invoke(this, new EventArgs());
                 }
             }
             catch
@@ -627,14 +627,14 @@ namespace VisioForge.VideoCapture
                         // of the frame handling is not stopped.
                         if (this.Debug_Mode)
                         {
-                            this.DebugText("VideoSlave Handle sample error: " + ex.ToString());
+                            this.Log("VideoSlave Handle sample error: " + ex.ToString());
                         }
                     }
                 }
             }
             catch
             {
-                DebugText("Buffer receive handler: video parsing error!");
+                Log("Buffer receive handler: video parsing error!");
             }
         }
 

@@ -38,7 +38,7 @@ namespace VisioForge.VideoCapture
                     // device is connected, and the error is reported once for the whole list.
                     if (Video_Renderer != VFVideoRenderer.VMR9)
                     {
-                        ReportError(Resources.Resources.VMR_9_is_required_for_PIP);
+                        RaiseOnError(Resources.Resources.VMR_9_is_required_for_PIP);
                     }
                     else
                     {
@@ -84,12 +84,12 @@ namespace VisioForge.VideoCapture
                                     }
                                     else
                                     {
-                                        ReportError(Resources.Resources.Unable_to_perform_PIP_device_InitDevice);
+                                        RaiseOnError(Resources.Resources.Unable_to_perform_PIP_device_InitDevice);
                                     }
                                 }
                                 else
                                 {
-                                    ReportError(Resources.Resources.Unable_to_initialize_PIP_device);
+                                    RaiseOnError(Resources.Resources.Unable_to_initialize_PIP_device);
                                 }
 
                                 // Crossbar routing is applied after Init whether or not Init
@@ -129,7 +129,7 @@ namespace VisioForge.VideoCapture
                                 // follows their list index.
                                 if (pip.dsDevice.dsOutputPin == null)
                                 {
-                                    ReportError("PIP: Static image was used as PIP because no output PIN was found.");
+                                    RaiseOnError("PIP: Static image was used as PIP because no output PIN was found.");
                                     pip.dsDevice.Dispose();
                                     continue;
                                 }
@@ -137,12 +137,12 @@ namespace VisioForge.VideoCapture
                                 // add new device to the graph and connect to the VMR-9 XCode input pin
                                 if (dsMainScreen.ConnectInX(filterGraph, i + 2, pip.dsDevice.dsOutputPin) != 0)
                                 {
-                                    ReportError(Resources.Resources.Unable_to_connect_PIP_video_out_to_Video_Renderer);
+                                    RaiseOnError(Resources.Resources.Unable_to_connect_PIP_video_out_to_Video_Renderer);
                                 }
                             }
                             catch (Exception exception)
                             {
-                                ReportError(exception.Message);
+                                RaiseOnError(exception.Message);
                             }
                         }
                     }

@@ -32,10 +32,10 @@ namespace VisioForge.VideoCapture
                     continue;
                 }
 
-                // The match is whatever AY9TtnvaHZHJBTtaZEF reports for deviceName and the value
-                // SVHnDKcUL5t7kxSMcPB gives for this entry. Later entries are never consulted once
+                // The match is whatever NamesMatch reports for deviceName and the value
+                // GetPipName gives for this entry. Later entries are never consulted once
                 // one matches.
-                if (this.AY9TtnvaHZHJBTtaZEF(this.SVHnDKcUL5t7kxSMcPB(pip), deviceName))
+                if (this.NamesMatch(this.GetPipName(pip), deviceName))
                 {
                     // The device's own result is passed straight back. A failed set on the first
                     // match returns false even if a later entry carries the same name.
@@ -46,12 +46,12 @@ namespace VisioForge.VideoCapture
             return false;
         }
 
-        private string SVHnDKcUL5t7kxSMcPB(VFPIP pip)
+        private string GetPipName(VFPIP pip)
         {
             return pip.Name;
         }
 
-        private bool AY9TtnvaHZHJBTtaZEF(string name, string deviceName)
+        private bool NamesMatch(string name, string deviceName)
         {
             return name == deviceName;
         }
@@ -373,16 +373,6 @@ namespace VisioForge.VideoCapture
 			}
 		}
 
-		private void ReportError(string message) { RaiseOnError(message); }
-
-		private void ShowError(string message) { RaiseOnError(message); }
-
-		private void ShowErrorMessage(string message) { RaiseOnError(message); }
-
-		private void ShowMessage(string message) { RaiseOnError(message); }
-
-		private void MyDebug(string message) { RaiseOnError(message); }
-
 		private const string MsgInvalidVideoSource = "Invalid video source.";
 
 		private readonly HashSet<string> shownMessages = new HashSet<string>();
@@ -416,12 +406,6 @@ namespace VisioForge.VideoCapture
 			{
 			}
 		}
-
-		private void WriteLog(string message) { Log(message); }
-
-		private void DebugMessage(string message) { Log(message); }
-
-		private void DebugText(string message) { Log(message); }
 
 		/// <summary>
 		/// VF: Occurs when capture started.
@@ -505,13 +489,13 @@ namespace VisioForge.VideoCapture
 			{
 				// Same retry loop. This event shares EventHandler<EventArgs> with several others,
 				// and only the field named here decides which list changes.
-				EventHandler<EventArgs> eventHandler = this.infoHandler;
+				EventHandler<EventArgs> eventHandler = this.wpfFillParametersHandler;
 				EventHandler<EventArgs> value2;
 				do
 				{
 					value2 = eventHandler;
 					EventHandler<EventArgs> value3 = (EventHandler<EventArgs>)Delegate.Combine(value2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.infoHandler, value3, value2);
+					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.wpfFillParametersHandler, value3, value2);
 				}
 				while (eventHandler != value2);
 			}
@@ -519,13 +503,13 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			remove
 			{
-				EventHandler<EventArgs> eventHandler = this.infoHandler;
+				EventHandler<EventArgs> eventHandler = this.wpfFillParametersHandler;
 				EventHandler<EventArgs> value2;
 				do
 				{
 					value2 = eventHandler;
 					EventHandler<EventArgs> value3 = (EventHandler<EventArgs>)Delegate.Remove(value2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.infoHandler, value3, value2);
+					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.wpfFillParametersHandler, value3, value2);
 				}
 				while (eventHandler != value2);
 			}
@@ -540,13 +524,13 @@ namespace VisioForge.VideoCapture
 			add
 			{
 				// Same retry loop on its own field.
-				EventHandler<EventArgs> eventHandler = this.changedHandler;
+				EventHandler<EventArgs> eventHandler = this.wpfPropertiesChangedHandler;
 				EventHandler<EventArgs> value2;
 				do
 				{
 					value2 = eventHandler;
 					EventHandler<EventArgs> value3 = (EventHandler<EventArgs>)Delegate.Combine(value2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.changedHandler, value3, value2);
+					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.wpfPropertiesChangedHandler, value3, value2);
 				}
 				while (eventHandler != value2);
 			}
@@ -554,13 +538,13 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			remove
 			{
-				EventHandler<EventArgs> eventHandler = this.changedHandler;
+				EventHandler<EventArgs> eventHandler = this.wpfPropertiesChangedHandler;
 				EventHandler<EventArgs> value2;
 				do
 				{
 					value2 = eventHandler;
 					EventHandler<EventArgs> value3 = (EventHandler<EventArgs>)Delegate.Remove(value2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.changedHandler, value3, value2);
+					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.wpfPropertiesChangedHandler, value3, value2);
 				}
 				while (eventHandler != value2);
 			}
@@ -574,15 +558,15 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			add
 			{
-				// Same retry loop on the field lufVAOW5Ox. Both accessors of this event must keep
+				// Same retry loop on the field wpfNewFrameArrivedHandler. Both accessors of this event must keep
 				// referring to that same field.
-				EventHandler<EventArgs> eventHandler = this.lufVAOW5Ox;
+				EventHandler<EventArgs> eventHandler = this.wpfNewFrameArrivedHandler;
 				EventHandler<EventArgs> value2;
 				do
 				{
 					value2 = eventHandler;
 					EventHandler<EventArgs> value3 = (EventHandler<EventArgs>)Delegate.Combine(value2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.lufVAOW5Ox, value3, value2);
+					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.wpfNewFrameArrivedHandler, value3, value2);
 				}
 				while (eventHandler != value2);
 			}
@@ -590,13 +574,13 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			remove
 			{
-				EventHandler<EventArgs> eventHandler = this.lufVAOW5Ox;
+				EventHandler<EventArgs> eventHandler = this.wpfNewFrameArrivedHandler;
 				EventHandler<EventArgs> value2;
 				do
 				{
 					value2 = eventHandler;
 					EventHandler<EventArgs> value3 = (EventHandler<EventArgs>)Delegate.Remove(value2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.lufVAOW5Ox, value3, value2);
+					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.wpfNewFrameArrivedHandler, value3, value2);
 				}
 				while (eventHandler != value2);
 			}
@@ -611,13 +595,13 @@ namespace VisioForge.VideoCapture
 			add
 			{
 				// Same retry loop on its own field.
-				EventHandler<EventArgs> eventHandler = this.renderHandler;
+				EventHandler<EventArgs> eventHandler = this.wpfCloseHandler;
 				EventHandler<EventArgs> value2;
 				do
 				{
 					value2 = eventHandler;
 					EventHandler<EventArgs> value3 = (EventHandler<EventArgs>)Delegate.Combine(value2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.renderHandler, value3, value2);
+					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.wpfCloseHandler, value3, value2);
 				}
 				while (eventHandler != value2);
 			}
@@ -625,13 +609,13 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			remove
 			{
-				EventHandler<EventArgs> eventHandler = this.renderHandler;
+				EventHandler<EventArgs> eventHandler = this.wpfCloseHandler;
 				EventHandler<EventArgs> value2;
 				do
 				{
 					value2 = eventHandler;
 					EventHandler<EventArgs> value3 = (EventHandler<EventArgs>)Delegate.Remove(value2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.renderHandler, value3, value2);
+					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.wpfCloseHandler, value3, value2);
 				}
 				while (eventHandler != value2);
 			}
@@ -678,12 +662,12 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.audioChannels;
+				return this.audioCodecBps;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.audioChannels = value;
+				this.audioCodecBps = value;
 			}
 		}
 
@@ -695,12 +679,12 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.sampleRate;
+				return this.audioCodecChannels;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.sampleRate = value;
+				this.audioCodecChannels = value;
 			}
 		}
 
@@ -713,12 +697,12 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.selectedDeviceName;
+				return this.audioCodecName;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.selectedDeviceName = value;
+				this.audioCodecName = value;
 			}
 		}
 
@@ -730,12 +714,12 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.fpsNumerator;
+				return this.audioCodecSampleRate;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.fpsNumerator = value;
+				this.audioCodecSampleRate = value;
 			}
 		}
 
@@ -748,12 +732,12 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.encoderProfileName;
+				return this.audioCaptureDevice;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.encoderProfileName = value;
+				this.audioCaptureDevice = value;
 			}
 		}
 
@@ -766,12 +750,12 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.outputFileName;
+				return this.audioCaptureFormat;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.outputFileName = value;
+				this.audioCaptureFormat = value;
 			}
 		}
 
@@ -783,12 +767,12 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.isAudioEnabled;
+				return this.audioCaptureFormatUseBest;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.isAudioEnabled = value;
+				this.audioCaptureFormatUseBest = value;
 			}
 		}
 
@@ -801,12 +785,12 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.watermarkText;
+				return this.audioCaptureLine;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.watermarkText = value;
+				this.audioCaptureLine = value;
 			}
 		}
 
@@ -819,12 +803,12 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.isMuted;
+				return this.audioEffectsEnabled;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.isMuted = value;
+				this.audioEffectsEnabled = value;
 			}
 		}
 
@@ -837,12 +821,12 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.fpsDenominator;
+				return this.audioLameCbrBitrate;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.fpsDenominator = value;
+				this.audioLameCbrBitrate = value;
 			}
 		}
 
@@ -873,12 +857,12 @@ namespace VisioForge.VideoCapture
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return this.isLooping;
+				return this.audioLameCopyright;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.isLooping = value;
+				this.audioLameCopyright = value;
 			}
 		}
 	}

@@ -16,13 +16,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isPreviewEnabled;
+                return this.audioLameCrcProtected;
             }
 
             set
             {
-                // Stored in isPreviewEnabled. Setting it has no other effect in this setter.
-                this.isPreviewEnabled = value;
+                // Stored in audioLameCrcProtected. Setting it has no other effect in this setter.
+                this.audioLameCrcProtected = value;
             }
         }
 
@@ -34,13 +34,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.useHardwareEncoder;
+                return this.audioLameDisableShortBlocks;
             }
 
             set
             {
-                // Stored in useHardwareEncoder. Nothing else is updated when it changes.
-                this.useHardwareEncoder = value;
+                // Stored in audioLameDisableShortBlocks. Nothing else is updated when it changes.
+                this.audioLameDisableShortBlocks = value;
             }
         }
 
@@ -52,13 +52,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isScreenCapture;
+                return this.audioLameEnableXingVbrTag;
             }
 
             set
             {
-                // Stored in isScreenCapture and read back unchanged by the getter.
-                this.isScreenCapture = value;
+                // Stored in audioLameEnableXingVbrTag and read back unchanged by the getter.
+                this.audioLameEnableXingVbrTag = value;
             }
         }
 
@@ -70,14 +70,14 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.brightness;
+                return this.audioLameEncodingQuality;
             }
 
-            // Stored in brightness with no range check. Zero, negative and large values are kept
+            // Stored in audioLameEncodingQuality with no range check. Zero, negative and large values are kept
             // as given.
             set
             {
-                this.brightness = value;
+                this.audioLameEncodingQuality = value;
             }
         }
 
@@ -89,13 +89,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isDeinterlaced;
+                return this.audioLameForceMono;
             }
 
             set
             {
-                // Stored in isDeinterlaced. The setter has no side effects.
-                this.isDeinterlaced = value;
+                // Stored in audioLameForceMono. The setter has no side effects.
+                this.audioLameForceMono = value;
             }
         }
 
@@ -107,13 +107,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isMirrored;
+                return this.audioLameKeepAllFrequencies;
             }
 
             set
             {
-                // Stored in isMirrored. The setter has no side effects.
-                this.isMirrored = value;
+                // Stored in audioLameKeepAllFrequencies. The setter has no side effects.
+                this.audioLameKeepAllFrequencies = value;
             }
         }
 
@@ -125,13 +125,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isFlipped;
+                return this.audioLameModeFixed;
             }
 
             set
             {
-                // Stored in isFlipped. The setter has no side effects.
-                this.isFlipped = value;
+                // Stored in audioLameModeFixed. The setter has no side effects.
+                this.audioLameModeFixed = value;
             }
         }
 
@@ -143,13 +143,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isRotated;
+                return this.audioLameOriginal;
             }
 
             set
             {
-                // Stored in isRotated. The setter has no side effects.
-                this.isRotated = value;
+                // Stored in audioLameOriginal. The setter has no side effects.
+                this.audioLameOriginal = value;
             }
         }
 
@@ -161,14 +161,14 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.contrast;
+                return this.audioLameSampleRate;
             }
 
             set
             {
-                // Stored in contrast as any int. No sample rate is validated here, so 0 or a
+                // Stored in audioLameSampleRate as any int. No sample rate is validated here, so 0 or a
                 // negative value is accepted.
-                this.contrast = value;
+                this.audioLameSampleRate = value;
             }
         }
 
@@ -180,13 +180,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isSubtitleEnabled;
+                return this.audioLameStrictlyEnforceVbrMinBitrate;
             }
 
             set
             {
-                // Stored in isSubtitleEnabled. The setter has no side effects.
-                this.isSubtitleEnabled = value;
+                // Stored in audioLameStrictlyEnforceVbrMinBitrate. The setter has no side effects.
+                this.audioLameStrictlyEnforceVbrMinBitrate = value;
             }
         }
 
@@ -198,13 +198,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.c4kQYMigoK;
+                return this.audioLameStrictIsoCompliance;
             }
 
             set
             {
-                // Stored in c4kQYMigoK. The setter has no side effects.
-                this.c4kQYMigoK = value;
+                // Stored in audioLameStrictIsoCompliance. The setter has no side effects.
+                this.audioLameStrictIsoCompliance = value;
             }
         }
 
@@ -216,13 +216,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isDrawing;
+                return this.audioLameUseInAvi;
             }
 
             set
             {
-                // Stored in isDrawing. The setter has no side effects.
-                this.isDrawing = value;
+                // Stored in audioLameUseInAvi. The setter has no side effects.
+                this.audioLameUseInAvi = value;
             }
         }
 
@@ -234,14 +234,14 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.saturation;
+                return this.audioLameVbrMaxBitrate;
             }
 
             set
             {
-                // Stored in saturation. It is not compared with Audio_LAME_VBR_Min_Bitrate, so a
+                // Stored in audioLameVbrMaxBitrate. It is not compared with Audio_LAME_VBR_Min_Bitrate, so a
                 // max below the min is kept as given.
-                this.saturation = value;
+                this.audioLameVbrMaxBitrate = value;
             }
         }
 
@@ -253,14 +253,14 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.hue;
+                return this.audioLameVbrMinBitrate;
             }
 
             set
             {
-                // Stored in hue. It is not compared with Audio_LAME_VBR_Max_Bitrate, and any int
+                // Stored in audioLameVbrMinBitrate. It is not compared with Audio_LAME_VBR_Max_Bitrate, and any int
                 // is accepted.
-                this.hue = value;
+                this.audioLameVbrMinBitrate = value;
             }
         }
 
@@ -272,13 +272,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isRecordingAudio;
+                return this.audioLameVbrMode;
             }
 
             set
             {
-                // Stored in isRecordingAudio. The setter has no side effects.
-                this.isRecordingAudio = value;
+                // Stored in audioLameVbrMode. The setter has no side effects.
+                this.audioLameVbrMode = value;
             }
         }
 
@@ -290,13 +290,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.gamma;
+                return this.audioLameVbrQuality;
             }
 
             set
             {
-                // Stored in gamma with no range check.
-                this.gamma = value;
+                // Stored in audioLameVbrQuality with no range check.
+                this.audioLameVbrQuality = value;
             }
         }
 
@@ -308,13 +308,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isProcessing;
+                return this.audioLameVoiceEncodingMode;
             }
 
             set
             {
-                // Stored in isProcessing. The setter has no side effects.
-                this.isProcessing = value;
+                // Stored in audioLameVoiceEncodingMode. The setter has no side effects.
+                this.audioLameVoiceEncodingMode = value;
             }
         }
 
@@ -327,14 +327,14 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.sourceUrl;
+                return this.audioOutputDevice;
             }
 
             set
             {
-                // Kept in sourceUrl as given. Null and empty names are not rejected, and the
+                // Kept in audioOutputDevice as given. Null and empty names are not rejected, and the
                 // device is not looked up here.
-                this.sourceUrl = value;
+                this.audioOutputDevice = value;
             }
         }
 
@@ -346,14 +346,14 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isConnected;
+                return this.audioPlayAudio;
             }
 
             set
             {
-                // Stored in isConnected. Changing it here does not start or stop playback by
+                // Stored in audioPlayAudio. Changing it here does not start or stop playback by
                 // itself.
-                this.isConnected = value;
+                this.audioPlayAudio = value;
             }
         }
 
@@ -365,13 +365,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isLocked;
+                return this.audioRecordAudio;
             }
 
             set
             {
-                // Stored in isLocked. Changing it here does not start or stop recording by itself.
-                this.isLocked = value;
+                // Stored in audioRecordAudio. Changing it here does not start or stop recording by itself.
+                this.audioRecordAudio = value;
             }
         }
 
@@ -383,13 +383,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isStreaming;
+                return this.audioUseCompression;
             }
 
             set
             {
-                // Stored in isStreaming. The setter has no side effects.
-                this.isStreaming = value;
+                // Stored in audioUseCompression. The setter has no side effects.
+                this.audioUseCompression = value;
             }
         }
 
@@ -403,13 +403,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isMultiThreaded;
+                return this.audioVuMeterEnabled;
             }
 
             set
             {
-                // Stored in isMultiThreaded. The setter has no side effects.
-                this.isMultiThreaded = value;
+                // Stored in audioVuMeterEnabled. The setter has no side effects.
+                this.audioVuMeterEnabled = value;
             }
         }
 
@@ -421,15 +421,15 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.effectParameterOne;
+                return this.chromaKeyContrastHigh;
             }
 
             // The field is written before the effects filter is checked, so the getter returns the
             // new value even when no filter exists yet.
             set
             {
-                this.effectParameterOne = value;
-                // With no effects filter, the value is only kept in effectParameterOne and nothing
+                this.chromaKeyContrastHigh = value;
+                // With no effects filter, the value is only kept in chromaKeyContrastHigh and nothing
                 // is pushed to video processing.
                 if (this.videoEffects != null)
                 {
@@ -451,15 +451,15 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.effectParameterTwo;
+                return this.chromaKeyContrastLow;
             }
 
             set
             {
                 // Written before the filter check, so the getter reflects the new value whether or
                 // not the filter exists.
-                this.effectParameterTwo = value;
-                // With no effects filter, the value is only kept in effectParameterTwo.
+                this.chromaKeyContrastLow = value;
+                // With no effects filter, the value is only kept in chromaKeyContrastLow.
                 if (this.videoEffects != null)
                 {
                     // The value is not compared with ChromaKey_ContrastHigh, so a low value above
@@ -479,14 +479,14 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isSnapshotEnabled;
+                return this.chromaKeyEnabled;
             }
 
             set
             {
-                // Only stored in isSnapshotEnabled. Unlike the contrast and color setters, this
+                // Only stored in chromaKeyEnabled. Unlike the contrast and color setters, this
                 // setter does not touch videoEffects or call Update.
-                this.isSnapshotEnabled = value;
+                this.chromaKeyEnabled = value;
             }
         }
 
@@ -525,14 +525,14 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.snapshotFolder;
+                return this.chromaKeyImageFilename;
             }
 
             set
             {
-                // Stored in snapshotFolder as given. A null or empty name is not rejected, and the
+                // Stored in chromaKeyImageFilename as given. A null or empty name is not rejected, and the
                 // path is not checked for existence.
-                this.snapshotFolder = value;
+                this.chromaKeyImageFilename = value;
             }
         }
 
@@ -544,14 +544,14 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.snapshotPrefix;
+                return this.customOutputAudioCodec;
             }
 
             set
             {
-                // Kept in snapshotPrefix as given. The filter name is not looked up or validated
+                // Kept in customOutputAudioCodec as given. The filter name is not looked up or validated
                 // here.
-                this.snapshotPrefix = value;
+                this.customOutputAudioCodec = value;
             }
         }
 
@@ -565,13 +565,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isTimestampEnabled;
+                return this.customOutputAudioCodecUseFiltersCategory;
             }
 
             set
             {
-                // Stored in isTimestampEnabled. The setter has no side effects.
-                this.isTimestampEnabled = value;
+                // Stored in customOutputAudioCodecUseFiltersCategory. The setter has no side effects.
+                this.customOutputAudioCodecUseFiltersCategory = value;
             }
         }
 
@@ -583,13 +583,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isFullScreen;
+                return this.customOutputMuxFilterIsEncoder;
             }
 
             set
             {
-                // Stored in isFullScreen. The setter has no side effects.
-                this.isFullScreen = value;
+                // Stored in customOutputMuxFilterIsEncoder. The setter has no side effects.
+                this.customOutputMuxFilterIsEncoder = value;
             }
         }
 
@@ -601,13 +601,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.logoPath;
+                return this.customOutputMuxFilterName;
             }
 
             set
             {
-                // Kept in logoPath as given. Null and empty names are not rejected.
-                this.logoPath = value;
+                // Kept in customOutputMuxFilterName as given. Null and empty names are not rejected.
+                this.customOutputMuxFilterName = value;
             }
         }
 
@@ -619,13 +619,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.fontName;
+                return this.customOutputSpecialFileWriterFilterName;
             }
 
             set
             {
-                // Kept in fontName as given. Null and empty names are not rejected.
-                this.fontName = value;
+                // Kept in customOutputSpecialFileWriterFilterName as given. Null and empty names are not rejected.
+                this.customOutputSpecialFileWriterFilterName = value;
             }
         }
 
@@ -639,13 +639,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isBorderless;
+                return this.customOutputSpecialFileWriterNeeded;
             }
 
             set
             {
-                // Stored in isBorderless. The setter has no side effects.
-                this.isBorderless = value;
+                // Stored in customOutputSpecialFileWriterNeeded. The setter has no side effects.
+                this.customOutputSpecialFileWriterNeeded = value;
             }
         }
 
@@ -657,14 +657,14 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.textOverlay;
+                return this.customOutputVideoCodec;
             }
 
             set
             {
-                // Kept in textOverlay as given. The filter name is not looked up or validated
+                // Kept in customOutputVideoCodec as given. The filter name is not looked up or validated
                 // here.
-                this.textOverlay = value;
+                this.customOutputVideoCodec = value;
             }
         }
 
@@ -678,13 +678,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isAlwaysOnTop;
+                return this.customOutputVideoCodecUseFiltersCategory;
             }
 
             set
             {
-                // Stored in isAlwaysOnTop. The setter has no side effects.
-                this.isAlwaysOnTop = value;
+                // Stored in customOutputVideoCodecUseFiltersCategory. The setter has no side effects.
+                this.customOutputVideoCodecUseFiltersCategory = value;
             }
         }
 
@@ -697,13 +697,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.captionText;
+                return this.debugDir;
             }
 
             set
             {
-                // Kept in captionText as given. The directory is neither created nor checked here.
-                this.captionText = value;
+                // Kept in debugDir as given. The directory is neither created nor checked here.
+                this.debugDir = value;
             }
         }
 
@@ -715,13 +715,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isAudioMixed;
+                return this.debugMode;
             }
 
             set
             {
-                // Stored in isAudioMixed. The setter has no side effects.
-                this.isAudioMixed = value;
+                // Stored in debugMode. The setter has no side effects.
+                this.debugMode = value;
             }
         }
 
@@ -733,14 +733,14 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.posX;
+                return this.dvCaptureAudioChannels;
             }
 
             set
             {
-                // Stored in posX with no check. A channel count of 0 or a negative value is
+                // Stored in dvCaptureAudioChannels with no check. A channel count of 0 or a negative value is
                 // accepted.
-                this.posX = value;
+                this.dvCaptureAudioChannels = value;
             }
         }
 
@@ -752,13 +752,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.posY;
+                return this.dvCaptureAudioSampleRate;
             }
 
             set
             {
-                // Stored in posY with no check on the rate.
-                this.posY = value;
+                // Stored in dvCaptureAudioSampleRate with no check on the rate.
+                this.dvCaptureAudioSampleRate = value;
             }
         }
 
@@ -770,13 +770,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isCropped;
+                return this.dvCaptureType2;
             }
 
             set
             {
-                // Stored in isCropped. The setter has no side effects.
-                this.isCropped = value;
+                // Stored in dvCaptureType2. The setter has no side effects.
+                this.dvCaptureType2 = value;
             }
         }
 
@@ -825,14 +825,14 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isDvWidescreen;
+                return this.frameSaveResize;
             }
 
             set
             {
-                // Stored in isDvWidescreen. The width and height below are kept whether or not
+                // Stored in frameSaveResize. The width and height below are kept whether or not
                 // this is true.
-                this.isDvWidescreen = value;
+                this.frameSaveResize = value;
             }
         }
 
@@ -844,14 +844,14 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.timeoutMs;
+                return this.frameSaveResizeHeight;
             }
 
             set
             {
-                // Stored in timeoutMs with no check. A height of 0 or a negative value is
+                // Stored in frameSaveResizeHeight with no check. A height of 0 or a negative value is
                 // accepted.
-                this.timeoutMs = value;
+                this.frameSaveResizeHeight = value;
             }
         }
 
@@ -863,14 +863,14 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.retryLimit;
+                return this.frameSaveResizeWidth;
             }
 
             set
             {
-                // Stored in retryLimit with no check. A width of 0 or a negative value is
+                // Stored in frameSaveResizeWidth with no check. A width of 0 or a negative value is
                 // accepted.
-                this.retryLimit = value;
+                this.frameSaveResizeWidth = value;
             }
         }
 
@@ -918,13 +918,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.ipAddress;
+                return this.ipCameraUrl;
             }
 
             set
             {
-                // Kept in ipAddress as given. The URL is not parsed or validated here.
-                this.ipAddress = value;
+                // Kept in ipCameraUrl as given. The URL is not parsed or validated here.
+                this.ipCameraUrl = value;
             }
         }
 
@@ -936,13 +936,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.multicastAddress;
+                return this.ipCameraLogin;
             }
 
             set
             {
-                // Kept in multicastAddress as given. Null and empty are accepted.
-                this.multicastAddress = value;
+                // Kept in ipCameraLogin as given. Null and empty are accepted.
+                this.ipCameraLogin = value;
             }
         }
 
@@ -954,13 +954,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.streamUrl;
+                return this.ipCameraPassword;
             }
 
             set
             {
-                // Kept in streamUrl as a plain string, exactly as passed.
-                this.streamUrl = value;
+                // Kept in ipCameraPassword as a plain string, exactly as passed.
+                this.ipCameraPassword = value;
             }
         }
 
@@ -972,13 +972,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isIpVideoEnabled;
+                return this.ipCameraAudioCapture;
             }
 
             set
             {
-                // Stored in isIpVideoEnabled. The setter has no side effects.
-                this.isIpVideoEnabled = value;
+                // Stored in ipCameraAudioCapture. The setter has no side effects.
+                this.ipCameraAudioCapture = value;
             }
         }
 
@@ -990,13 +990,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.isTtlEnabled;
+                return this.ipCameraFfmpegCapture;
             }
 
             set
             {
-                // Stored in isTtlEnabled. The setter has no side effects.
-                this.isTtlEnabled = value;
+                // Stored in ipCameraFfmpegCapture. The setter has no side effects.
+                this.ipCameraFfmpegCapture = value;
             }
         }
 
@@ -1008,13 +1008,13 @@ namespace VisioForge.VideoCapture
         {
             get
             {
-                return this.ttl;
+                return this.ipCameraWidth;
             }
 
             set
             {
-                // Stored in ttl with no check. A width of 0 or a negative value is accepted.
-                this.ttl = value;
+                // Stored in ipCameraWidth with no check. A width of 0 or a negative value is accepted.
+                this.ipCameraWidth = value;
             }
         }
     }

@@ -853,12 +853,10 @@ namespace VisioForge.VideoCapture
         /// </summary>
         public int Screen_Zoom_Ratio
         {
-            // The property is named as a ratio but is stored in the zoomMode field; both hold the
-            // same percentage value.
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return this.zoomMode;
+                return this.screenZoomRatio;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
@@ -869,7 +867,7 @@ namespace VisioForge.VideoCapture
                 // 400 gives 5x, so the factor is 1 + value / 100.
                 if (value >= 0)
                 {
-                    this.zoomMode = value;
+                    this.screenZoomRatio = value;
                 }
 
                 // The capture view is refreshed only while the component is not in the Work

@@ -369,14 +369,14 @@ namespace VisioForge.VideoCapture
         [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return Bjon8a6LM8;
+                return videoCropBottom;
             }
         [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 // The setter assigns the value directly, with the same behaviour as the other crop
                 // setters.
-                Bjon8a6LM8 = value;
+                videoCropBottom = value;
             }
         }
 
@@ -595,14 +595,14 @@ namespace VisioForge.VideoCapture
         [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return Xv3ni7Pney;
+                return videoUseCompression;
             }
         [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 // The setter assigns the compression flag directly. It does not touch Video_Codec
                 // or Video_Use_Compression_DecodeUncompressedToRGB.
-                Xv3ni7Pney = value;
+                videoUseCompression = value;
             }
         }
 
@@ -703,13 +703,13 @@ namespace VisioForge.VideoCapture
         [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return usinCuBhRD;
+                return wmvCustomAudioLanguageId;
             }
         [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 // The language identifier string is stored as given, with no format check.
-                usinCuBhRD = value;
+                wmvCustomAudioLanguageId = value;
             }
         }
 
@@ -776,14 +776,14 @@ namespace VisioForge.VideoCapture
         [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return PKInLLYDBR;
+                return wmvCustomVideoBitrate;
             }
         [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 // The video bitrate, peak bitrate and buffer size are separate ints. Nothing here
                 // keeps the peak at or above the bitrate.
-                PKInLLYDBR = value;
+                wmvCustomVideoBitrate = value;
             }
         }
 

@@ -37,12 +37,12 @@ namespace VisioForge.VideoCapture
         private EventHandler<TVTunerTuneChannelsEventArgs> tunerChannelsHandler = null;
         private EventHandler<EventArgs> startedHandler = null;
         private EventHandler<EventArgs> stoppedHandler = null;
-        private EventHandler<EventArgs> infoHandler = null;
-        private EventHandler<EventArgs> changedHandler = null;
+        private EventHandler<EventArgs> wpfFillParametersHandler = null;
+        private EventHandler<EventArgs> wpfPropertiesChangedHandler = null;
         private EventHandler<EventArgs> pausedHandler = null;
-        private EventHandler<EventArgs> renderHandler = null;
+        private EventHandler<EventArgs> wpfCloseHandler = null;
         private EventHandler<AFMotionDetectionEventArgs> afMotionHandler = null;
-        private EventHandler<EventArgs> lufVAOW5Ox = null;
+        private EventHandler<EventArgs> wpfNewFrameArrivedHandler = null;
         private Bitmap overlayTarget;
         /// <summary>
         /// Filters that only the teardown names; nothing in this version creates them.
@@ -64,9 +64,9 @@ namespace VisioForge.VideoCapture
         /// </summary>
         private DSSampleGrabber audioFormat => this.sampleGrabber;
         private List<string> codecNames, inputNames, audioInputNames, tunerModeNames, crossBarInputList, crossBarOutputList;
-        private int effectParameterThree, effectParameterFour, ipCameraHeight, qm0T7MoamX;
-        private bool c4kQYMigoK, T4LTHE6akm;
-        private string usinCuBhRD;
+        private int effectParameterThree, effectParameterFour, ipCameraHeight, ffmpegVideoHeight;
+        private bool audioLameStrictIsoCompliance, audioSampleGrabberEnabled;
+        private string wmvCustomAudioLanguageId;
         /// <summary>
         /// The audio renderer's volume (0 to 100) and mute applied at Start.
         /// </summary>
@@ -151,8 +151,8 @@ namespace VisioForge.VideoCapture
         private List<string> audioCodecNames = null;
         private List<string> audioRendererNames = null;
         private int outputWidth;
-        private int effectParameterOne;
-        private int effectParameterTwo;
+        private int chromaKeyContrastHigh;
+        private int chromaKeyContrastLow;
 
         private VFChromaColor chromaKeyColor = new VFChromaColor();
         private List<DSTVCountry> countries = null;
@@ -207,7 +207,7 @@ namespace VisioForge.VideoCapture
         private List<VFPIP> pipDevices = new List<VFPIP>();
         private List<string> screenNames;
         private List<DSScreen> additionalScreens;
-        private int zoomMode;
+        private int screenZoomRatio;
         private int zoomShiftX;
         private int zoomShiftY;
         private string captureDeviceId;
@@ -234,8 +234,8 @@ namespace VisioForge.VideoCapture
         private List<string> captureDeviceNames = null;
         private List<string> videoCompressorNames = null;
         private List<string> deviceNames = null;
-        private int bitrate;
-        private int keyframeInterval;
+        private int videoInHeight;
+        private int videoInWidth;
         private List<string> profileFiles = new List<string>();
         private List<DSWMV8Profile> WmvProfiles = null;
         private List<string> ProfileNames = null;
@@ -247,72 +247,68 @@ namespace VisioForge.VideoCapture
         private List<DSAudioInput> audioInputs = null;
         private List<DSCatFilter> categoryFilters = null;
 
-        private int audioChannels = 0;
-        private int sampleRate;
-        private string selectedDeviceName;
-        /// <summary>
-        /// The frame rate is this field divided by fpsDenominator. For example, 30000 / 1001 gives
-        /// about 29.97 fps. A denominator of zero would divide by zero.
-        /// </summary>
-        private int fpsNumerator;
-        private string encoderProfileName;
-        private string outputFileName;
-        private bool isAudioEnabled;
-        private string watermarkText;
-        private bool isMuted;
-        private int fpsDenominator;
+        private int audioCodecBps = 0;
+        private int audioCodecChannels;
+        private string audioCodecName;
+        private int audioCodecSampleRate;
+        private string audioCaptureDevice;
+        private string audioCaptureFormat;
+        private bool audioCaptureFormatUseBest;
+        private string audioCaptureLine;
+        private bool audioEffectsEnabled;
+        private int audioLameCbrBitrate;
         private VFLameChannelsMode lameChannelsMode;
-        private bool isLooping;
-        private bool isPreviewEnabled;
-        private bool useHardwareEncoder;
-        private bool isScreenCapture;
-        private int brightness;
-        private bool isDeinterlaced;
-        private bool isMirrored;
-        private bool isFlipped;
-        private bool isRotated;
-        private int contrast;
-        private bool isSubtitleEnabled;
+        private bool audioLameCopyright;
+        private bool audioLameCrcProtected;
+        private bool audioLameDisableShortBlocks;
+        private bool audioLameEnableXingVbrTag;
+        private int audioLameEncodingQuality;
+        private bool audioLameForceMono;
+        private bool audioLameKeepAllFrequencies;
+        private bool audioLameModeFixed;
+        private bool audioLameOriginal;
+        private int audioLameSampleRate;
+        private bool audioLameStrictlyEnforceVbrMinBitrate;
         private bool isTextEnabled;
-        private bool isDrawing;
-        private int saturation;
-        private int hue;
-        private bool isRecordingAudio;
-        private int gamma;
-        private bool isProcessing;
-        private string sourceUrl;
-        private bool isConnected;
-        private bool isLocked;
-        private bool isStreaming;
-        private bool isMultiThreaded;
-        private bool isSnapshotEnabled;
-        private string snapshotFolder;
-        private string snapshotPrefix;
-        private bool isTimestampEnabled;
-        private bool isFullScreen;
-        private string logoPath;
-        private string fontName;
-        private bool isBorderless;
-        private string textOverlay;
-        private bool isAlwaysOnTop;
-        private string captionText;
-        private bool isAudioMixed;
-        private int posX;
-        private int posY;
-        private bool isCropped;
+        private bool audioLameUseInAvi;
+        private int audioLameVbrMaxBitrate;
+        private int audioLameVbrMinBitrate;
+        private bool audioLameVbrMode;
+        private int audioLameVbrQuality;
+        private bool audioLameVoiceEncodingMode;
+        private string audioOutputDevice;
+        private bool audioPlayAudio;
+        private bool audioRecordAudio;
+        private bool audioUseCompression;
+        private bool audioVuMeterEnabled;
+        private bool chromaKeyEnabled;
+        private string chromaKeyImageFilename;
+        private string customOutputAudioCodec;
+        private bool customOutputAudioCodecUseFiltersCategory;
+        private bool customOutputMuxFilterIsEncoder;
+        private string customOutputMuxFilterName;
+        private string customOutputSpecialFileWriterFilterName;
+        private bool customOutputSpecialFileWriterNeeded;
+        private string customOutputVideoCodec;
+        private bool customOutputVideoCodecUseFiltersCategory;
+        private string debugDir;
+        private bool debugMode;
+        private int dvCaptureAudioChannels;
+        private int dvCaptureAudioSampleRate;
+        private bool dvCaptureType2;
         private VFDVVideoFormat dvVideoFormat;
         private VFDVVideoResolution dvResolution;
-        private bool isDvWidescreen;
-        private int timeoutMs;
-        private int retryLimit;
+        private bool frameSaveResize;
+        private int frameSaveResizeHeight;
+        private int frameSaveResizeWidth;
         private double zoomFactor;
         private VFIPSource ipSource;
-        private string ipAddress;
-        private string multicastAddress;
-        private string streamUrl;
-        private bool isIpVideoEnabled;
-        private bool isTtlEnabled;
-        private int ttl;
+        private string ipCameraUrl;
+        private string ipCameraLogin;
+        private string ipCameraPassword;
+        private bool ipCameraAudioCapture;
+        private bool ipCameraFfmpegCapture;
+        private int ipCameraWidth;
         private int ipPort;
         private bool ipCameraDebugEnabled;
         private string ipCameraDebugFilename;
@@ -381,7 +377,7 @@ namespace VisioForge.VideoCapture
         private string videoCaptureFormat;
         private bool videoCaptureFormatUseBest;
         private string videoCodec;
-        private int Bjon8a6LM8;
+        private int videoCropBottom;
         private int videoCropLeft;
         private int videoCropRight;
         private int videoCropTop;
@@ -396,7 +392,7 @@ namespace VisioForge.VideoCapture
         private int videoResizeNewHeight;
         private int videoResizeNewWidth;
         private bool videoEffectsEnabled;
-        private bool Xv3ni7Pney;
+        private bool videoUseCompression;
         private bool videoUseCompressionDecodeUncompressedToRgb;
         private string wmvCustomAudioCodec;
         private string wmvCustomAudioFormat;
@@ -412,7 +408,7 @@ namespace VisioForge.VideoCapture
         private string wmvCustomProfileDescription;
         private string wmvCustomProfileLanguage;
         private string wmvCustomProfileName;
-        private int PKInLLYDBR;
+        private int wmvCustomVideoBitrate;
         private int wmvCustomVideoBufferSize;
         private bool wmvCustomVideoBufferUseDefault;
         private string wmvCustomVideoCodec;
@@ -433,66 +429,66 @@ namespace VisioForge.VideoCapture
         /// Byte range 0–255. Any input scale beyond that must be mapped down before it is stored.
         /// </summary>
         private byte wmvCustomVideoQuality;
-        private bool AnenzRtJ0s;
+        private bool wmvCustomVideoSizeSameAsInput;
         /// <summary>
         /// This is also a byte, so it is limited to 0–255.
         /// </summary>
         private byte wmvCustomVideoSmoothness;
-        private bool isWmvLive;
+        private bool wmvCustomVideoStreamPresent;
         private VFWMVTVSystem wmvCustomVideoTvSystem;
 
         /// <summary>
         /// It is set to 0 explicitly, which matches the default for int.
         /// </summary>
         private int wmvCustomVideoWidth = 0;
-        private string ffmpegArgs;
-        private int ffmpegThreads;
-        private string ffmpegPreset;
+        private string wmvExternalProfileFileName;
+        private int wmvExternalProfileAdditionalAudioStreamsCount;
+        private string wmvInternalProfileName;
         private VFWMVMode wmvMode;
-        private string ffmpegOutputFile;
+        private string wmvV8ProfileName;
         private bool ffmpegAudioEnabled;
         private int ffmpegAudioBitrate;
         private int ffmpegAudioSampleRate;
         private int ffmpegAudioChannels;
-        private int ffmpegCrf;
+        private int ffmpegVideoWidth;
         private int ffmpegGopSize;
         private int ffmpegAspectRatioW;
         private int ffmpegAspectRatioH;
-        private int ffmpegChannels;
-        private int ffmpegSampleRate;
-        private int ffmpegAudioBitrate2;
         private int ffmpegVideoBitrate;
+        private int ffmpegVideoMaxBitrate;
+        private int ffmpegVideoMinBitrate;
+        private int ffmpegVideoBufferSize;
         private bool ffmpegInterlace;
         private VFFFMPEGTVSystem ffmpegTvSystem;
-        private VFFFMPEGOutputFormat ISCT8oQwxP;
-        private bool isFfmpegRecording;
+        private VFFFMPEGOutputFormat ffmpegOutputFormat;
+        private bool afMotionEnabled;
         private AFMotionProcessorType motionProcessorType;
         private AFMotionDetectorType motionDetectorType;
         private int motionDifferenceThreshold;
-        private bool isMotionEnabled;
-        private bool isMotionDrawn;
+        private bool afMotionSuppressNoise;
+        private bool afMotionKeepObjectsEdges;
         /// <summary>
         /// This is a Color, separate from the int motionHighlightColor field. Setting one does not
         /// update the other.
         /// </summary>
-        private Color motionHighlightColor2;
-        private bool isOverlayTransparent;
+        private Color afMotionHighlightColor;
+        private bool afMotionHighlightMotionRegions;
         private int motionMinObjectsHeight;
         private int motionMinObjectsWidth;
         private int motionGridHeight;
         private int motionGridWidth;
-        private bool isOverlayBorder;
+        private bool afMotionHighlightMotionGrid;
         /// <summary>
         /// Float precision is about 7 significant digits.
         /// </summary>
         private float motionAmountToHighlight;
         private VFVorbisMode vorbisMode;
-        private int vorbisQuality;
-        private int vorbisChannels;
-        private int vorbisSampleRate;
-        private int vorbisBitrate;
-        private int vorbisMinBitrate;
-        private int vorbisMaxBitrate;
+        private int webMAudioAvgBitrate;
+        private int webMAudioMaxBitrate;
+        private int webMAudioMinBitrate;
+        private int webMAudioQuality;
+        private int webMVideoThreadCount;
+        private int webMVideoBitrate;
         private VP8QualityMode vp8Quality;
         private VP8EndUsageMode vp8EndUsage;
         private string bdaSourceName = "";
@@ -500,11 +496,11 @@ namespace VisioForge.VideoCapture
 
         private VFBDAType bdaSourceType;
         /// <summary>
-        /// BDA starts disabled, while isBdaSecondary below starts true. The secondary flag is
-        /// therefore already set before BDA is turned on.
+        /// Separate capture starts disabled, while separateCaptureAutostart below starts true. The
+        /// autostart flag is therefore already set before separate capture is turned on.
         /// </summary>
-        private bool isBdaEnabled = false;
-        private bool isBdaSecondary = true;
+        private bool separateCaptureEnabled = false;
+        private bool separateCaptureAutostart = true;
         /// <summary>
         /// This is pointer-sized like windowHandle, and 0 marks it as not yet set.
         /// </summary>

@@ -103,7 +103,7 @@ namespace VisioForge.VideoCapture
             string tempFile = Path.GetTempFileName();
             if (string.IsNullOrEmpty(tempFile))
             {
-                this.ShowErrorMessage(Resources.Resources.Unable_to_create_temp_WMV_file_for_WMV_network_translation__NS);
+                this.RaiseOnError(Resources.Resources.Unable_to_create_temp_WMV_file_for_WMV_network_translation__NS);
                 return;
             }
 
@@ -137,7 +137,7 @@ namespace VisioForge.VideoCapture
             {
                 if (WMVEncoder.ConnectVideoIn(this.filterGraph, this.capturePin) != 0)
                 {
-                    this.ShowErrorMessage(Resources.Resources.Unable_to_connect_WMV_Encoder__NS__to_video_source);
+                    this.RaiseOnError(Resources.Resources.Unable_to_connect_WMV_Encoder__NS__to_video_source);
                 }
                 else
                 {
@@ -154,7 +154,7 @@ namespace VisioForge.VideoCapture
             {
                 if (WMVEncoder.ConnectAudioIn(this.filterGraph, this.audioInPin) != 0)
                 {
-                    this.ShowErrorMessage(Resources.Resources.Unable_to_connect_WMV_Encoder_to_audio_source);
+                    this.RaiseOnError(Resources.Resources.Unable_to_connect_WMV_Encoder_to_audio_source);
                 }
             }
 
@@ -213,7 +213,7 @@ namespace VisioForge.VideoCapture
             {
                 if (rtspFilter.ConnectVideoIn(this.filterGraph, this.capturePin) != 0)
                 {
-                    this.ShowErrorMessage(Resources.Resources.Unable_to_connect_RTSP_Encoder__NS__to_video_source);
+                    this.RaiseOnError(Resources.Resources.Unable_to_connect_RTSP_Encoder__NS__to_video_source);
                 }
                 else
                 {
@@ -228,7 +228,7 @@ namespace VisioForge.VideoCapture
             {
                 if (this.rtspFilter.ConnectAudioIn(this.filterGraph, this.audioInPin) != 0)
                 {
-                    this.ShowErrorMessage(Resources.Resources.Unable_to_connect_RTSP_Encoder_to_audio_source);
+                    this.RaiseOnError(Resources.Resources.Unable_to_connect_RTSP_Encoder_to_audio_source);
                 }
             }
 
@@ -249,7 +249,7 @@ namespace VisioForge.VideoCapture
             // was created in.
             if (this.wmvEncoder.ConnectAudioIn(this.audioGraph, this.audioInPin) != 0)
             {
-                this.ShowErrorMessage(Resources.Resources.Unable_to_connect_WMV_Encoder_to_audio_source);
+                this.RaiseOnError(Resources.Resources.Unable_to_connect_WMV_Encoder_to_audio_source);
             }
             else
             {
@@ -293,7 +293,7 @@ namespace VisioForge.VideoCapture
                 {
                     // A failed connect is reported with the input's name appended, and the loop
                     // continues with the remaining inputs.
-                    this.ShowErrorMessage(Resources.Resources.Unable_to_connect_additional_audio_source_to_WMV_encoder + input.Name);
+                    this.RaiseOnError(Resources.Resources.Unable_to_connect_additional_audio_source_to_WMV_encoder + input.Name);
                 }
 
                 DSHelper.ReleaseCOM(this.audioInPin);
@@ -404,7 +404,7 @@ namespace VisioForge.VideoCapture
             // Connect filters; video only when the encoder has a video stream.
             if (wmvEncoder.VideoPresent && wmvEncoder.ConnectVideoIn(this.audioGraph, this.capturePin) != 0)
             {
-                this.ShowErrorMessage(Resources.Resources.Unable_to_connect_WMV_Encoder_to_video_source);
+                this.RaiseOnError(Resources.Resources.Unable_to_connect_WMV_Encoder_to_video_source);
                 return;
             }
 

@@ -28,8 +28,8 @@ namespace VisioForge.VideoCapture
         {
             // Only records the choice. WMV_Custom_Video_Width is not overwritten when this is set
             // to true.
-            get { return AnenzRtJ0s; }
-            set { AnenzRtJ0s = value; }
+            get { return wmvCustomVideoSizeSameAsInput; }
+            set { wmvCustomVideoSizeSameAsInput = value; }
         }
 
         /// <summary>
@@ -50,8 +50,8 @@ namespace VisioForge.VideoCapture
         public bool WMV_Custom_Video_StreamPresent
         {
             // A plain flag. Clearing it keeps all the other custom video settings as they are.
-            get { return isWmvLive; }
-            set { isWmvLive = value; }
+            get { return wmvCustomVideoStreamPresent; }
+            set { wmvCustomVideoStreamPresent = value; }
         }
 
         /// <summary>
@@ -86,8 +86,8 @@ namespace VisioForge.VideoCapture
         {
             // The file name is stored as a plain string. The file is not opened or checked for
             // existence when this is set.
-            get { return ffmpegArgs; }
-            set { ffmpegArgs = value; }
+            get { return wmvExternalProfileFileName; }
+            set { wmvExternalProfileFileName = value; }
         }
 
         /// <summary>
@@ -97,8 +97,8 @@ namespace VisioForge.VideoCapture
         public int WMV_External_Profile_Additional_Audio_Streams_Count
         {
             // Zero and negative counts are stored unchanged.
-            get { return ffmpegThreads; }
-            set { ffmpegThreads = value; }
+            get { return wmvExternalProfileAdditionalAudioStreamsCount; }
+            set { wmvExternalProfileAdditionalAudioStreamsCount = value; }
         }
 
         /// <summary>
@@ -110,8 +110,8 @@ namespace VisioForge.VideoCapture
         {
             // Null and empty strings are stored as given. The name is not checked against any list
             // of profiles.
-            get { return ffmpegPreset; }
-            set { ffmpegPreset = value; }
+            get { return wmvInternalProfileName; }
+            set { wmvInternalProfileName = value; }
         }
 
         /// <summary>
@@ -134,8 +134,8 @@ namespace VisioForge.VideoCapture
         {
             // Null and empty strings are stored unchanged. This value is kept apart from
             // WMV_Internal_Profile_Name and WMV_External_Profile_File_Name.
-            get { return ffmpegOutputFile; }
-            set { ffmpegOutputFile = value; }
+            get { return wmvV8ProfileName; }
+            set { wmvV8ProfileName = value; }
         }
 
         /// <summary>
@@ -145,8 +145,8 @@ namespace VisioForge.VideoCapture
         public bool Audio_Sample_Grabber_Enabled
         {
             // A plain flag. Setting it does not attach or detach a grabber by itself.
-            get { return T4LTHE6akm; }
-            set { T4LTHE6akm = value; }
+            get { return audioSampleGrabberEnabled; }
+            set { audioSampleGrabberEnabled = value; }
         }
 
         /// <summary>
@@ -188,8 +188,8 @@ namespace VisioForge.VideoCapture
         {
             // Width and height are independent of VideoInWidth and VideoInHeight. Setting one pair
             // never changes the other.
-            get { return ffmpegCrf; }
-            set { ffmpegCrf = value; }
+            get { return ffmpegVideoWidth; }
+            set { ffmpegVideoWidth = value; }
         }
 
         /// <summary>
@@ -198,8 +198,8 @@ namespace VisioForge.VideoCapture
         /// <value>The height of the ffmpe g_ video_.</value>
         public int FFMPEG_VideoHeight
         {
-            get { return qm0T7MoamX; }
-            set { qm0T7MoamX = value; }
+            get { return ffmpegVideoHeight; }
+            set { ffmpegVideoHeight = value; }
         }
 
         /// <summary>
@@ -230,8 +230,8 @@ namespace VisioForge.VideoCapture
         /// <value>The ffmpe g_ video_ bitrate.</value>
         public int FFMPEG_VideoBitrate
         {
-            get { return ffmpegChannels; }
-            set { ffmpegChannels = value; }
+            get { return ffmpegVideoBitrate; }
+            set { ffmpegVideoBitrate = value; }
         }
 
         /// <summary>
@@ -240,8 +240,8 @@ namespace VisioForge.VideoCapture
         /// <value>The ffmpe g_ video_ max bitrate.</value>
         public int FFMPEG_VideoMaxBitrate
         {
-            get { return ffmpegSampleRate; }
-            set { ffmpegSampleRate = value; }
+            get { return ffmpegVideoMaxBitrate; }
+            set { ffmpegVideoMaxBitrate = value; }
         }
 
         /// <summary>
@@ -252,8 +252,8 @@ namespace VisioForge.VideoCapture
         {
             // Min, average and max video bitrates are not checked against one another. For
             // example, min 5000 with max 1000 would be kept as written.
-            get { return ffmpegAudioBitrate2; }
-            set { ffmpegAudioBitrate2 = value; }
+            get { return ffmpegVideoMinBitrate; }
+            set { ffmpegVideoMinBitrate = value; }
         }
 
         /// <summary>
@@ -264,8 +264,8 @@ namespace VisioForge.VideoCapture
         {
             // Not derived from the average, minimum or maximum bitrate. Each of these four numbers
             // is stored on its own.
-            get { return ffmpegVideoBitrate; }
-            set { ffmpegVideoBitrate = value; }
+            get { return ffmpegVideoBufferSize; }
+            set { ffmpegVideoBufferSize = value; }
         }
 
         /// <summary>
@@ -296,8 +296,8 @@ namespace VisioForge.VideoCapture
         {
             // Any value of VFFFMPEGOutputFormat is stored, including values that are not named
             // members of the enum.
-            get { return ISCT8oQwxP; }
-            set { ISCT8oQwxP = value; }
+            get { return ffmpegOutputFormat; }
+            set { ffmpegOutputFormat = value; }
         }
 
         /// <summary>
@@ -307,8 +307,8 @@ namespace VisioForge.VideoCapture
         public bool AForge_Motion_Detection_Enabled
         {
             // Only a flag. Setting it does not create or reset a detector or processor.
-            get { return isFfmpegRecording; }
-            set { isFfmpegRecording = value; }
+            get { return afMotionEnabled; }
+            set { afMotionEnabled = value; }
         }
 
         /// <summary>
@@ -349,8 +349,8 @@ namespace VisioForge.VideoCapture
         /// <value><c>true</c> if AForg e_ moti o n_ detectio n_ suppres s_ noise; otherwise, <c>false</c>.</value>
         public bool AForge_Motion_Detection_SuppressNoise
         {
-            get { return isMotionEnabled; }
-            set { isMotionEnabled = value; }
+            get { return afMotionSuppressNoise; }
+            set { afMotionSuppressNoise = value; }
         }
 
         /// <summary>
@@ -359,8 +359,8 @@ namespace VisioForge.VideoCapture
         /// <value><c>true</c> if AForg e_ moti o n_ detectio n_ keep objects edges; otherwise, <c>false</c>.</value>
         public bool AForge_Motion_Detection_KeepObjectsEdges
         {
-            get { return isMotionDrawn; }
-            set { isMotionDrawn = value; }
+            get { return afMotionKeepObjectsEdges; }
+            set { afMotionKeepObjectsEdges = value; }
         }
 
         /// <summary>
@@ -371,8 +371,8 @@ namespace VisioForge.VideoCapture
         {
             // Color is a struct, so the stored value is a copy of the one assigned. Color.Empty is
             // accepted.
-            get { return motionHighlightColor2; }
-            set { motionHighlightColor2 = value; }
+            get { return afMotionHighlightColor; }
+            set { afMotionHighlightColor = value; }
         }
 
         /// <summary>
@@ -383,8 +383,8 @@ namespace VisioForge.VideoCapture
         {
             // Independent of AForge_Motion_Detection_HighlightMotionGrid, so both highlight flags
             // can be true at the same time.
-            get { return isOverlayTransparent; }
-            set { isOverlayTransparent = value; }
+            get { return afMotionHighlightMotionRegions; }
+            set { afMotionHighlightMotionRegions = value; }
         }
 
         /// <summary>
@@ -436,8 +436,8 @@ namespace VisioForge.VideoCapture
         /// <value><c>true</c> if AForg e_ moti o n_ detectio n_ highlight motio n_ grid; otherwise, <c>false</c>.</value>
         public bool AForge_Motion_Detection_HighlightMotionGrid
         {
-            get { return isOverlayBorder; }
-            set { isOverlayBorder = value; }
+            get { return afMotionHighlightMotionGrid; }
+            set { afMotionHighlightMotionGrid = value; }
         }
 
         /// <summary>
@@ -468,8 +468,8 @@ namespace VisioForge.VideoCapture
         /// <value>The WebM_ Audi o_ AvgBitRate.</value>
         public int WebM_Audio_AvgBitRate
         {
-            get { return vorbisQuality; }
-            set { vorbisQuality = value; }
+            get { return webMAudioAvgBitrate; }
+            set { webMAudioAvgBitrate = value; }
         }
 
         /// <summary>
@@ -478,8 +478,8 @@ namespace VisioForge.VideoCapture
         /// <value>The WebM_ Audi o_ MaxBitRate.</value>
         public int WebM_Audio_MaxBitRate
         {
-            get { return vorbisChannels; }
-            set { vorbisChannels = value; }
+            get { return webMAudioMaxBitrate; }
+            set { webMAudioMaxBitrate = value; }
         }
 
         /// <summary>
@@ -490,8 +490,8 @@ namespace VisioForge.VideoCapture
         {
             // The minimum, average and maximum bitrates are three independent fields. Nothing here
             // enforces min <= avg <= max, so 128/96/64 would be kept exactly as written.
-            get { return vorbisSampleRate; }
-            set { vorbisSampleRate = value; }
+            get { return webMAudioMinBitrate; }
+            set { webMAudioMinBitrate = value; }
         }
 
         /// <summary>
@@ -502,8 +502,8 @@ namespace VisioForge.VideoCapture
         {
             // Stored without clamping, so whatever quality number is written is the number read
             // back. Per the summary, this is a quality target and not a bitrate in kbps.
-            get { return vorbisBitrate; }
-            set { vorbisBitrate = value; }
+            get { return webMAudioQuality; }
+            set { webMAudioQuality = value; }
         }
 
         /// <summary>
@@ -513,8 +513,8 @@ namespace VisioForge.VideoCapture
         public int WebM_Video_ThreadCount
         {
             // Zero and negative counts are stored unchanged.
-            get { return vorbisMinBitrate; }
-            set { vorbisMinBitrate = value; }
+            get { return webMVideoThreadCount; }
+            set { webMVideoThreadCount = value; }
         }
 
         /// <summary>
@@ -523,8 +523,8 @@ namespace VisioForge.VideoCapture
         /// <value>The WebM_ Vide o_ Bitrate.</value>
         public int WebM_Video_Bitrate
         {
-            get { return vorbisMaxBitrate; }
-            set { vorbisMaxBitrate = value; }
+            get { return webMVideoBitrate; }
+            set { webMVideoBitrate = value; }
         }
 
         /// <summary>
@@ -601,8 +601,8 @@ namespace VisioForge.VideoCapture
         public bool SeparateCapture_Enabled
         {
             // A plain flag with no side effects. Changing it starts or stops nothing by itself.
-            get { return isBdaEnabled; }
-            set { isBdaEnabled = value; }
+            get { return separateCaptureEnabled; }
+            set { separateCaptureEnabled = value; }
         }
 
         /// <summary>
@@ -613,8 +613,8 @@ namespace VisioForge.VideoCapture
         {
             // This flag is stored separately from SeparateCapture_Enabled. Setting it does not
             // turn on separate capture, and clearing SeparateCapture_Enabled does not clear it.
-            get { return isBdaSecondary; }
-            set { isBdaSecondary = value; }
+            get { return separateCaptureAutostart; }
+            set { separateCaptureAutostart = value; }
         }
 
         /// <summary>
@@ -625,8 +625,8 @@ namespace VisioForge.VideoCapture
         {
             // Any int is stored as given, including zero or negative values. The input frame size
             // is kept only as these two independent numbers.
-            get { return bitrate; }
-            set { bitrate = value; }
+            get { return videoInHeight; }
+            set { videoInHeight = value; }
         }
 
         /// <summary>
@@ -638,8 +638,8 @@ namespace VisioForge.VideoCapture
             // Any int is stored as given, including zero or negative values, and the getter
             // returns that same value. No link to VideoInHeight is kept, so each dimension has to
             // be set on its own.
-            get { return keyframeInterval; }
-            set { keyframeInterval = value; }
+            get { return videoInWidth; }
+            set { videoInWidth = value; }
         }
 
         /// <summary>

@@ -603,7 +603,7 @@ namespace VisioForge.VideoCapture
 
                     if (mixerBitmap == null)
                     {
-                        ShowError(Resources.Resources.Unable_to_set_OSD_alpha_bitmap__VMR9);
+                        RaiseOnError(Resources.Resources.Unable_to_set_OSD_alpha_bitmap__VMR9);
                     }
                     else
                     {
@@ -613,7 +613,7 @@ namespace VisioForge.VideoCapture
                         // but the method still returns true.
                         if (num2 != 0)
                         {
-                            ShowError(Resources.Resources.Unable_to_set_OSD_alpha_bitmap__VMR9);
+                            RaiseOnError(Resources.Resources.Unable_to_set_OSD_alpha_bitmap__VMR9);
                         }
                     }
                 }
@@ -642,7 +642,7 @@ namespace VisioForge.VideoCapture
                     // Check for error.
                     if (num != 0)
                     {
-                        ShowError(Resources.Resources.Unable_to_set_OSD_alpha_bitmap__EVR);
+                        RaiseOnError(Resources.Resources.Unable_to_set_OSD_alpha_bitmap__EVR);
                     }
                 }
 
