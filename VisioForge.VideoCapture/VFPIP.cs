@@ -295,28 +295,28 @@ namespace VisioForge.VideoCapture
                         // RoutedTo records the input index on the output pin; the connection entry
                         // records the same pair for later use.
                         this.Crossbar[iPinOutput].RoutedTo = iPinInput;
-                        VFCrossBarConnections connections2 = new VFCrossBarConnections();
-                        connections2.InPin = iPinInput;
-                        connections2.OutPin = iPinOutput;
-                        this.CrossbarConnections.Add(connections2);
+                        VFCrossBarConnections videoConnection = new VFCrossBarConnections();
+                        videoConnection.InPin = iPinInput;
+                        videoConnection.OutPin = iPinOutput;
+                        this.CrossbarConnections.Add(videoConnection);
                     }
 
-                    string inputPin;
-                    string outputPin;
+                    string relatedInputPin;
+                    string relatedOutputPin;
                     // An empty outputPin here gives an index of -1 below and ends with false.
-                    this.CrossBar_GetRelated(this.Input, "Video Decoder Video Output", out inputPin, out outputPin);
-                    iPinOutput = this.CrossbarOutputs.IndexOf(outputPin);
+                    this.CrossBar_GetRelated(this.Input, "Video Decoder Video Output", out relatedInputPin, out relatedOutputPin);
+                    iPinOutput = this.CrossbarOutputs.IndexOf(relatedOutputPin);
 
                     if (iPinOutput == -1)
                     {
                         return false;
                     }
 
-                    // If no input carries the related name, iPinInput keeps the first input's
-                    // index, so the related output is routed to that same input.
+                    // If no input carries the related name, iPinInput keeps the index found for
+                    // Input, so the related output is routed to that same input.
                     for (int j = 0; j < this.CrossbarInputs.Count; j++)
                     {
-                        if (Convert.ToString(this.CrossbarInputs[j].Name) == inputPin)
+                        if (Convert.ToString(this.CrossbarInputs[j].Name) == relatedInputPin)
                         {
                             iPinInput = j;
                             break;
@@ -324,10 +324,10 @@ namespace VisioForge.VideoCapture
                     }
 
                     this.Crossbar[iPinOutput].RoutedTo = iPinInput;
-                    VFCrossBarConnections connections3 = new VFCrossBarConnections();
-                    connections3.InPin = iPinInput;
-                    connections3.OutPin = iPinOutput;
-                    this.CrossbarConnections.Add(connections3);
+                    VFCrossBarConnections relatedConnection = new VFCrossBarConnections();
+                    relatedConnection.InPin = iPinInput;
+                    relatedConnection.OutPin = iPinOutput;
+                    this.CrossbarConnections.Add(relatedConnection);
 
                     return true;
                 }

@@ -45,7 +45,7 @@ namespace VisioForge.VideoCapture
                 VFVideoEffect a;
                 // Set when an entry with this id already exists. It decides whether the entry is
                 // updated or a new one is added.
-                bool f = false;
+                bool found = false;
                 // The list is searched in order and only the first entry with a matching id is
                 // changed, because the loop breaks on the first hit.
                 for (Int32 i = 0;
@@ -54,7 +54,7 @@ namespace VisioForge.VideoCapture
                 a = effectList[i];
                 if (a.smp.ID == id)
                 {
-                    f = true;
+                    found = true;
                     a.smp.Enabled = enabled;
                     a.smp.StartTime = startTime;
                     a.smp.StopTime = stopTime;
@@ -81,7 +81,7 @@ namespace VisioForge.VideoCapture
             }
                 // No entry had this id, so a new effect is built from InitVideoEffect defaults and
                 // then given this call's values.
-                if (!f)
+                if (!found)
             {
                 a = new VFVideoEffect();
                 // This runs before the fields are set, so fields the Blend mode does not set keep
@@ -132,14 +132,14 @@ namespace VisioForge.VideoCapture
             try
             {
                 VFVideoEffect a;
-                bool f = false;
+                bool found = false;
                 for (Int32 i = 0;
                     i < effectList.Count; i++)
                 {
                     a = effectList[i];
                     if (a.smp.ID == id)
                     {
-                        f = true;
+                        found = true;
                         a.smp.Enabled = enabled;
                         a.smp.StartTime = startTime;
                         a.smp.StopTime = stopTime;
@@ -156,7 +156,7 @@ namespace VisioForge.VideoCapture
                         break;
                     }
                 }
-                if (!f)
+                if (!found)
                 {
                     a = new VFVideoEffect();
                     InitVideoEffect(ref a);
@@ -198,13 +198,13 @@ namespace VisioForge.VideoCapture
             try
             {
                 VFVideoEffect a;
-                bool f = false;
+                bool found = false;
                 for (int i = 0; i < effectList.Count; i++)
                 {
                     a = effectList[i];
                     if (a.smp.ID == id)
                     {
-                        f = true;
+                        found = true;
                         a.smp.Enabled = enabled;
                         a.smp.StartTime = startTime;
                         a.smp.StopTime = stopTime;
@@ -219,7 +219,7 @@ namespace VisioForge.VideoCapture
                         break;
                     }
                 }
-                if (!f)
+                if (!found)
                 {
                     a = new VFVideoEffect();
                     // The new entry relies on InitVideoEffect for every field this method does not
@@ -262,13 +262,13 @@ namespace VisioForge.VideoCapture
             try
             {
                 VFVideoEffect a;
-                bool f = false;
+                bool found = false;
                 for (int i = 0; i < effectList.Count; i++)
                 {
                     a = effectList[i];
                     if (a.smp.ID == id)
                     {
-                        f = true;
+                        found = true;
                         a.smp.Enabled = enabled;
                         a.smp.StartTime = startTime;
                         a.smp.StopTime = stopTime;
@@ -283,7 +283,7 @@ namespace VisioForge.VideoCapture
                         break;
                     }
                 }
-                if (!f)
+                if (!found)
                 {
                     a = new VFVideoEffect();
                     InitVideoEffect(ref a);
@@ -327,13 +327,13 @@ namespace VisioForge.VideoCapture
             try
             {
                 VFVideoEffect a;
-                bool f = false;
+                bool found = false;
                 for (int i = 0; i < effectList.Count; i++)
                 {
                     a = effectList[i];
                     if (a.smp.ID == id)
                     {
-                        f = true;
+                        found = true;
                         a.smp.Enabled = enabled;
                         a.smp.StartTime = startTime;
                         a.smp.StopTime = stopTime;
@@ -350,7 +350,7 @@ namespace VisioForge.VideoCapture
                         break;
                     }
                 }
-                if (!f)
+                if (!found)
                 {
                     a = new VFVideoEffect();
                     InitVideoEffect(ref a);
@@ -393,14 +393,14 @@ namespace VisioForge.VideoCapture
             try
             {
                 VFVideoEffect a;
-                bool f = false;
+                bool found = false;
                 for (Int32 i = 0;
                 i < effectList.Count; i++)
             {
                 a = effectList[i];
                 if (a.smp.ID == id)
                 {
-                    f = true;
+                    found = true;
                     a.smp.Enabled = enabled;
                     a.smp.StartTime = startTime;
                     a.smp.StopTime = stopTime;
@@ -427,7 +427,7 @@ namespace VisioForge.VideoCapture
                     break;
                 }
             }
-                if (!f)
+                if (!found)
             {
                 a = new VFVideoEffect();
                 InitVideoEffect(ref a);

@@ -229,7 +229,7 @@ namespace VisioForge.VideoCapture
             this.audioFormats = new List<string>();
             this.tunerModeNames = new List<string>();
             this.tunerNames = new List<string>();
-            this.warnings = new List<string>();
+            this.tunerModes = new List<string>();
             this.formatNames = new List<string>();
             this.crossBarOutputPins = new List<VFCrossBarOutputPin>();
             this.crossBarOutputNames = new List<string>();
@@ -243,10 +243,10 @@ namespace VisioForge.VideoCapture
             this.audioCompressorFilters = new List<string>();
             this.videoSourceFilters = new List<string>();
             this.audioSourceFilters = new List<string>();
-            this.muxFilters = new List<string>();
-            this.audioCaptureFilters = new List<string>();
-            this.videoRendererFilters = new List<string>();
-            this.deviceNames2 = new List<string>();
+            this.mp3Filters = new List<string>();
+            this.extAudioFilters = new List<string>();
+            this.extVideoFilters = new List<string>();
+            this.dmoFilters = new List<string>();
             this.effectList = new List<VFVideoEffect>();
             this.countries = new List<DSTVCountry>();
             this.additionalScreens = new List<DSScreen>();
@@ -266,15 +266,15 @@ namespace VisioForge.VideoCapture
 
             // The event worker control is created fresh on every reset and replaces the previous
             // instance.
-            this.sourceGraph = new VFEventWorker();
+            this.eventWorker = new VFEventWorker();
             // In Windows Forms, CreateControl only creates the window handle while the control is
             // visible. The control must therefore be made visible before this call and hidden only
             // afterwards.
-            this.sourceGraph.Visible = true;
-            this.sourceGraph.CreateControl();
+            this.eventWorker.Visible = true;
+            this.eventWorker.CreateControl();
             // The control is hidden once its handle exists, so it can receive window messages
             // without ever being shown.
-            SetControlVisible(this.sourceGraph, false);
+            SetControlVisible(this.eventWorker, false);
             // The profile loading and building steps rely on ProfileNames, ProfileDescriptions and
             // WmvProfiles, which are created above. Moving these calls earlier would leave them
             // working on lists from a previous reset, or on null.
@@ -284,7 +284,7 @@ namespace VisioForge.VideoCapture
 
             // These lists are created after the profile steps but before RefreshLists, which is
             // the first call in this method that could fill them.
-            this.deviceNames = new List<string>();
+            this.videoFilterNames = new List<string>();
             this.pipDevices = new List<VFPIP>();
             this.osdLayers = new List<VFOSDLayer>();
             // Refreshes the device and filter lists into the empty lists created above, so entries

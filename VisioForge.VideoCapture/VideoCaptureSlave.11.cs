@@ -35,10 +35,10 @@ namespace VisioForge.VideoCapture
                 return;
             }
 
-            // While capture is running, the live graph is not used. The tuner is reached through a
+            // While capture is not running, there is no live graph. The tuner is reached through a
             // separate graph and builder built here. ownGraph marks these objects as ones this
             // method must release.
-            if (Status != VFVideoCaptureStatus.Stopped)
+            if (Status != VFVideoCaptureStatus.Running)
             {
                 ownGraph = true;
                 graph = (IFilterGraph2)new FilterGraph();
@@ -56,7 +56,7 @@ namespace VisioForge.VideoCapture
             }
             else
             {
-                // When stopped, the main graph objects must already exist. Otherwise there is
+                // While running, the main graph objects must already exist. Otherwise there is
                 // nothing to configure yet.
                 if (this.captureGraphBuilder == null || this.filterGraph == null || this.captureSource == null)
                 {
@@ -76,8 +76,8 @@ namespace VisioForge.VideoCapture
 
             try
             {
-                // In the running case, hr holds the FindInterface result for IAMTVTuner. The
-                // stopped branch sets hr to 0 so that only the null check applies there.
+                // In the idle case, hr holds the FindInterface result for IAMTVTuner. The
+                // running branch sets hr to 0 so that only the null check applies there.
                 if (hr != 0 || tuner == null)
                 {
                     return;
@@ -106,20 +106,20 @@ namespace VisioForge.VideoCapture
                     }
                 }
 
-                TunerInputType InputType;
+                TunerInputType inputType;
                 // Only the Tuner label maps to Cable. Any other input name, including an empty
                 // one, selects Antenna.
                 if (this.TVTuner_InputType == Resources.Resources.Tuner)
-                    InputType = TunerInputType.Cable;
+                    inputType = TunerInputType.Cable;
                 else
-                    InputType = TunerInputType.Antenna;
+                    inputType = TunerInputType.Antenna;
 
                 tuner.get_NumInputConnections(out value);
                 if (value > 0)
                 {
                     // Only input connection 0 is configured, and only when the tuner reports at
                     // least one input.
-                    hr = tuner.put_InputType(0, InputType);
+                    hr = tuner.put_InputType(0, inputType);
                     if (hr != 0)
                     {
                         MessageBoxOnce(Resources.Resources.Unable_to_set_TV_tuner_input_type);
@@ -224,7 +224,7 @@ namespace VisioForge.VideoCapture
             }
             finally
             {
-                // Only objects created in the running case are released, on every path.
+                // Only objects created in the idle case are released, on every path.
                 // Interfaces from the capture source belong to the main graph and must stay alive.
                 if (ownGraph)
                 {
@@ -305,10 +305,10 @@ namespace VisioForge.VideoCapture
                 return;
             }
 
-            // While running, the tuner filter is opened in a separate graph, as in
+            // While not running, the tuner filter is opened in a separate graph, as in
             // ApplyTunerSettingsCore. Here the tuner interface is taken straight from the filter,
             // not found through a builder.
-            if (Status != VFVideoCaptureStatus.Stopped)
+            if (Status != VFVideoCaptureStatus.Running)
             {
                 ownGraph = true;
                 graph = (IFilterGraph2)new FilterGraph();
@@ -378,9 +378,9 @@ namespace VisioForge.VideoCapture
                 // locked.
                 this.signalLocked = signal == AMTunerSignalStrength.SignalPresent;
 
-                // warnings is rebuilt from scratch on each read and lists the supported mode
+                // tunerModes is rebuilt from scratch on each read and lists the supported mode
                 // names.
-                this.warnings.Clear();
+                this.tunerModes.Clear();
 
                 AMTunerModeType modes;
                 tuner.GetAvailableModes(out modes);
@@ -393,37 +393,37 @@ namespace VisioForge.VideoCapture
                 // Default, so Default is added as well.
                 if ((int)modes / 8 > 0)
                 {
-                    this.warnings.Add(Resources.Resources.AutoSearch);
+                    this.tunerModes.Add(Resources.Resources.AutoSearch);
                     modes -= AMTunerModeType.Dss;
                 }
 
                 if ((int)modes / 4 > 0)
                 {
-                    this.warnings.Add(Resources.Resources.FMRadio);
+                    this.tunerModes.Add(Resources.Resources.FMRadio);
                     modes -= AMTunerModeType.AMRadio;
                 }
 
                 if ((int)modes / 2 > 0)
                 {
-                    this.warnings.Add(Resources.Resources.Radio);
+                    this.tunerModes.Add(Resources.Resources.Radio);
                     modes -= AMTunerModeType.FMRadio;
                 }
 
                 if ((int)modes > 0)
                 {
-                    this.warnings.Add(Resources.Resources.TV);
+                    this.tunerModes.Add(Resources.Resources.TV);
                     modes -= AMTunerModeType.TV;
                 }
 
                 if (modes == AMTunerModeType.Default)
                 {
-                    this.warnings.Add(Resources.Resources.Default);
+                    this.tunerModes.Add(Resources.Resources.Default);
                 }
 
-                AMTunerModeType mCurrent;
-                tuner.get_Mode(out mCurrent);
+                AMTunerModeType currentMode;
+                tuner.get_Mode(out currentMode);
                 // A mode value not listed here leaves TVTuner_Mode as it was.
-                switch (mCurrent)
+                switch (currentMode)
                 {
                     case AMTunerModeType.TV:
                         this.TVTuner_Mode = Resources.Resources.TV;
@@ -495,9 +495,9 @@ namespace VisioForge.VideoCapture
 
             // Names are returned in the order of the loaded country list, so indexes line up with
             // this.countries.
-            foreach (var vFCountryCode in this.countries)
+            foreach (var country in this.countries)
             {
-                retVal.Add(vFCountryCode.Name);
+                retVal.Add(country.Name);
             }
 
             return retVal;

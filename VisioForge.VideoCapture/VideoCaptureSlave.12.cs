@@ -26,22 +26,21 @@ namespace VisioForge.VideoCapture
             try
             {              
                 VFVideoEffect Value = default(VFVideoEffect);
-                bool fflag = false;
+                bool found = false;
 
-                // This search stops at the first entry with the id. The add path never checks for
-                // an id that is already taken, so the update and remove paths only ever see the
-                // first match.
+                // This search stops at the first entry with the id. The add path below is reached
+                // only when no entry has the id yet.
                 for (int i = 0; i < effectList.Count; i++)
                 {                    
                     Value = effectList[i];
                     if (Value.smp.ID == id)
                     {
-                        fflag = true;
+                        found = true;
                         break;
                     }
                 }
 
-                if (fflag)
+                if (found)
                 {
 	                // exist            
 	                Value.smp.GraphicalLogo.X = x;
@@ -132,19 +131,19 @@ namespace VisioForge.VideoCapture
             try
             {
                 VFVideoEffect Value = default(VFVideoEffect);
-                bool fflag = false;
+                bool found = false;
 
                 for (int i = 0; i < effectList.Count; i++)
                 {                    
                     Value = effectList[i];
                     if (Value.smp.ID == id)
                     {
-                        fflag = true;
+                        found = true;
                         break;
                     }
                 }
 
-                if (fflag)
+                if (found)
                 {
 	                // exist            
                     Value.smp.TextLogo.Text = text;
@@ -282,21 +281,21 @@ namespace VisioForge.VideoCapture
             try
             {
                 VFVideoEffect Value = default(VFVideoEffect);
-                bool fflag = false;
+                bool found = false;
 
                 for (int i = 0; i < effectList.Count; i++)
                 {
                     Value = effectList[i];
                     if (Value.smp.ID == id)
                     {
-                        fflag = true;
+                        found = true;
                         break;
                     }
                 }
 
                 // An update here changes only Enabled, Type and the denoise fields. StartTime and
                 // StopTime keep whatever values the entry already had.
-                if (fflag)
+                if (found)
                 {
                     // exist            
                     Value.smp.Enabled = enabled;
@@ -372,19 +371,19 @@ namespace VisioForge.VideoCapture
             try
             {
                 VFVideoEffect Value = default(VFVideoEffect);
-                bool fflag = false;
+                bool found = false;
 
                 for (int i = 0; i < effectList.Count; i++)
                 {
                     Value = effectList[i];
                     if (Value.smp.ID == id)
                     {
-                        fflag = true;
+                        found = true;
                         break;
                     }
                 }
 
-                if (fflag)
+                if (found)
                 {
 	                // exist            
 	                Value.smp.Enabled = enabled;

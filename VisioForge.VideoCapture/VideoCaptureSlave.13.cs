@@ -45,7 +45,7 @@ namespace VisioForge.VideoCapture
 
 			try
 			{
-				bool bRez = false;
+				bool found = false;
 
 				for (int i = 0; i < this.effectList.Count; i++)
 				{
@@ -53,7 +53,7 @@ namespace VisioForge.VideoCapture
 
 					if (se.smp.ID == id)
 					{
-						bRez = true;
+						found = true;
 						se.smp.Enabled = enabled;
 						break;
 					}
@@ -61,7 +61,7 @@ namespace VisioForge.VideoCapture
 
 				// Defaults are applied first so that the fields this method does not set still
 				// hold defined values before the effect is stored.
-				if (!bRez)
+				if (!found)
 				{
 					newEffect = new VFVideoEffect();
 					VideoCaptureSlave.Add_Video_Effects_Default_Values(ref newEffect);

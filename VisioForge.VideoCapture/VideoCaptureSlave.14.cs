@@ -121,8 +121,8 @@ namespace VisioForge.VideoCapture
         /// <param name="startTime">The start time of the effect in seconds. Effect will be not applied before the time moment.</param>
         /// <param name="stopTime">The stop time of the effect in seconds. Effect will be not applied after the time moment.</param>
         /// <param name="enabled">The effect enabled flag (true if effect enabled).</param>
-        /// <param name="min">Minimum boundary to keep <see cref="VFVideoEffectBlueFilter"/> color.</param>
-        /// <param name="max">Maximum boundary to keep <see cref="VFVideoEffectBlueFilter"/> color.</param>
+        /// <param name="min">Minimum boundary to keep <see cref="VFVideoEffectType.BlueFilter"/> color.</param>
+        /// <param name="max">Maximum boundary to keep <see cref="VFVideoEffectType.BlueFilter"/> color.</param>
         /// <param name="secondMode">If set it's true the specified color replaces all non matching RGB components; otherwise color is replaced with black color.</param>
         public void Video_Effects_Filter_Blue(int id, int startTime, int stopTime, bool enabled, int min, int max, bool secondMode)
         {
@@ -167,7 +167,7 @@ namespace VisioForge.VideoCapture
                             {
                                 if (this.videoEffects.IntfAvailable)
                                 {
-                                    ((IVFEffects45)this.videoEffects.EffectsIntf).effect_settings = effect_struct.smp;
+                                    this.videoEffects.EffectsIntf.effect_settings = effect_struct.smp;
                                 }
                             }
                         }
@@ -227,8 +227,8 @@ namespace VisioForge.VideoCapture
         /// <param name="startTime">The start time of the effect in seconds. Effect will be not applied before the time moment.</param>
         /// <param name="stopTime">The stop time of the effect in seconds. Effect will be not applied after the time moment.</param>
         /// <param name="enabled">The effect enabled flag (true if effect enabled).</param>
-        /// <param name="min">Minimum boundary to keep <see cref="VFVideoEffectRedFilter"/> color.</param>
-        /// <param name="max">Maximum boundary to keep <see cref="VFVideoEffectRedFilter"/> color.</param>
+        /// <param name="min">Minimum boundary to keep <see cref="VFVideoEffectType.RedFilter"/> color.</param>
+        /// <param name="max">Maximum boundary to keep <see cref="VFVideoEffectType.RedFilter"/> color.</param>
         /// <param name="secondMode">If set it's true the specified color replaces all non matching RGB components; otherwise color is replaced with black color.</param>
         public void Video_Effects_Filter_Red(int id, int startTime, int stopTime, bool enabled, int min, int max, bool secondMode)
         {
@@ -274,7 +274,7 @@ namespace VisioForge.VideoCapture
                             {
                                 if (this.videoEffects.IntfAvailable)
                                 {
-                                    ((IVFEffects45)this.videoEffects.EffectsIntf).effect_settings = effect_struct.smp;
+                                    this.videoEffects.EffectsIntf.effect_settings = effect_struct.smp;
                                 }
                             }
                         }
@@ -342,8 +342,8 @@ namespace VisioForge.VideoCapture
         /// <param name="startTime">The start time of the effect in seconds. Effect will be not applied before the time moment.</param>
         /// <param name="stopTime">The stop time of the effect in seconds. Effect will be not applied after the time moment.</param>
         /// <param name="enabled">The effect enabled flag (true if effect enabled).</param>
-        /// <param name="min">Minimum boundary to keep <see cref="VFVideoEffectGreenFilter"/> color.</param>
-        /// <param name="max">Maximum boundary to keep <see cref="VFVideoEffectGreenFilter"/> color.</param>
+        /// <param name="min">Minimum boundary to keep <see cref="VFVideoEffectType.GreenFilter"/> color.</param>
+        /// <param name="max">Maximum boundary to keep <see cref="VFVideoEffectType.GreenFilter"/> color.</param>
         /// <param name="secondMode">If set it's true the specified color replaces all non matching RGB components; otherwise color is replaced with black color.</param>
         public void Video_Effects_Filter_Green(int id, int startTime, int stopTime, bool enabled, int min, int max, bool secondMode)
         {
@@ -548,7 +548,7 @@ namespace VisioForge.VideoCapture
         /// <param name="startTime">The start time of the effect in seconds. Effect will be not applied before the time moment.</param>
         /// <param name="stopTime">The stop time of the effect in seconds. Effect will be not applied after the time moment.</param>
         /// <param name="enabled">The effect enabled flag (true if effect enabled).</param>
-        /// <param name="factor">The power of the shake effect. <see cref="VFVideoEffectShakeDown"/>. If set it's 0 then the effect disabled.</param>
+        /// <param name="factor">The power of the shake effect. <see cref="VFVideoEffectType.ShakeDown"/>. If set it's 0 then the effect disabled.</param>
         public void Video_Effects_ShakeDown(int id, int startTime, int stopTime, bool enabled, int factor)
         {
             try

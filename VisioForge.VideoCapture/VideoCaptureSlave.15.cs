@@ -287,7 +287,7 @@ namespace VisioForge.VideoCapture
                             // Format reading from the video device builds a temporary graph, so it
                             // only goes ahead while no graph is live. Otherwise the method returns
                             // with audioFormats already cleared, so callers get an empty list.
-                            if (this.Status != VFVideoCaptureStatus.started)
+                            if (this.Status != VFVideoCaptureStatus.Created)
                             {
                                 return;
                             }
@@ -370,7 +370,7 @@ namespace VisioForge.VideoCapture
                                 // The moniker is added to a throwaway graph only so its pins can
                                 // be listed. If no device name matches, baseSourceFilter stays
                                 // null and the pin list is built from null.
-                                capGraph.AddSourceFilterForMoniker((IMoniker)device.Mon, null, this.Audio_CaptureDevice, out baseSourceFilter);
+                                capGraph.AddSourceFilterForMoniker(device.Mon, null, this.Audio_CaptureDevice, out baseSourceFilter);
                                 break;
                             }
                         }
@@ -409,8 +409,7 @@ namespace VisioForge.VideoCapture
                                     // types the pin offers.
                                     for (int j = 0; j < mt.Count; j++)
                                     {
-                                        string item = (string)mt[j];
-                                        this.audioFormats.Add(item);
+                                        this.audioFormats.Add(mt[j]);
                                     }
 
                                     break;

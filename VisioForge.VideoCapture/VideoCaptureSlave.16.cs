@@ -382,14 +382,14 @@ namespace VisioForge.VideoCapture
         /// </returns>
         public static bool Filter_Supported_EVR()
         {
-            Guid cat = new Guid("{FA10746C-9B63-4b6c-BC49-FC300EA5F256}");
+            Guid clsid = new Guid("{FA10746C-9B63-4b6c-BC49-FC300EA5F256}");
             bool res = false;
             IFilterGraph2 graph = null;
 
             try
             {
                 graph = (IFilterGraph2)new FilterGraph();
-                IBaseFilter filter = FilterGraphTools.AddFilterFromClsid(graph, cat, "VideoFXEVR");
+                IBaseFilter filter = FilterGraphTools.AddFilterFromClsid(graph, clsid, "VideoFXEVR");
 
                 if (filter != null)
                 {
@@ -417,14 +417,14 @@ namespace VisioForge.VideoCapture
         /// </returns>
         public static bool Filter_Supported_VMR9()
         {
-            Guid cat = new Guid("{51B4ABF3-748F-4E3B-A276-C828330E926A}");
+            Guid clsid = new Guid(Video_Renderers.VMR9_Clsid);
             bool res = false;
             IFilterGraph2 graph = null;
 
             try
             {
                 graph = (IFilterGraph2)new FilterGraph();
-                IBaseFilter filter = FilterGraphTools.AddFilterFromClsid(graph, cat, "Video Mixing Renderer 9");
+                IBaseFilter filter = FilterGraphTools.AddFilterFromClsid(graph, clsid, "Video Mixing Renderer 9");
 
                 if (filter != null)
                 {

@@ -16,7 +16,7 @@ namespace VisioForge.VideoCapture
         [Localizable(false)]
         public void Frame_Save(string filename, VFImageFormat format, int quality)
         {
-            Bitmap output = null;
+            Bitmap resized = null;
 
             try
             {
@@ -80,14 +80,14 @@ namespace VisioForge.VideoCapture
                             break;
                     }
 
-                    Bitmap output2;
+                    Bitmap frameToSave;
                     // Resizing only happens when both target dimensions are positive. A zero or
                     // negative width or height saves the frame at its native size even if
                     // Frame_Save_Resize is set.
                     if (this.Frame_Save_Resize && this.Frame_Save_Resize_Height > 0 && this.Frame_Save_Resize_Width > 0)
                     {
-                        output = new Bitmap(this.Frame_Save_Resize_Width, this.Frame_Save_Resize_Height);
-                        Graphics gr = Graphics.FromImage(output);
+                        resized = new Bitmap(this.Frame_Save_Resize_Width, this.Frame_Save_Resize_Height);
+                        Graphics gr = Graphics.FromImage(resized);
                         try
                         {
                             gr.DrawImage(input, 0, 0, this.Frame_Save_Resize_Width, this.Frame_Save_Resize_Height);
@@ -96,17 +96,17 @@ namespace VisioForge.VideoCapture
                         {
                             if (gr != null) ((IDisposable)gr).Dispose();
                         }
-                        output2 = output;
+                        frameToSave = resized;
                     }
                     else
                     {
-                        output2 = input;
+                        frameToSave = input;
                     }
 
                     // Only JPEG uses the quality value. Every other format ignores it.
                     if (format != VFImageFormat.JPEG)
                     {
-                        output2.Save(filename, format_match);
+                        frameToSave.Save(filename, format_match);
                     }
                     else
                     {
@@ -118,15 +118,15 @@ namespace VisioForge.VideoCapture
                             // that encoder accepts values from 0 to 100.
                             EncoderParameter iep = new EncoderParameter(ie, (long)quality);
                             ieps.Param[0] = iep;
-                            output2.Save(filename, ici, ieps);
+                            frameToSave.Save(filename, ici, ieps);
                         }
                     }
                 }
                 finally
                 {
-                    // Only the resized copy is disposed here. When no resize happens, output stays
+                    // Only the resized copy is disposed here. When no resize happens, resized stays
                     // null and the cached currentFrame survives.
-                    if (output != null) ((IDisposable)output).Dispose();
+                    if (resized != null) ((IDisposable)resized).Dispose();
                 }
             }
             catch (Exception ex)

@@ -39,23 +39,23 @@ namespace VisioForge.VideoCapture
                 FindMatchingFilters(VFSpecialFilterType.SFT_AUDIO, directShowFilterNames, ref audioSourceFilters);
                 FindMatchingFilters(VFSpecialFilterType.SFT_VIDEOCOMPRESSOR, directShowFilterNames, ref videoCompressorFilters);
                 FindMatchingFilters(VFSpecialFilterType.SFT_ACM, directShowFilterNames, ref audioCompressorFilters);
-                FindMatchingFilters(VFSpecialFilterType.SFT_MP3, directShowFilterNames, ref muxFilters);
-                FindMatchingFilters(VFSpecialFilterType.SFT_EXT_AUDIO, directShowFilterNames, ref audioCaptureFilters);
-                FindMatchingFilters(VFSpecialFilterType.SFT_EXT_VIDEO, directShowFilterNames, ref videoRendererFilters);
+                FindMatchingFilters(VFSpecialFilterType.SFT_MP3, directShowFilterNames, ref mp3Filters);
+                FindMatchingFilters(VFSpecialFilterType.SFT_EXT_AUDIO, directShowFilterNames, ref extAudioFilters);
+                FindMatchingFilters(VFSpecialFilterType.SFT_EXT_VIDEO, directShowFilterNames, ref extVideoFilters);
 
                 // The DMO list is cleared and rebuilt on every call, so repeated calls do not add
                 // duplicate names.
-                deviceNames2.Clear();
+                dmoFilters.Clear();
 
                 Guid clsidDMOCategory = new Guid(CLSID.Dmo);
 
-                devices = (DirectShowLib.DsDevice[])DsDevice.GetDevicesOfCat(clsidDMOCategory);
+                devices = DsDevice.GetDevicesOfCat(clsidDMOCategory);
 
                 // One friendly name is added per DMO device, in enumeration order. An empty
                 // category gives an empty list.
                 for (num = 0; num < devices.Length; num++)
                 {
-                    deviceNames2.Add(devices[num].FriendlyName);
+                    dmoFilters.Add(devices[num].FriendlyName);
                 }
 
                 devices = null;
@@ -118,7 +118,7 @@ namespace VisioForge.VideoCapture
                         return videoSourceFilters;
 
                     case VFSpecialFilterType.SFT_MP3:
-                        return muxFilters;
+                        return mp3Filters;
 
                     case VFSpecialFilterType.SFT_ACM:
                         return audioCompressorFilters;
@@ -127,13 +127,13 @@ namespace VisioForge.VideoCapture
                         return videoCompressorFilters;
 
                     case VFSpecialFilterType.SFT_EXT_VIDEO:
-                        return videoRendererFilters;
+                        return extVideoFilters;
 
                     case VFSpecialFilterType.SFT_EXT_AUDIO:
-                        return audioCaptureFilters;
+                        return extAudioFilters;
 
                     case VFSpecialFilterType.SFT_DMO:
-                        return deviceNames2;
+                        return dmoFilters;
                 }
             }
             catch
@@ -434,11 +434,11 @@ namespace VisioForge.VideoCapture
         /// <returns>True if connected, else false.</returns>
         public bool Video_CaptureDevice_CrossBar_Connect(string inputPin, string outputPin, bool connectRelated)
         {
-            int index = crossBarOutputNames.IndexOf(outputPin);
+            int outputIndex = crossBarOutputNames.IndexOf(outputPin);
 
             try
             {
-                int ia = -1;
+                int inputIndex = -1;
 
                 // Routing cannot be changed while a capture is started. The call reports an error
                 // and changes nothing.
@@ -448,7 +448,7 @@ namespace VisioForge.VideoCapture
                     return false;
                 }
 
-                if (index == -1)
+                if (outputIndex == -1)
                 {
                     return false;
                 }
@@ -457,12 +457,12 @@ namespace VisioForge.VideoCapture
                 {
                     if (crossBarInputPins[ii].Name == inputPin)
                     {
-                        ia = ii;
+                        inputIndex = ii;
                         break;
                     }
                 }
             
-                if (ia == -1)
+                if (inputIndex == -1)
                 {
                     return false;
                 }
@@ -471,14 +471,14 @@ namespace VisioForge.VideoCapture
 
                 // The pins are routed before the pair is recorded, so a failed routing adds no
                 // entry to the connection list.
-                ConnectCrossBarPins(crossBarOutputPins[index], ia);
+                ConnectCrossBarPins(crossBarOutputPins[outputIndex], inputIndex);
 
                 pair = new VFCrossBarConnections();
 
                 // Pairs are stored as indexes into the input and output pin lists. These indexes
                 // only stay valid while those lists are unchanged.
-                pair.InPin = ia;
-                pair.OutPin = index;
+                pair.InPin = inputIndex;
+                pair.OutPin = outputIndex;
 
                 crossBarConnections.Add(pair);
 
@@ -487,38 +487,38 @@ namespace VisioForge.VideoCapture
                 // first connection stays in place.
                 if (connectRelated)
                 {
-                    String videoOutput;
-                    String videoInput;
+                    String relatedOutput;
+                    String relatedInput;
 
-                    FindRelatedPinName(inputPin, outputPin, out videoInput, out videoOutput);
+                    FindRelatedPinName(inputPin, outputPin, out relatedInput, out relatedOutput);
 
-                    index = crossBarOutputNames.IndexOf(videoOutput);
-                    if (index == -1)
+                    outputIndex = crossBarOutputNames.IndexOf(relatedOutput);
+                    if (outputIndex == -1)
                     {
                         return false;
                     }
 
-                    ia = -1;
+                    inputIndex = -1;
                     for (int i = 0; i < crossBarInputPins.Count; i++)
                     {
-                        if (videoInput == crossBarInputPins[i].Name)
+                        if (relatedInput == crossBarInputPins[i].Name)
                         {
-                            ia = i;
+                            inputIndex = i;
                             break;
                         }
                     }
 
-                    if (ia == -1)
+                    if (inputIndex == -1)
                     {
                         return false;
                     }
 
-                    ConnectCrossBarPins(crossBarOutputPins[index], ia);
+                    ConnectCrossBarPins(crossBarOutputPins[outputIndex], inputIndex);
 
                     pair = new VFCrossBarConnections();
 
-                    pair.InPin = ia;
-                    pair.OutPin = index;
+                    pair.InPin = inputIndex;
+                    pair.OutPin = outputIndex;
 
                     crossBarConnections.Add(pair);
                 }

@@ -40,9 +40,9 @@ namespace VisioForge.VideoCapture
                         return false;
                     }
 
-                    // Crossbar data is read only while Status is started. In any other state the
+                    // Crossbar data is read only while Status is Created (no live graph). Otherwise the
                     // method returns false with the lists already cleared.
-                    if (Status != Types.VFVideoCaptureStatus.started)
+                    if (Status != Types.VFVideoCaptureStatus.Created)
                     {
                         return false;
                     }
@@ -138,27 +138,27 @@ namespace VisioForge.VideoCapture
                         crossBarInputPins.Add(item2);
                     }
 
-                    for (int outputWindex = 0; outputWindex < outputsCount; outputWindex++)
+                    for (int outputIndex = 0; outputIndex < outputsCount; outputIndex++)
                     {
-                        MediaFramework.DS.VFCrossBarOutputPin item = new MediaFramework.DS.VFCrossBarOutputPin { PinIndex = outputWindex };
-                        crossbar.get_CrossbarPinInfo(false, outputWindex, out iRelated, out iPhysicalType);
+                        MediaFramework.DS.VFCrossBarOutputPin item = new MediaFramework.DS.VFCrossBarOutputPin { PinIndex = outputIndex };
+                        crossbar.get_CrossbarPinInfo(false, outputIndex, out iRelated, out iPhysicalType);
 
                         item.Name = MediaFramework.DS.DSHelper.Crossbar_GetPhysicalPinName(iPhysicalType);
                         item.RelatedPinIndex = iRelated;
-                        int outputPinIndex;
-                        crossbar.get_IsRoutedTo(outputWindex, out outputPinIndex);
-                        item.RoutedTo = outputPinIndex;
+                        int routedInputIndex;
+                        crossbar.get_IsRoutedTo(outputIndex, out routedInputIndex);
+                        item.RoutedTo = routedInputIndex;
 
                         crossBarOutputNames.Add(item.ToString());
 
                         // The name set is reset for each output, so each output's input list
                         // numbers its duplicates on its own, starting again at 2.
                         tmpnames.Clear();
-                        for (int inputWindex = 0; inputWindex < inputsCount; inputWindex++)
+                        for (int inputIndex = 0; inputIndex < inputsCount; inputIndex++)
                         {
-                            MediaFramework.DS.VFCrossBarInputPin item2 = new MediaFramework.DS.VFCrossBarInputPin { InputIndex = inputWindex };
+                            MediaFramework.DS.VFCrossBarInputPin item2 = new MediaFramework.DS.VFCrossBarInputPin { InputIndex = inputIndex };
 
-                            crossbar.get_CrossbarPinInfo(true, inputWindex, out iRelated, out iPhysicalType);
+                            crossbar.get_CrossbarPinInfo(true, inputIndex, out iRelated, out iPhysicalType);
                             item2.RelatedPinIndex = iRelated;
                             // The per-output lists use the same names as the input list, so a name
                             // listed here can be passed to Connect.
@@ -184,11 +184,11 @@ namespace VisioForge.VideoCapture
                             // CanRoute returns an HRESULT. Only 0 (S_OK) marks an input as
                             // routable to this output; any other value, S_FALSE included, leaves
                             // the input out of the list.
-                            int canRoute = crossbar.CanRoute(outputWindex, inputWindex);
+                            int canRoute = crossbar.CanRoute(outputIndex, inputIndex);
                             if (canRoute == 0)
                             {
                                 item2.Available = true;
-                                item2.InputIndex = inputWindex;
+                                item2.InputIndex = inputIndex;
                                 item.InputPins.Add(item2);
                             }
                         }
@@ -311,7 +311,7 @@ namespace VisioForge.VideoCapture
                     return;
                 }
 
-                if (Status != Types.VFVideoCaptureStatus.started)
+                if (Status != Types.VFVideoCaptureStatus.Created)
                 {
                     return;
                 }
@@ -379,7 +379,7 @@ namespace VisioForge.VideoCapture
                     return;
                 }
 
-                if (Status != Types.VFVideoCaptureStatus.started)
+                if (Status != Types.VFVideoCaptureStatus.Created)
                 {
                     return;
                 }
@@ -533,9 +533,9 @@ namespace VisioForge.VideoCapture
             try
             {
                 // The encoder filter is looked up by Video_CaptureDevice_InternalMPEGEncoder_Name
-                // together with this class ID. IntPtr.Zero passes no owner window for the dialog.
-                Guid CLSID_AVMultiplex = new Guid("{4BDDCA25-5D8D-47C4-B307-27E9979DCCAD}");
-                MediaFramework.DS.DSHelper.ShowFilterPropertyPage(IntPtr.Zero, Video_CaptureDevice_InternalMPEGEncoder_Name, CLSID_AVMultiplex, Types.VFPropertyPage.General);
+                // together with this category. IntPtr.Zero passes no owner window for the dialog.
+                Guid encoderCategory = new Guid("{4BDDCA25-5D8D-47C4-B307-27E9979DCCAD}");
+                MediaFramework.DS.DSHelper.ShowFilterPropertyPage(IntPtr.Zero, Video_CaptureDevice_InternalMPEGEncoder_Name, encoderCategory, Types.VFPropertyPage.General);
             }
             catch
             {

@@ -30,7 +30,7 @@ namespace VisioForge.VideoCapture
 			{
 				if (!string.IsNullOrEmpty(Video_CaptureDevice))
 				{
-					if (Status == VFVideoCaptureStatus.started)
+					if (Status == VFVideoCaptureStatus.Created)
 					{
 						// A temporary graph is built only when the cached source belongs to
 						// another device. Otherwise the cached TVTuner value is returned as is.
@@ -270,7 +270,7 @@ namespace VisioForge.VideoCapture
 		public void Video_Filters_Add(string name)
 		{
 			// Duplicate names are not checked and are stored again.
-			deviceNames.Add(name);
+			videoFilterNames.Add(name);
 		}
 
 		/// <summary>
@@ -278,7 +278,7 @@ namespace VisioForge.VideoCapture
 		/// </summary>
 		public void Video_Filters_Clear()
 		{
-			deviceNames.Clear();
+			videoFilterNames.Clear();
 		}
 
 		/// <summary>
@@ -288,9 +288,9 @@ namespace VisioForge.VideoCapture
 		{
 			// Remove drops only the first match, so a name added twice still remains once
 			// afterwards.
-			if (deviceNames.IndexOf(name) != -1)
+			if (videoFilterNames.IndexOf(name) != -1)
 			{
-				deviceNames.Remove(name);
+				videoFilterNames.Remove(name);
 
 				return true;
 			}
@@ -305,8 +305,8 @@ namespace VisioForge.VideoCapture
 		/// </summary>
 		public void Video_Renderer_Deinterlace_Modes_Fill()
 		{
-			IFilterGraph2 gc = null;
-			IBaseFilter baseEVR = null;
+			IFilterGraph2 graph = null;
+			IBaseFilter vmr9Filter = null;
 			IVMRDeinterlaceControl9 vmrDeinterlaceControl = null;
 			IVMRFilterConfig9 vmrFilterConfig = null;
 			VMR9VideoDesc videoDesc = new VMR9VideoDesc();
@@ -322,19 +322,19 @@ namespace VisioForge.VideoCapture
 			{
 				// The list is cleared first, so any early return leaves it empty rather than
 				// holding stale modes.
-				profileFiles.Clear();
+				deinterlaceModes.Clear();
 
 				if (Video_Renderer == VFVideoRenderer.VideoMixingRenderer9)
 				{
-					Guid clsidEVR = new Guid(Video_Renderers.VMR9_Clsid);
+					Guid clsidVMR9 = new Guid(Video_Renderers.VMR9_Clsid);
 
-					gc = (IFilterGraph2)new FilterGraph();
-					baseEVR = MediaFramework.DS.FilterGraphTools.AddFilterFromClsid(gc, clsidEVR, Video_Renderers.EVR_Name);
+					graph = (IFilterGraph2)new FilterGraph();
+					vmr9Filter = MediaFramework.DS.FilterGraphTools.AddFilterFromClsid(graph, clsidVMR9, Video_Renderers.EVR_Name);
 
-					if (baseEVR == null)
+					if (vmr9Filter == null)
 						return;
 
-					vmrFilterConfig = baseEVR as IVMRFilterConfig9;
+					vmrFilterConfig = vmr9Filter as IVMRFilterConfig9;
 
 					if (vmrFilterConfig == null)
 						return;
@@ -342,7 +342,7 @@ namespace VisioForge.VideoCapture
 					vmrFilterConfig.SetRenderingMode(VMR9Mode.Windowless);
 					vmrFilterConfig.SetNumberOfStreams(1);
 
-					vmrDeinterlaceControl = baseEVR as IVMRDeinterlaceControl9;
+					vmrDeinterlaceControl = vmr9Filter as IVMRDeinterlaceControl9;
 
 					if (vmrDeinterlaceControl != null)
 					{
@@ -382,7 +382,7 @@ namespace VisioForge.VideoCapture
 				}
 				else
 				{
-					profileFiles.Clear();
+					deinterlaceModes.Clear();
 					return;
 				}
 
@@ -398,17 +398,17 @@ namespace VisioForge.VideoCapture
 
 						// Different modes can report the same technology, so each name is added
 						// only once.
-						if (profileFiles.IndexOf(s) == -1)
+						if (deinterlaceModes.IndexOf(s) == -1)
 						{
-							profileFiles.Add(s);
+							deinterlaceModes.Add(s);
 						}
 					}
 				}
 			}
 			finally
 			{
-				DSHelper.ReleaseCOM(baseEVR);
-				DSHelper.ReleaseCOM(gc);
+				DSHelper.ReleaseCOM(vmr9Filter);
+				DSHelper.ReleaseCOM(graph);
 			}
 		}
 
@@ -417,7 +417,7 @@ namespace VisioForge.VideoCapture
 		/// </summary>
 		public List<string> Video_Renderer_Deinterlace_Modes()
 		{
-			return profileFiles;
+			return deinterlaceModes;
 		}
 
 		#endregion

@@ -19,7 +19,7 @@ namespace VisioForge.VideoCapture
         /// Capture mode value used for screen capture, which forces frame format and reads the
         /// video size back from the encoder.
         /// </summary>
-        private const VFVideoCaptureMode ScreenCaptureMode = (VFVideoCaptureMode)4;
+        private const VFVideoCaptureMode ScreenCaptureMode = VFVideoCaptureMode.ScreenCapture;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void CreateAviEncoder()
@@ -141,7 +141,7 @@ namespace VisioForge.VideoCapture
         /// releases it, then builds into the output graph.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void BuildGraph()
+        private void BuildCustomEncoderWithAudio()
         {
             // The audio pin is released right after connecting, so this must run only once per
             // pin.
@@ -218,7 +218,7 @@ namespace VisioForge.VideoCapture
         /// before building so the build includes the audio stream.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ApplyForcedVideoSize()
+        private void BuildDvEncoderWithAudio()
         {
             ConnectDvAudioIn(dvEncoder, audioGraph, audioInPin);
             BuildDvEncoder(dvEncoder, audioGraph);

@@ -273,7 +273,7 @@ namespace VisioForge.VideoCapture
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void DoNothing2()
+		private void InitBdaSource()
 		{
 		}
 

@@ -216,8 +216,8 @@ namespace VisioForge.VideoCapture
             // below.
             this.videoEffects.Motion_Update();
 
-            this.videoEffects.FrameRate = this.chromaKeyContrastHigh;
-            this.videoEffects.Rotation = this.chromaKeyContrastLow;
+            this.videoEffects.ChromaContrastHigh = this.chromaKeyContrastHigh;
+            this.videoEffects.ChromaContrastLow = this.chromaKeyContrastLow;
             this.videoEffects.ChromaKeyColor = this.chromaKeyColor;
 
             this.videoEffects.ChromaKeyImageFilename = this.ChromaKey_ImageFilename;
@@ -255,17 +255,17 @@ namespace VisioForge.VideoCapture
         {
             // Each name is matched against the enumerated devices, so the filters are chained in
             // list order. A name with no match is skipped silently.
-            for (int i = 0; i < deviceNames.Count; i++)
+            for (int i = 0; i < videoFilterNames.Count; i++)
             {
-                DsDevice[] capdevices = filterDevices;
+                DsDevice[] devices = filterDevices;
 
-                for (int j = 0; j < capdevices.Length; j++)
+                for (int j = 0; j < devices.Length; j++)
                 {
-                    DsDevice capdevice = capdevices[j];
+                    DsDevice device = devices[j];
 
                     // Names are compared after trimming surrounding whitespace, and the comparison
                     // is case-sensitive.
-                    if (capdevice.Name.Trim() != deviceNames[i].Trim())
+                    if (device.Name.Trim() != videoFilterNames[i].Trim())
                     {
                         continue;
                     }
@@ -273,7 +273,7 @@ namespace VisioForge.VideoCapture
                     IBaseFilter filter;
                     // The graph name embeds the device name so that several added filters have
                     // distinct names.
-                    this.filterGraph.AddSourceFilterForMoniker(capdevice.Mon, null, Resources.Resources.Filter__ + "{05AAF398-8C39-4ba0-A247-155E6BA68D3F}" + Resources.Resources.___ + deviceNames[i], out filter);
+                    this.filterGraph.AddSourceFilterForMoniker(device.Mon, null, Resources.Resources.Filter__ + "{05AAF398-8C39-4ba0-A247-155E6BA68D3F}" + Resources.Resources.___ + videoFilterNames[i], out filter);
 
                     if (filter == null)
                     {
@@ -283,9 +283,9 @@ namespace VisioForge.VideoCapture
                         break;
                     }
 
-                    IPin filterin = DirectShowLib.DsFindPin.ByDirection(filter, PinDirection.Input, 0);
+                    IPin inputPin = DirectShowLib.DsFindPin.ByDirection(filter, PinDirection.Input, 0);
 
-                    if (filterin == null)
+                    if (inputPin == null)
                     {
                         RaiseOnError(Resources.Resources.Unable_to_get_3rd_party_DirectShow_filter_input_pin);
                         break;
@@ -294,14 +294,14 @@ namespace VisioForge.VideoCapture
                     // The filter becomes part of the chain only when Connect returns zero. Its
                     // output pin then replaces capturePin and may be null, which affects every
                     // later stage.
-                    int result = this.filterGraph.Connect(this.capturePin, filterin);
+                    int hr = this.filterGraph.Connect(this.capturePin, inputPin);
 
-                    if (result == 0)
+                    if (hr == 0)
                     {
                         DSHelper.ReleaseCOM(this.capturePin);
                         this.capturePin = null;
 
-                        DSHelper.ReleaseCOM(filterin);
+                        DSHelper.ReleaseCOM(inputPin);
 
                         this.capturePin = DirectShowLib.DsFindPin.ByDirection(filter, PinDirection.Output, 0);
 
@@ -313,7 +313,7 @@ namespace VisioForge.VideoCapture
                     else
                     {
                         RaiseOnError(Resources.Resources.Unable_to_connect_3rd_party_DirectShow_filter);
-                        DSHelper.ReleaseCOM(filterin);
+                        DSHelper.ReleaseCOM(inputPin);
                     }
 
                     // Only the first device matching a name is used.

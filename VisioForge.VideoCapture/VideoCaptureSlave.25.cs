@@ -19,7 +19,7 @@ namespace VisioForge.VideoCapture
         /// </summary>
         private void BuildAndRunGraph()
         { 
-            string text = null;
+            string graphPath = null;
              
             try
             { 
@@ -127,7 +127,7 @@ namespace VisioForge.VideoCapture
                 } 
                 else if (Mode == VFVideoCaptureMode.BDA_Capture || Mode == VFVideoCaptureMode.BDA_Preview)
                 { 
-                    DoNothing2();
+                    InitBdaSource();
                 } 
                  
                 // Video processing is skipped in both audio modes. Stream PIP, effects, resize or
@@ -186,7 +186,7 @@ namespace VisioForge.VideoCapture
                             if (Debug_Mode)
                                 Log(Resources.Resources.Adding_audio_source);
                             
-                            BuildCaptureSource();
+                            BuildAudioSource();
                             
                             if (audioInputs.Count > 0)
                             { 
@@ -229,7 +229,7 @@ namespace VisioForge.VideoCapture
                     }
                 } 
                 
-                int num = 0;
+                int hr = 0;
 
                 // For streaming, an infinite tee goes after the video pin. Output 1 feeds the
                 // network encoder, and later outputs feed capture and preview.
@@ -257,10 +257,10 @@ namespace VisioForge.VideoCapture
                         videoInfTee.Name = Resources.Resources.SVC_VideoInfTee;
                         videoInfTee.Init(filterGraph);
                          
-                        num = videoInfTee.ConnectIn(filterGraph, capturePin);
+                        hr = videoInfTee.ConnectIn(filterGraph, capturePin);
                         // A failed tee connection is only logged, and the build goes on with the
                         // tee's output pin.
-                        if (num != 0)
+                        if (hr != 0)
                         {
                             Log(Resources.Resources.Unable_to_connect_VideoOutput_pin_to_VideoInfTee_input__NS);
                         }
@@ -279,9 +279,9 @@ namespace VisioForge.VideoCapture
                         previewTee.Name = Resources.Resources.SVC_AudioInfTee;
                         previewTee.Init(filterGraph);
                         
-                        num = previewTee.ConnectIn(filterGraph, audioInPin);
+                        hr = previewTee.ConnectIn(filterGraph, audioInPin);
                         
-                        if (num != 0)
+                        if (hr != 0)
                         { 
                             Log(Resources.Resources.SVCUTCN);
                         } 
@@ -388,11 +388,11 @@ namespace VisioForge.VideoCapture
 
                             videoSmartTee.Init(filterGraph);
                              
-                            num = videoSmartTee.ConnectIn(filterGraph, capturePin);
+                            hr = videoSmartTee.ConnectIn(filterGraph, capturePin);
 
                             // If the smart tee does not connect, capturePin is kept as it was and
                             // previewPin is not taken from the tee.
-                            if (num != 0)
+                            if (hr != 0)
                             {
                                 Log(Resources.Resources.SVC_SmartTeeError);
                             }
@@ -410,7 +410,7 @@ namespace VisioForge.VideoCapture
 
                     // The capture pin moves to the smart tee's capture output only when the tee took
                     // it; otherwise it stays the device pin.
-                    if (Output_Format != VFVideoCaptureOutputFormat.DirectCapture_DV && Output_Format != VFVideoCaptureOutputFormat.DirectCapture_MPEG && Network_Streaming_Enabled == false && num == 0)
+                    if (Output_Format != VFVideoCaptureOutputFormat.DirectCapture_DV && Output_Format != VFVideoCaptureOutputFormat.DirectCapture_MPEG && Network_Streaming_Enabled == false && hr == 0)
                     { 
                         DSHelper.ReleaseCOM(capturePin);
                         capturePin = null;
@@ -484,7 +484,7 @@ namespace VisioForge.VideoCapture
                                 InitializeBridgeSource();
                             } 
                             
-                            FindAudioOutputPin();
+                            FindBridgeAudioOutputPin();
                         } 
                     }
                 } 
@@ -551,7 +551,7 @@ namespace VisioForge.VideoCapture
                                 ConnectAudioInputs();
                                 break;
                             case VFVideoCaptureOutputFormat.Custom:
-                                BuildGraph();
+                                BuildCustomEncoderWithAudio();
                                 break;
                             case VFVideoCaptureOutputFormat.MP3:
                                 CreateLameAudioEncoder(true);
@@ -563,7 +563,7 @@ namespace VisioForge.VideoCapture
                                 CreateAcmAudioEncoder();
                                 break;
                             case VFVideoCaptureOutputFormat.DV:
-                                ApplyForcedVideoSize();
+                                BuildDvEncoderWithAudio();
                                 break;
                             case VFVideoCaptureOutputFormat.FFMPEG:
                                 ConnectEncoderInput();
@@ -773,12 +773,12 @@ namespace VisioForge.VideoCapture
                     { 
                         // Snapshot of the graph after it starts running. Failures are ignored
                         // because the graph is already running.
-                        text = System.IO.Path.Combine(Debug_Dir, "graph_run.grf".Replace("__", "_"));
+                        graphPath = System.IO.Path.Combine(Debug_Dir, "graph_run.grf".Replace("__", "_"));
                          
-                        FilterGraphTools.SaveGraphFile(filterGraph, text);
+                        FilterGraphTools.SaveGraphFile(filterGraph, graphPath);
 
-                        text = System.IO.Path.Combine(Debug_Dir, "graph_run.txt".Replace("__", "_"));
-                        FilterGraphTools.SaveGraphAsText(filterGraph, text);
+                        graphPath = System.IO.Path.Combine(Debug_Dir, "graph_run.txt".Replace("__", "_"));
+                        FilterGraphTools.SaveGraphAsText(filterGraph, graphPath);
                     } 
                 } 
                 catch

@@ -22,9 +22,9 @@ namespace VisioForge.VideoCapture
 
             try
             {
-                // Runs before any filter or interface is released, while sourceGraph is still
+                // Runs before any filter or interface is released, while eventWorker is still
                 // intact.
-                FilterGraphTools.SaveROTEnd(sourceGraph);
+                FilterGraphTools.SaveROTEnd(eventWorker);
             }
             catch
             {
@@ -196,7 +196,7 @@ namespace VisioForge.VideoCapture
             {
                 if (audioSource != null)
                 {
-                    ((DSBaseFilter)audioSource).Clear();
+                    audioSource.Clear();
                     ((DSSimpleBaseFilter)audioSource).Dispose();
                     audioSource = null;
                 }
@@ -366,7 +366,7 @@ namespace VisioForge.VideoCapture
             {
                 if (streamEncoder != null)
                 {
-                    ((DSBaseFilter)streamEncoder).Clear();
+                    streamEncoder.Clear();
                     ((DSSimpleBaseFilter)streamEncoder).Dispose();
                     streamEncoder = null;
                 }
@@ -449,7 +449,7 @@ namespace VisioForge.VideoCapture
             {
                 if (outputSink != null)
                 {
-                    ((DSBaseFilter)outputSink).Clear();
+                    outputSink.Clear();
                     ((DSSimpleBaseFilter)outputSink).Dispose();
                     outputSink = null;
                 }
@@ -475,7 +475,7 @@ namespace VisioForge.VideoCapture
             {
                 if (videoProcessor != null)
                 {
-                    ((DSBaseFilter)videoProcessor).Clear();
+                    videoProcessor.Clear();
                     videoProcessor.Dispose();
                     videoProcessor = null;
                 }

@@ -13,7 +13,7 @@ namespace VisioForge.VideoCapture
 	public sealed partial class VideoCaptureSlave : IDisposable
 	{
 		/// <summary>
-		/// Load DirectShow filter list.
+		/// Load device profiles.
 		/// </summary>
 		[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
 		private void LoadDeviceProfiles()
@@ -34,7 +34,7 @@ namespace VisioForge.VideoCapture
 				XmlNode node2;
 				XmlNode node3;
 
-				DSConnection tempItem;
+				DSConnection connection;
 
 				// Each child of <profiles> becomes one profile. A node without attributes, such as
 				// a comment, is skipped.
@@ -113,7 +113,7 @@ namespace VisioForge.VideoCapture
 							node3 = node2.ChildNodes[j];
 							if (node3.Attributes != null)
 							{
-								tempItem = new DSConnection
+								connection = new DSConnection
 								{
 									SrcFilter = node3.Attributes["src_filter"].Value,
 									SrcPin = node3.Attributes["src_pin"].Value,
@@ -121,7 +121,7 @@ namespace VisioForge.VideoCapture
 									DestPin = node3.Attributes["dest_pin"].Value
 								};
 
-								profile.ConnectionsEnc.Add(tempItem);
+								profile.ConnectionsEnc.Add(connection);
 							}
 						}
 					}
@@ -134,7 +134,7 @@ namespace VisioForge.VideoCapture
 							node3 = node2.ChildNodes[j];
 							if (node3.Attributes != null)
 							{
-								tempItem = new DSConnection
+								connection = new DSConnection
 								{
 									SrcFilter = node3.Attributes["src_filter"].Value,
 									SrcPin = node3.Attributes["src_pin"].Value,
@@ -142,7 +142,7 @@ namespace VisioForge.VideoCapture
 									DestPin = node3.Attributes["dest_pin"].Value
 								};
 
-								profile.ConnectionsSrc.Add(tempItem);
+								profile.ConnectionsSrc.Add(connection);
 							}
 						}
 					}
@@ -206,20 +206,20 @@ namespace VisioForge.VideoCapture
 
 			for (int i = 0; i < names.Count; i++)
 			{
-				var tempItem = new DSWMV8Profile
+				var profile = new DSWMV8Profile
 				{
 					Name = names[i],
 					Description = descriptions[i]
 				};
 
-				WmvProfiles.Add(tempItem);
+				WmvProfiles.Add(profile);
 			}
 
 			if (WmvProfiles.Count > 0)
 			{
 				// Each GUID is bound to a position in the list returned by WMV8Profiles, so
-				// reordering that list silently gives profiles different IDs. Assigning the first
-				// ID needs at least 27 entries.
+				// reordering that list silently gives profiles different IDs. Assigning the
+				// IDs needs at least 27 entries.
 				WmvProfiles[0].ID = new Guid("c7941056-8e0b-4a6b-b26c-ecda54a8db98");
 				WmvProfiles[1].ID = new Guid("73358c2d-e2f2-4919-b434-5787e5adb1ca");
 				WmvProfiles[2].ID = new Guid("cc005786-61d4-4cfc-9d17-e114ea81a092");

@@ -362,10 +362,10 @@ namespace VisioForge.VideoCapture
             // what is already gone.
             try
             {
-                if (sourceGraph != null)
+                if (eventWorker != null)
                 {
-                    sourceGraph.Dispose();
-                    sourceGraph = null;
+                    eventWorker.Dispose();
+                    eventWorker = null;
                 }
             }
             catch

@@ -195,9 +195,9 @@ namespace VisioForge.VideoCapture
         /// <returns>True if success; otherwise False is returned.</returns>
         public bool OSD_Layers_Draw_ImageFromFile(int id, string filename, int left, int top, bool useColorKey, Color colorKey)
         {
-            // Zero source and destination sizes tell DrawImage2 to draw the whole image at its own
+            // Zero source and destination sizes tell DrawImageToLayer to draw the whole image at its own
             // size.
-            return DrawImage2(id, filename, 0, 0, 0, 0, left, top, 0, 0, useColorKey, colorKey);
+            return DrawImageToLayer(id, filename, 0, 0, 0, 0, left, top, 0, 0, useColorKey, colorKey);
         }
 
         /// <summary>
@@ -218,10 +218,10 @@ namespace VisioForge.VideoCapture
         /// <returns>True if success; otherwise False is returned.</returns>
         public bool OSD_Layers_Draw_ImageFromFileEx(int id, string filename, int srcLeft, int srcTop, int srcWidth, int srcHeight, int destLeft, int destTop, int destWidth, int destHeight, bool useColorKey, Color colorKey)
         {
-            return DrawImage2(id, filename, srcLeft, srcTop, srcWidth, srcHeight, destLeft, destTop, destWidth, destHeight, useColorKey, colorKey);
+            return DrawImageToLayer(id, filename, srcLeft, srcTop, srcWidth, srcHeight, destLeft, destTop, destWidth, destHeight, useColorKey, colorKey);
         }
 
-        private bool DrawImage2(int id, string filename, int srcLeft, int srcTop, int srcWidth, int srcHeight, int destLeft, int destTop, int destWidth, int destHeight, bool useColorKey, Color colorKey)
+        private bool DrawImageToLayer(int id, string filename, int srcLeft, int srcTop, int srcWidth, int srcHeight, int destLeft, int destTop, int destWidth, int destHeight, bool useColorKey, Color colorKey)
         {
             Rectangle r;
             try
@@ -341,7 +341,7 @@ namespace VisioForge.VideoCapture
                 VFOSDLayer layer = osdLayers[id];
                 // The layer's own bitmap is returned, not a copy; drawing on the layer later
                 // changes what the caller holds.
-                bitmap = (Bitmap)layer.Bitmap;
+                bitmap = layer.Bitmap;
 
                 return true;
             }

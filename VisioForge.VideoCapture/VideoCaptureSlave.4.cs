@@ -61,26 +61,26 @@ namespace VisioForge.VideoCapture
                                 pip.dsDevice.Name = pip.Name;
 
                                 // initialize new device
-                                (pip.dsDevice as DSVideoCaptureSource).DevicesProfiles = deviceProfiles;
-                                (pip.dsDevice as DSVideoCaptureSource).VideoCaptureMode = false;
+                                pip.dsDevice.DevicesProfiles = deviceProfiles;
+                                pip.dsDevice.VideoCaptureMode = false;
                                 pip.dsDevice.DirectStreamDV = false;
-                                (pip.dsDevice as DSVideoCaptureSource).DirectStreamMPEG = false;
+                                pip.dsDevice.DirectStreamMPEG = false;
 
-                                (pip.dsDevice as DSVideoCaptureSource).Filename = string.Empty;
-                                (pip.dsDevice as DSVideoCaptureSource).DVDecVideoRes = DV_Decoder_Video_Resolution;
+                                pip.dsDevice.Filename = string.Empty;
+                                pip.dsDevice.DVDecVideoRes = DV_Decoder_Video_Resolution;
 
                                 pip.dsDevice.InternalMPEGEncoder = string.Empty;
                                 pip.dsDevice.MPEGAudioDecoder = MPEG_Audio_Decoder;
-                                (pip.dsDevice as DSVideoCaptureSource).MPEGVideoDecoder = MPEG_Video_Decoder;
+                                pip.dsDevice.MPEGVideoDecoder = MPEG_Video_Decoder;
 
                                 // connect new device to the all-in-one component
                                 // and Fill VideoCaps,AudioCaps,TVFormatsList
-                                if ((pip.dsDevice as DSVideoCaptureSource).Init(filterGraph, captureGraphBuilder, out crossbar))
+                                if (pip.dsDevice.Init(filterGraph, captureGraphBuilder, out crossbar))
                                 {
                                     if (pip.dsDevice.InitDeviceSimple(filterGraph))
                                     {
                                         // apply video format
-                                        (pip.dsDevice as DSVideoCaptureSource).VideoFormat(pip.Format, pip.UseBestFormat, pip.FrameRate);
+                                        pip.dsDevice.VideoFormat(pip.Format, pip.UseBestFormat, pip.FrameRate);
                                     }
                                     else
                                     {
@@ -119,7 +119,7 @@ namespace VisioForge.VideoCapture
                                     }
                                 }
 
-                                if ((pip.dsDevice as DSVideoCaptureSource).dsVideoOutputPin == null)
+                                if (pip.dsDevice.dsVideoOutputPin == null)
                                 {
                                     pip.dsDevice.FindVideoOutputPin();
                                 }
@@ -187,11 +187,10 @@ namespace VisioForge.VideoCapture
                 mydev.FrameRate = frameRate;
 
                 mydev.UseBestFormat = useBestFormat;
-                VFPIP pip = mydev;
 
                 // Duplicate names are allowed. Delete and SetPosition act only on the first entry
                 // with a matching name.
-                pipDevices.Add(pip);
+                pipDevices.Add(mydev);
 
                 return true;
             }
@@ -237,13 +236,11 @@ namespace VisioForge.VideoCapture
                 mydev.FrameRate = frameRate;
                 mydev.UseBestFormat = useBestFormat;
 
-                VFPIP pip = mydev;
-
                 // The crossbar is loaded now, so the connections are ready when InitPipDevices
                 // routes them.
-                TryLoadCrossbar(pip.Name, pip.Crossbar, pip.CrossbarOutputs, pip.CrossbarInputs, pip.CrossbarConnections);
+                TryLoadCrossbar(mydev.Name, mydev.Crossbar, mydev.CrossbarOutputs, mydev.CrossbarInputs, mydev.CrossbarConnections);
 
-                pipDevices.Add(pip);
+                pipDevices.Add(mydev);
 
                 return true;
             }
@@ -305,13 +302,13 @@ namespace VisioForge.VideoCapture
         public bool PIP_Devices_GetCrossbar(string deviceName)
         {
             List<VFCrossBarOutputPin> crossbarOutputs = new List<VFCrossBarOutputPin>();
-            List<string> crossbar = new List<string>();
+            List<string> crossbarOutputNames = new List<string>();
             List<VFCrossBarInputPin> crossbarInputs = new List<VFCrossBarInputPin>();
             List<VFCrossBarConnections> crossbarConnections = new List<VFCrossBarConnections>();
-            bool result = TryLoadCrossbar(deviceName, crossbarOutputs, crossbar, crossbarInputs, crossbarConnections);
+            bool result = TryLoadCrossbar(deviceName, crossbarOutputs, crossbarOutputNames, crossbarInputs, crossbarConnections);
             // If no matching output is found, the method returns early and the input names from an
             // earlier call are kept.
-            int iOutput = crossbar.IndexOf("Video Decoder Video Output");
+            int iOutput = crossbarOutputNames.IndexOf("Video Decoder Video Output");
             int n;
 
             if (iOutput == -1)
@@ -329,7 +326,7 @@ namespace VisioForge.VideoCapture
             }
 
             crossbarOutputs.Clear();
-            crossbar.Clear();
+            crossbarOutputNames.Clear();
             crossbarInputs.Clear();
             crossbarConnections.Clear();
 
@@ -573,8 +570,7 @@ namespace VisioForge.VideoCapture
                 rect.Right = (uint)(left + width);
                 rect.Bottom = (uint)(top + height);
 
-                VFRect pos = rect;
-                dsMainScreen.ForcedRect = pos;
+                dsMainScreen.ForcedRect = rect;
 
                 if (pipDevices.Count > 0)
                 {

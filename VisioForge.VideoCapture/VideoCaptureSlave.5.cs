@@ -24,8 +24,8 @@ namespace VisioForge.VideoCapture
                 // With no PIP sources nothing is done at all, not even for the main stream.
                 if (this.pipDevices.Count > 0)
                 {
-					// PIP mixing needs the VMR9 mixer interfaces. Any other renderer only shows an
-					// overlay message and returns without placing anything.
+					// PIP mixing needs the VMR9 mixer interfaces. Any other renderer only reports an
+					// error and returns without placing anything.
 					if (this.Video_Renderer != VFVideoRenderer.VMR9)
 					{
 						this.Overlay(Language.LIB_VIDCAP_PIP_EVR_REQUIRED);
@@ -35,7 +35,7 @@ namespace VisioForge.VideoCapture
 					else
 					{
 						VFPIP pip;
-						NormalizedRect FullSizeRect;
+						NormalizedRect outputRect;
 						DsRect dsMainScreenRect = new DsRect();
                         IVMRWindowlessControl9 windowlessCtrl;
 						IVMRMixerControl9 mixer;
@@ -179,24 +179,24 @@ namespace VisioForge.VideoCapture
                             // Aspect ratio is kept only when the source size is known and
                             // stretching is off; otherwise the whole cell is used and the picture
                             // is scaled to fill it.
-                            DsRect letterbox = (DsRect)DSHelper.GetLetterboxCoordinates(width, height, (int)this.captureSource.VideoInWidth, (int)this.captureSource.VideoInHeight);
+                            DsRect letterbox = DSHelper.GetLetterboxCoordinates(width, height, this.captureSource.VideoInWidth, this.captureSource.VideoInHeight);
 
                             // The letterbox rectangle is relative to the cell, so the cell's
                             // Left/Top is added back before normalizing. Example: for a 1920x1080
                             // screen, the left half is 960 wide; a 4:3 source is centred inside it
                             // and the result is divided by the full screen size to give the 0..1
                             // mixer coordinates.
-                            FullSizeRect.left = (float)(dsMainScreenRect.Left + letterbox.Left) / (float)(this.dsMainScreen.Width);
-                            FullSizeRect.top = (float)(dsMainScreenRect.Top + letterbox.Top) / (float)(this.dsMainScreen.Height);
-                            FullSizeRect.right = (float)(dsMainScreenRect.Left + letterbox.Right) / (float)(this.dsMainScreen.Width);
-                            FullSizeRect.bottom = (float)(dsMainScreenRect.Top + letterbox.Bottom) / (float)(this.dsMainScreen.Height);
+                            outputRect.left = (float)(dsMainScreenRect.Left + letterbox.Left) / (float)(this.dsMainScreen.Width);
+                            outputRect.top = (float)(dsMainScreenRect.Top + letterbox.Top) / (float)(this.dsMainScreen.Height);
+                            outputRect.right = (float)(dsMainScreenRect.Left + letterbox.Right) / (float)(this.dsMainScreen.Width);
+                            outputRect.bottom = (float)(dsMainScreenRect.Top + letterbox.Bottom) / (float)(this.dsMainScreen.Height);
                         }
                         else
                         {
-                            FullSizeRect.left = (float)dsMainScreenRect.Left / (float)(this.dsMainScreen.Width);
-                            FullSizeRect.top = (float)dsMainScreenRect.Top / (float)(this.dsMainScreen.Height);
-                            FullSizeRect.right = (float)(dsMainScreenRect.Right) / (float)(this.dsMainScreen.Width);
-                            FullSizeRect.bottom = (float)(dsMainScreenRect.Bottom) / (float)(this.dsMainScreen.Height);
+                            outputRect.left = (float)dsMainScreenRect.Left / (float)(this.dsMainScreen.Width);
+                            outputRect.top = (float)dsMainScreenRect.Top / (float)(this.dsMainScreen.Height);
+                            outputRect.right = (float)(dsMainScreenRect.Right) / (float)(this.dsMainScreen.Width);
+                            outputRect.bottom = (float)(dsMainScreenRect.Bottom) / (float)(this.dsMainScreen.Height);
                         }
 
 						// In split layouts VMR9 aspect correction is turned off, because each
@@ -223,7 +223,7 @@ namespace VisioForge.VideoCapture
 						// Stream 0 is the main capture source. Each PIP source at pipDevices[i]
 						// goes to mixer stream i + 1, so list order decides which input lands in
 						// which cell.
-						mixer.SetOutputRect(0, ref FullSizeRect);
+						mixer.SetOutputRect(0, ref outputRect);
 
 						// set pips
 
@@ -431,22 +431,22 @@ namespace VisioForge.VideoCapture
 									width = (dsMainScreenRect.Right - dsMainScreenRect.Left);
 									height = (dsMainScreenRect.Bottom - dsMainScreenRect.Top);
 
-									DsRect letterbox = (DsRect)DSHelper.GetLetterboxCoordinates(width, height, (int)pip.dsDevice.VideoInWidth, (int)pip.dsDevice.VideoInHeight);
+									DsRect letterbox = DSHelper.GetLetterboxCoordinates(width, height, pip.dsDevice.VideoInWidth, pip.dsDevice.VideoInHeight);
 
-									FullSizeRect.left = (float)(dsMainScreenRect.Left + letterbox.Left) / (float)(this.dsMainScreen.Width);
-									FullSizeRect.top = (float)(dsMainScreenRect.Top + letterbox.Top) / (float)(this.dsMainScreen.Height);
-									FullSizeRect.right = (float)(dsMainScreenRect.Left + letterbox.Right) / (float)(this.dsMainScreen.Width);
-									FullSizeRect.bottom = (float)(dsMainScreenRect.Top + letterbox.Bottom) / (float)(this.dsMainScreen.Height);
+									outputRect.left = (float)(dsMainScreenRect.Left + letterbox.Left) / (float)(this.dsMainScreen.Width);
+									outputRect.top = (float)(dsMainScreenRect.Top + letterbox.Top) / (float)(this.dsMainScreen.Height);
+									outputRect.right = (float)(dsMainScreenRect.Left + letterbox.Right) / (float)(this.dsMainScreen.Width);
+									outputRect.bottom = (float)(dsMainScreenRect.Top + letterbox.Bottom) / (float)(this.dsMainScreen.Height);
 								}
 								else
 								{
-									FullSizeRect.left = (float)dsMainScreenRect.Left / (float)(this.dsMainScreen.Width);
-									FullSizeRect.top = (float)dsMainScreenRect.Top / (float)(this.dsMainScreen.Height);
-									FullSizeRect.right = (float)(dsMainScreenRect.Right) / (float)(this.dsMainScreen.Width);
-									FullSizeRect.bottom = (float)(dsMainScreenRect.Bottom) / (float)(this.dsMainScreen.Height);
+									outputRect.left = (float)dsMainScreenRect.Left / (float)(this.dsMainScreen.Width);
+									outputRect.top = (float)dsMainScreenRect.Top / (float)(this.dsMainScreen.Height);
+									outputRect.right = (float)(dsMainScreenRect.Right) / (float)(this.dsMainScreen.Width);
+									outputRect.bottom = (float)(dsMainScreenRect.Bottom) / (float)(this.dsMainScreen.Height);
 								}
 
-								mixer.SetOutputRect(i + 1, ref FullSizeRect);
+								mixer.SetOutputRect(i + 1, ref outputRect);
 							}
 							catch
 							{
@@ -500,13 +500,13 @@ namespace VisioForge.VideoCapture
 				VFPIP pip = null;
 
 				// check PIP lists
-				foreach (VFPIP pip2 in this.pipDevices)
+				foreach (VFPIP candidate in this.pipDevices)
 				{
-					if (pip2 != null)
+					if (candidate != null)
 					{
-						if (pip2.Name == deviceName)
+						if (candidate.Name == deviceName)
 						{
-							pip = pip2;
+							pip = candidate;
 
 							break;
 						}
@@ -601,9 +601,8 @@ namespace VisioForge.VideoCapture
 				{
                     if (item.Name == deviceName)
                     {
-                        // This assumes every PIP's dsDevice is a DSVideoCaptureSource; the cast
-                        // throws if it is not, and this method has no catch.
-                        return ((VisioForge.MediaFramework.Classes.DSVideoCaptureSource)(item.dsDevice)).VideoAdjust_GetValue(adjustType, out value, out auto);
+                        // A null dsDevice throws here, and this method has no catch.
+                        return item.dsDevice.VideoAdjust_GetValue(adjustType, out value, out auto);
                     }
 				}
 			}

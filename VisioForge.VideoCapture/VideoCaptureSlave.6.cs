@@ -349,7 +349,7 @@ namespace VisioForge.VideoCapture
 		/// from one handler stops the rest and propagates to the caller.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void RaiseTvTunerTuneChannels(TVTunerTuneChannelsEventArgs o)
+		private void RaiseTvTunerTuneChannels(TVTunerTuneChannelsEventArgs e)
 		{
 			// Copy the field once. A concurrent unsubscribe can set it to null between a check and
 			// the call, and the local copy keeps the invoke from hitting null. A handler removed
@@ -357,7 +357,7 @@ namespace VisioForge.VideoCapture
 			EventHandler<TVTunerTuneChannelsEventArgs> handler = this.tunerChannelsHandler;
 			if (handler != null)
 			{
-				handler.Invoke(this, o);
+				handler.Invoke(this, e);
 			}
 		}
 

@@ -11,7 +11,7 @@ namespace VisioForge.VideoCapture
         /// </summary>
         public int IP_Camera_Height
         {
-            // Every accessor in this class is marked NoInlining, so each get and set runs as a
+            // Every accessor in this file is marked NoInlining, so each get and set runs as a
             // real method call instead of being folded into the caller by the JIT.
             [MethodImpl(MethodImplOptions.NoInlining)]
             get

@@ -188,7 +188,7 @@ namespace VisioForge.VideoCapture
         private List<string> directShowFilterNames;
         private List<VFVideoEffect> effectList;
 
-        private VFEventWorker sourceGraph = null;
+        private VFEventWorker eventWorker = null;
 
         /// <summary>
         /// Being readonly and created inline, one VFMeritManager exists per instance and can never
@@ -215,10 +215,10 @@ namespace VisioForge.VideoCapture
         private List<string> audioCompressorFilters = null;
         private List<string> videoSourceFilters = null;
         private List<string> audioSourceFilters = null;
-        private List<string> muxFilters = null;
-        private List<string> audioCaptureFilters = null;
-        private List<string> videoRendererFilters = null;
-        private List<string> deviceNames2 = null;
+        private List<string> mp3Filters = null;
+        private List<string> extAudioFilters = null;
+        private List<string> extVideoFilters = null;
+        private List<string> dmoFilters = null;
         private bool isStopping;
         private List<string> crossbarInputNames = null;
         private List<string> countryCodes = null;
@@ -227,16 +227,16 @@ namespace VisioForge.VideoCapture
         private int maxChannel;
         private int minChannel;
         private List<string> tunerNames = null;
-        private List<string> warnings = null;
+        private List<string> tunerModes = null;
         private bool signalLocked;
         private List<string> formatNames = null;
         private int tunerVideoFrequency;
         private List<string> captureDeviceNames = null;
         private List<string> videoCompressorNames = null;
-        private List<string> deviceNames = null;
+        private List<string> videoFilterNames = null;
         private int videoInHeight;
         private int videoInWidth;
-        private List<string> profileFiles = new List<string>();
+        private List<string> deinterlaceModes = new List<string>();
         private List<DSWMV8Profile> WmvProfiles = null;
         private List<string> ProfileNames = null;
         private List<string> ProfileDescriptions;
@@ -504,7 +504,7 @@ namespace VisioForge.VideoCapture
         /// <summary>
         /// This is pointer-sized like windowHandle, and 0 marks it as not yet set.
         /// </summary>
-        private nint nativeHandle = 0;
+        private nint wpfMap = 0;
 
     }
 }

@@ -141,7 +141,7 @@ namespace VisioForge.VideoCapture
                 }
                 else
                 {
-                    // The pin is released only after a successful connect, so the RTSP streamer or
+                    // The pin is released only after a successful connect, so a
                     // file encoder built later sees a null capturePin and disables its video
                     // input.
                     DSHelper.ReleaseCOM(this.capturePin);
@@ -259,11 +259,11 @@ namespace VisioForge.VideoCapture
             }
 
             // Additional audio streams
-            List<DSAudioInput> lstAudioFilters = this.audioInputs;
+            List<DSAudioInput> additionalInputs = this.audioInputs;
 
             // With no additional inputs the method stops here and leaves audioInPin as the main
             // connect set it.
-            if (lstAudioFilters.Count <= 0)
+            if (additionalInputs.Count <= 0)
             {
                 return;
             }
@@ -273,9 +273,9 @@ namespace VisioForge.VideoCapture
             DSHelper.ReleaseCOM(this.audioInPin);
             this.audioInPin = null;
 
-            IPin pin;
+            IPin encoderPin;
 
-            foreach (DSAudioInput input in lstAudioFilters)
+            foreach (DSAudioInput input in additionalInputs)
             {
                 // The field is overwritten on each pass and released at the end of the pass, so
                 // after the loop audioInPin is always null.
@@ -284,12 +284,12 @@ namespace VisioForge.VideoCapture
                 // Each additional input takes the next unconnected audio input pin on the encoder;
                 // this relies on the profile providing enough audio streams for the main source
                 // plus all extra inputs.
-                pin = DSHelper.GetFreePinWithMediaType(this.wmvEncoder.Filter, PinDirection.Input, MediaType.Audio);
+                encoderPin = DSHelper.GetFreePinWithMediaType(this.wmvEncoder.Filter, PinDirection.Input, MediaType.Audio);
 
                 // Connect audio input
-                int ret = this.filterGraph.Connect(this.audioInPin, pin);
+                int hr = this.filterGraph.Connect(this.audioInPin, encoderPin);
 
-                if (ret != 0)
+                if (hr != 0)
                 {
                     // A failed connect is reported with the input's name appended, and the loop
                     // continues with the remaining inputs.
@@ -299,8 +299,8 @@ namespace VisioForge.VideoCapture
                 DSHelper.ReleaseCOM(this.audioInPin);
                 this.audioInPin = null;
 
-                DSHelper.ReleaseCOM(pin);
-                pin = null;
+                DSHelper.ReleaseCOM(encoderPin);
+                encoderPin = null;
             }
         }
 

@@ -72,8 +72,8 @@ namespace VisioForge.VideoCapture
         /// <value>The width of the wm v_ custo m_ video_.</value>
         public int WMV_Custom_Video_Width
         {
-            // Any int is stored, including zero or negative values. This width stays as set even
-            // when WMV_Custom_Video_SizeSameAsInput is true.
+            // Any int is stored, including zero or negative values. Building the WMV file encoder
+            // replaces it with VideoInWidth when WMV_Custom_Video_SizeSameAsInput is true.
             get { return wmvCustomVideoWidth; }
             set { wmvCustomVideoWidth = value; }
         }
@@ -650,8 +650,8 @@ namespace VisioForge.VideoCapture
         {
             // Stores the handle as given, with no check. IntPtr.Zero is accepted, and the getter
             // returns exactly the handle that was last set.
-            get { return nativeHandle; }
-            set { nativeHandle = value; }
+            get { return wpfMap; }
+            set { wpfMap = value; }
         }
     }
 }

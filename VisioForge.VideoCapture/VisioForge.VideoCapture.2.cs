@@ -13,7 +13,7 @@ namespace VisioForge.VideoCapture
         /// Resolves audioInPin for the capture graph. Returns at once when a pin is already held,
         /// so calling it again never rebuilds the audio device.
         /// </summary>
-        private void BuildCaptureSource()
+        private void BuildAudioSource()
         {
             if (audioInPin != null)
             {
@@ -241,8 +241,8 @@ namespace VisioForge.VideoCapture
                 {
                     // The audio stream is input 2 in the capture modes, where InitializeGMFBridge
                     // added the video stream as input 1, and input 1 otherwise.
-                    bool video = this.Mode == VFVideoCaptureMode.VideoCapture || this.Mode == VFVideoCaptureMode.ScreenCapture || this.Mode == VFVideoCaptureMode.IPCapture || this.Mode == VFVideoCaptureMode.BDA_Capture;
-                    int hr = bridgeSinkFilter.ConnectInX(filterGraph, video ? 2 : 1, audioInPin);
+                    bool hasVideoStream = this.Mode == VFVideoCaptureMode.VideoCapture || this.Mode == VFVideoCaptureMode.ScreenCapture || this.Mode == VFVideoCaptureMode.IPCapture || this.Mode == VFVideoCaptureMode.BDA_Capture;
+                    int hr = bridgeSinkFilter.ConnectInX(filterGraph, hasVideoStream ? 2 : 1, audioInPin);
                     if (hr != 0)
                     {
                         this.RaiseOnError(VisioForge.VideoCapture.Resources.Resources.Unable_to_connect_GMF_bridge_to_audio_output_pin);
@@ -278,7 +278,7 @@ namespace VisioForge.VideoCapture
             }
         }
 
-        private void FindAudioOutputPin()
+        private void FindBridgeAudioOutputPin()
         {
             try
             {

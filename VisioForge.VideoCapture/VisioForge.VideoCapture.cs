@@ -582,7 +582,7 @@ namespace VisioForge.VideoCapture
                     // the all-zero rectangle is harmless.
                     alphaBitmap.dwFlags = VMR9AlphaBitmapFlags.EntireDDS;
                     alphaBitmap.hdc = IntPtr.Zero;
-                    alphaBitmap.pDDS = layer.Surface as IDirect3DSurface9;
+                    alphaBitmap.pDDS = layer.Surface;
                     // Pixels of this colour are treated as transparent by the VMR9 mixer, so drawn
                     // images should avoid it.
                     alphaBitmap.clrSrcKey = Color.GreenYellow.ToArgb();
@@ -607,11 +607,11 @@ namespace VisioForge.VideoCapture
                     }
                     else
                     {
-                        int num2 = mixerBitmap.SetAlphaBitmap(ref alphaBitmap);
+                        int hr = mixerBitmap.SetAlphaBitmap(ref alphaBitmap);
 
                         // A non-zero HRESULT means the overlay was rejected; the error is shown
                         // but the method still returns true.
-                        if (num2 != 0)
+                        if (hr != 0)
                         {
                             RaiseOnError(Resources.Resources.Unable_to_set_OSD_alpha_bitmap__VMR9);
                         }
@@ -621,26 +621,26 @@ namespace VisioForge.VideoCapture
                 if (Video_Renderer == VFVideoRenderer.EnhancedVideoRenderer)
                 {
                     // Create the alpha bitmap.
-                    MFVideoAlphaBitmap alphaBitmap2 = new MFVideoAlphaBitmap();
+                    MFVideoAlphaBitmap evrAlphaBitmap = new MFVideoAlphaBitmap();
 
-                    alphaBitmap2.paras = new MFVideoAlphaBitmapParams();
-                    alphaBitmap2.paras.dwFlags = MFVideoAlphaBitmapFlags.EntireDDS | MFVideoAlphaBitmapFlags.Alpha;
-                    alphaBitmap2.paras.rcSrc = new MFRect(new Rectangle(0, 0, 0, 0));
-                    alphaBitmap2.paras.nrcDest = new MFVideoNormalizedRect(0f, 0f, 1f, 1f);
+                    evrAlphaBitmap.paras = new MFVideoAlphaBitmapParams();
+                    evrAlphaBitmap.paras.dwFlags = MFVideoAlphaBitmapFlags.EntireDDS | MFVideoAlphaBitmapFlags.Alpha;
+                    evrAlphaBitmap.paras.rcSrc = new MFRect(new Rectangle(0, 0, 0, 0));
+                    evrAlphaBitmap.paras.nrcDest = new MFVideoNormalizedRect(0f, 0f, 1f, 1f);
                     // The EVR path keys out white instead of the colour used for VMR9, so white
                     // pixels in a layer image vanish on EVR only.
-                    alphaBitmap2.paras.clrSrcKey = Color.White.ToArgb();
-                    alphaBitmap2.paras.fAlpha = (float)layer.Transparency / 255;
-                    alphaBitmap2.paras.dwFilterMode = 1u;
-                    alphaBitmap2.GetBitmapFromDC = false;
+                    evrAlphaBitmap.paras.clrSrcKey = Color.White.ToArgb();
+                    evrAlphaBitmap.paras.fAlpha = (float)layer.Transparency / 255;
+                    evrAlphaBitmap.paras.dwFilterMode = 1u;
+                    evrAlphaBitmap.GetBitmapFromDC = false;
 
-                    alphaBitmap2.surface = layer.Surface as IDirect3DSurface9;
+                    evrAlphaBitmap.surface = layer.Surface;
 
                     //set overlay
-                    int num = ((IMFVideoMixerBitmap)dsMainScreen.pColorRenderer).SetAlphaBitmap(alphaBitmap2);
+                    int evrHr = ((IMFVideoMixerBitmap)dsMainScreen.pColorRenderer).SetAlphaBitmap(evrAlphaBitmap);
 
                     // Check for error.
-                    if (num != 0)
+                    if (evrHr != 0)
                     {
                         RaiseOnError(Resources.Resources.Unable_to_set_OSD_alpha_bitmap__EVR);
                     }

@@ -101,19 +101,6 @@ namespace VisioForge.MediaFramework.Classes
 
         public IntPtr MotionAppHandle { get; set; }
 
-        // The engine's start path writes the chroma key contrasts under these names.
-        public int FrameRate
-        {
-            get => ChromaContrastHigh;
-            set => ChromaContrastHigh = value;
-        }
-
-        public int Rotation
-        {
-            get => ChromaContrastLow;
-            set => ChromaContrastLow = value;
-        }
-
         public VFChromaColor ChromaColor { get; set; }
 
         public VFChromaColor ChromaKeyColor
