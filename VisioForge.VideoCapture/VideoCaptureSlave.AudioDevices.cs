@@ -3,7 +3,6 @@ namespace VisioForge.VideoCapture
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
-    using System.Runtime.InteropServices.ComTypes;
 
     using DirectShowLib;
 

@@ -68,7 +68,7 @@ namespace VisioForge.VideoCapture
                     // The update reaches the filter as effect_settings and is matched by id. If
                     // capture is not running, only the list holds the change, and it is not sent
                     // anywhere until later.
-                    if (Status == VFVideoCaptureStatus.vfcsRunning && (videoEffects != null) && videoEffects.IntfAvailable)
+                    if (Status == VFVideoCaptureStatus.Running && (videoEffects != null) && videoEffects.IntfAvailable)
                         videoEffects.EffectsIntf.effect_settings = Value.smp;
                     return;
                 }
@@ -99,7 +99,7 @@ namespace VisioForge.VideoCapture
 	            // while idle is still kept.
 	            effectList.Add(in_value); 			
 
-	            if (Status == VFVideoCaptureStatus.vfcsRunning && videoEffects != null)
+	            if (Status == VFVideoCaptureStatus.Running && videoEffects != null)
 	            {
 	                if (videoEffects.IntfAvailable)
 	                    videoEffects.EffectsIntf.effect += in_value.smp;
@@ -167,7 +167,7 @@ namespace VisioForge.VideoCapture
                     // Text captions are tagged with type 0.
                     Value.smp.Type = 0;
 
-                    if (Status == VFVideoCaptureStatus.vfcsRunning && (videoEffects != null) && videoEffects.IntfAvailable)
+                    if (Status == VFVideoCaptureStatus.Running && (videoEffects != null) && videoEffects.IntfAvailable)
                         videoEffects.EffectsIntf.effect_settings = Value.smp;
                     return;
                 }
@@ -199,7 +199,7 @@ namespace VisioForge.VideoCapture
 
                 // The new caption is pushed with += only when capture is running and the interface
                 // is available.
-                if (Status == VFVideoCaptureStatus.vfcsRunning && videoEffects != null)
+                if (Status == VFVideoCaptureStatus.Running && videoEffects != null)
                 {
                     if (videoEffects.IntfAvailable)
                         videoEffects.EffectsIntf.effect += in_value.smp;
@@ -227,7 +227,7 @@ namespace VisioForge.VideoCapture
 			{
                 // The removal is sent to the filter first, so a running graph drops the effect
                 // even if the list update below fails. The filter is told only the id.
-                if (Status == VFVideoCaptureStatus.vfcsRunning && (videoEffects != null) && videoEffects.IntfAvailable)
+                if (Status == VFVideoCaptureStatus.Running && (videoEffects != null) && videoEffects.IntfAvailable)
                     videoEffects.EffectsIntf.effect -= id;
 
                 // Only the first matching entry is removed, because the loop breaks right after
@@ -313,7 +313,7 @@ namespace VisioForge.VideoCapture
                     Value.smp.DenoiseCAST.GaussianThresholdUV = gaussianThresholdUv;
                     Value.smp.DenoiseCAST.HistoryWeight = historyWeight;
 
-                    if (Status == VFVideoCaptureStatus.vfcsRunning && (videoEffects != null) && videoEffects.IntfAvailable)
+                    if (Status == VFVideoCaptureStatus.Running && (videoEffects != null) && videoEffects.IntfAvailable)
                         videoEffects.EffectsIntf.effect_settings = Value.smp;
                     return;
                 }
@@ -340,7 +340,7 @@ namespace VisioForge.VideoCapture
 
                 effectList.Add(in_value); 
 
-                if (Status == VFVideoCaptureStatus.vfcsRunning && videoEffects != null)
+                if (Status == VFVideoCaptureStatus.Running && videoEffects != null)
                 {
                     if (videoEffects.IntfAvailable)
                     {
@@ -411,7 +411,7 @@ namespace VisioForge.VideoCapture
 
 	                // This update follows the same rule as the others: it reaches the filter only
 	                // while capture is running and the interface is available.
-	                if (Status == VFVideoCaptureStatus.vfcsRunning && videoEffects != null)
+	                if (Status == VFVideoCaptureStatus.Running && videoEffects != null)
 	                {
 	                    if (videoEffects.IntfAvailable)
 	                        videoEffects.EffectsIntf.effect_settings = Value.smp;
@@ -451,7 +451,7 @@ namespace VisioForge.VideoCapture
                 // New logos are pushed with +=, while the update path above uses effect_settings.
                 // Existing ids must go through the update path so the filter is not given a second
                 // entry for the same id.
-                if (Status == VFVideoCaptureStatus.vfcsRunning && videoEffects != null)
+                if (Status == VFVideoCaptureStatus.Running && videoEffects != null)
                 {
                     if (videoEffects.IntfAvailable)
                         videoEffects.EffectsIntf.effect += in_value.smp;

@@ -45,10 +45,10 @@ namespace VisioForge.VideoCapture
                         effect_struct.smp.AmountI = (int)amount;
                         effect_struct.smp.AmountD = amount;
 
-                        // Settings reach the running filter only while Status is Free and the
+                        // Settings reach the running filter only while Status is Running and the
                         // effects interface is available. In any other state nothing is sent from
                         // here.
-                        if (Status == VFVideoCaptureStatus.Free)
+                        if (Status == VFVideoCaptureStatus.Running)
                         {
                             if (videoEffects != null)
                             {
@@ -94,7 +94,7 @@ namespace VisioForge.VideoCapture
 
                 // A new effect is passed to the filter through effect, while updates to existing
                 // ones go through effect_settings.
-                if (Status == VFVideoCaptureStatus.Free)
+                if (Status == VFVideoCaptureStatus.Running)
                 {
                     if (this.videoEffects != null && this.videoEffects.IntfAvailable)
                     {
@@ -161,7 +161,7 @@ namespace VisioForge.VideoCapture
                         effect_struct.smp.MinI = min;
                         effect_struct.smp.MaxI = max;
 
-                        if (Status == VFVideoCaptureStatus.Free)
+                        if (Status == VFVideoCaptureStatus.Running)
                         {
                             if (this.videoEffects != null)
                             {
@@ -198,9 +198,9 @@ namespace VisioForge.VideoCapture
 
                 effectList.Add(effect_struct);
 
-                // Same condition as the update path. Status must be Free and the interface must be
+                // Same condition as the update path. Status must be Running and the interface must be
                 // available, otherwise the new effect stays only in effectList.
-                if (Status == VFVideoCaptureStatus.Free)
+                if (Status == VFVideoCaptureStatus.Running)
                 {
                     if (this.videoEffects != null && this.videoEffects.IntfAvailable)
                     {
@@ -268,7 +268,7 @@ namespace VisioForge.VideoCapture
                         effect_struct.smp.MinI = min;
                         effect_struct.smp.MaxI = max;
 
-                        if (Status == VFVideoCaptureStatus.Free)
+                        if (Status == VFVideoCaptureStatus.Running)
                         {
                             if (videoEffects != null)
                             {
@@ -313,9 +313,9 @@ namespace VisioForge.VideoCapture
 
                 this.effectList.Add(effect_struct);
 
-                // The effect is passed to the filter only while Status is Free and the interface
+                // The effect is passed to the filter only while Status is Running and the interface
                 // is available.
-                if (Status == VFVideoCaptureStatus.Free)
+                if (Status == VFVideoCaptureStatus.Running)
                 {
                     if (this.videoEffects != null && this.videoEffects.IntfAvailable)
                     {
@@ -381,7 +381,7 @@ namespace VisioForge.VideoCapture
                         effect_struct.smp.MinI = min;
                         effect_struct.smp.MaxI = max;
 
-                        if (Status == VFVideoCaptureStatus.Free)
+                        if (Status == VFVideoCaptureStatus.Running)
                         {
                             if (videoEffects != null)
                             {
@@ -424,9 +424,9 @@ namespace VisioForge.VideoCapture
                 // The effect is kept in effectList before any attempt to send it to the filter.
                 effectList.Add(effect_struct);
 
-                if (Status == VFVideoCaptureStatus.Free)
+                if (Status == VFVideoCaptureStatus.Running)
                 {
-                    // A new effect reaches the filter only while Status is Free and the interface
+                    // A new effect reaches the filter only while Status is Running and the interface
                     // is available.
                     if (videoEffects != null && this.videoEffects.IntfAvailable)
                     {
@@ -484,7 +484,7 @@ namespace VisioForge.VideoCapture
                         effect_struct.smp.ScaleD = scale;
                         effect_struct.smp.TurbulenceI = turbulence;
 
-                        if (Status == VFVideoCaptureStatus.Free)
+                        if (Status == VFVideoCaptureStatus.Running)
                         {
                             if (videoEffects != null)
                             {
@@ -519,9 +519,9 @@ namespace VisioForge.VideoCapture
 
                 this.effectList.Add(effect_struct);
 
-                // The new marble effect is sent only while Status is Free and the interface is
+                // The new marble effect is sent only while Status is Running and the interface is
                 // available.
-                if (Status == VFVideoCaptureStatus.Free)
+                if (Status == VFVideoCaptureStatus.Running)
                 {
                     if (this.videoEffects != null && this.videoEffects.IntfAvailable)
                     {
@@ -577,7 +577,7 @@ namespace VisioForge.VideoCapture
                         // effect in the filter.
                         effect_struct.smp.FactorI = factor;
 
-                        if (this.Status == VFVideoCaptureStatus.Free)
+                        if (this.Status == VFVideoCaptureStatus.Running)
                         {
                             if (this.videoEffects != null)
                             {
@@ -610,9 +610,9 @@ namespace VisioForge.VideoCapture
                 effect.smp.FactorI = factor;
                 this.effectList.Add(effect);
 
-                // The new shake effect is sent only while Status is Free and the interface is
+                // The new shake effect is sent only while Status is Running and the interface is
                 // available.
-                if (this.Status == VFVideoCaptureStatus.Free)
+                if (this.Status == VFVideoCaptureStatus.Running)
                 {
                     if (this.videoEffects != null && this.videoEffects.IntfAvailable)
                     {

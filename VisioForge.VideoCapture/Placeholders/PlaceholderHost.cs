@@ -1,11 +1,3 @@
-using VisioForge.Types;
-using System.Security.Principal;
-using System.Runtime.ConstrainedExecution;
-using Microsoft.Win32;
-using System.Runtime.Remoting;
-using System.Runtime.Remoting.Lifetime;
-using System.Runtime.Versioning;
-using System.Runtime.CompilerServices;
 namespace Placeholders
 {
 	internal class PlaceholderHost
