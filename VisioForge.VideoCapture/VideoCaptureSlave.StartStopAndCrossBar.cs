@@ -415,7 +415,7 @@ namespace VisioForge.VideoCapture
             }
         }
 
-        #region Secondary video capture: methods
+        #region Crossbar: methods
 
         /// <summary>
         /// The method clears all cross bar connections.
@@ -640,7 +640,7 @@ namespace VisioForge.VideoCapture
             }
         }
 
-        #endregion Secondary video capture: methods
+        #endregion Crossbar: methods
 
         #endregion Public methods
     }

@@ -31,73 +31,73 @@ namespace VisioForge.VideoCapture
             // are swallowed so a broken old instance cannot block the rebuild.
             try
             {
-                if (this.WMVEncoder != null)
+                if (this.networkWmvEncoder != null)
                 {
-                    this.WMVEncoder.Clear();
-                    this.WMVEncoder.Dispose();
-                    this.WMVEncoder = null;
+                    this.networkWmvEncoder.Clear();
+                    this.networkWmvEncoder.Dispose();
+                    this.networkWmvEncoder = null;
                 }
             }
             catch { }
 
             // Create WMV encoder
-            this.WMVEncoder = new DSWMVEncoder { Name = "WMV Encoder" };
-            WMVEncoder.OnError += this.errorHandler;
+            this.networkWmvEncoder = new DSWMVEncoder { Name = "WMV Encoder" };
+            networkWmvEncoder.OnError += this.errorHandler;
 
             if (this.Network_Streaming_WMV_UseMain_WMV_Settings)
             {
                 // Prepare Encoder Settings
-                WMVEncoder.WMV_Custom_Audio_Codec = this.WMV_Custom_Audio_Codec;
-                WMVEncoder.WMV_Custom_Audio_Format = this.WMV_Custom_Audio_Format;
-                WMVEncoder.WMV_Custom_Audio_Mode = this.WMV_Custom_Audio_Mode;
-                WMVEncoder.WMV_Custom_Audio_PeakBitrate = this.WMV_Custom_Audio_PeakBitrate;
-                WMVEncoder.WMV_Custom_Audio_PeakBufferSize = this.WMV_Custom_Audio_PeakBufferSize;
-                WMVEncoder.WMV_Custom_Audio_LanguageID = this.WMV_Custom_Audio_LanguageID;
-                WMVEncoder.WMV_Custom_Audio_StreamPresent = this.WMV_Custom_Audio_StreamPresent;
+                networkWmvEncoder.WMV_Custom_Audio_Codec = this.WMV_Custom_Audio_Codec;
+                networkWmvEncoder.WMV_Custom_Audio_Format = this.WMV_Custom_Audio_Format;
+                networkWmvEncoder.WMV_Custom_Audio_Mode = this.WMV_Custom_Audio_Mode;
+                networkWmvEncoder.WMV_Custom_Audio_PeakBitrate = this.WMV_Custom_Audio_PeakBitrate;
+                networkWmvEncoder.WMV_Custom_Audio_PeakBufferSize = this.WMV_Custom_Audio_PeakBufferSize;
+                networkWmvEncoder.WMV_Custom_Audio_LanguageID = this.WMV_Custom_Audio_LanguageID;
+                networkWmvEncoder.WMV_Custom_Audio_StreamPresent = this.WMV_Custom_Audio_StreamPresent;
 
-                WMVEncoder.WMV_Custom_Profile_Description = this.WMV_Custom_Profile_Description;
-                WMVEncoder.WMV_Custom_Profile_Language = this.WMV_Custom_Profile_Language;
-                WMVEncoder.WMV_Custom_Profile_Name = this.WMV_Custom_Profile_Name;
+                networkWmvEncoder.WMV_Custom_Profile_Description = this.WMV_Custom_Profile_Description;
+                networkWmvEncoder.WMV_Custom_Profile_Language = this.WMV_Custom_Profile_Language;
+                networkWmvEncoder.WMV_Custom_Profile_Name = this.WMV_Custom_Profile_Name;
 
                 // Custom video settings
-                WMVEncoder.WMV_Custom_Video_Buffer_Size = this.WMV_Custom_Video_Buffer_Size;
-                WMVEncoder.WMV_Custom_Video_Buffer_UseDefault = this.WMV_Custom_Video_Buffer_UseDefault;
-                WMVEncoder.WMV_Custom_Video_Codec = this.WMV_Custom_Video_Codec;
-                WMVEncoder.WMV_Custom_Video_Bitrate = this.WMV_Custom_Video_Bitrate;
-                WMVEncoder.WMV_Custom_Video_FrameRate = this.WMV_Custom_Video_FrameRate;
-                WMVEncoder.WMV_Custom_Video_Height = this.WMV_Custom_Video_Height;
-                WMVEncoder.WMV_Custom_Video_KeyFrameInterval = this.WMV_Custom_Video_KeyFrameInterval;
-                WMVEncoder.WMV_Custom_Video_Mode = this.WMV_Custom_Video_Mode;
-                WMVEncoder.WMV_Custom_Video_PeakBitRate = this.WMV_Custom_Video_PeakBitRate;
-                WMVEncoder.WMV_Custom_Video_PeakBufferSizeSeconds = this.WMV_Custom_Video_PeakBufferSizeSeconds;
-                WMVEncoder.WMV_Custom_Video_Quality = this.WMV_Custom_Video_Quality;
+                networkWmvEncoder.WMV_Custom_Video_Buffer_Size = this.WMV_Custom_Video_Buffer_Size;
+                networkWmvEncoder.WMV_Custom_Video_Buffer_UseDefault = this.WMV_Custom_Video_Buffer_UseDefault;
+                networkWmvEncoder.WMV_Custom_Video_Codec = this.WMV_Custom_Video_Codec;
+                networkWmvEncoder.WMV_Custom_Video_Bitrate = this.WMV_Custom_Video_Bitrate;
+                networkWmvEncoder.WMV_Custom_Video_FrameRate = this.WMV_Custom_Video_FrameRate;
+                networkWmvEncoder.WMV_Custom_Video_Height = this.WMV_Custom_Video_Height;
+                networkWmvEncoder.WMV_Custom_Video_KeyFrameInterval = this.WMV_Custom_Video_KeyFrameInterval;
+                networkWmvEncoder.WMV_Custom_Video_Mode = this.WMV_Custom_Video_Mode;
+                networkWmvEncoder.WMV_Custom_Video_PeakBitRate = this.WMV_Custom_Video_PeakBitRate;
+                networkWmvEncoder.WMV_Custom_Video_PeakBufferSizeSeconds = this.WMV_Custom_Video_PeakBufferSizeSeconds;
+                networkWmvEncoder.WMV_Custom_Video_Quality = this.WMV_Custom_Video_Quality;
 
-                WMVEncoder.WMV_Custom_Video_SizeSameAsInput = this.WMV_Custom_Video_SizeSameAsInput;
-                WMVEncoder.WMV_Custom_Video_Smoothness = this.WMV_Custom_Video_Smoothness;
-                WMVEncoder.WMV_Custom_Video_StreamPresent = this.WMV_Custom_Video_StreamPresent;
-                WMVEncoder.WMV_Custom_Video_TVSystem = this.WMV_Custom_Video_TVSystem;
-                WMVEncoder.WMV_Custom_Video_Width = this.WMV_Custom_Video_Width;
+                networkWmvEncoder.WMV_Custom_Video_SizeSameAsInput = this.WMV_Custom_Video_SizeSameAsInput;
+                networkWmvEncoder.WMV_Custom_Video_Smoothness = this.WMV_Custom_Video_Smoothness;
+                networkWmvEncoder.WMV_Custom_Video_StreamPresent = this.WMV_Custom_Video_StreamPresent;
+                networkWmvEncoder.WMV_Custom_Video_TVSystem = this.WMV_Custom_Video_TVSystem;
+                networkWmvEncoder.WMV_Custom_Video_Width = this.WMV_Custom_Video_Width;
 
-                WMVEncoder.WMV_External_Profile_File_Name = this.WMV_External_Profile_File_Name;
-                WMVEncoder.WMV_Internal_Profile_Name = this.WMV_Internal_Profile_Name;
-                WMVEncoder.WMV_Mode = this.WMV_Mode;
-                WMVEncoder.WMV_V8_Profile_Name = this.WMV_V8_Profile_Name;
-                WMVEncoder.WMVProfile = this.wmvCustomProfile;
-                WMVEncoder.WMVInternalProfilesData = this.ProfileDescriptions;
-                WMVEncoder.WMVInternalProfilesNames = this.ProfileNames;
-                WMVEncoder.WMV8Profiles = this.WmvProfiles;
+                networkWmvEncoder.WMV_External_Profile_File_Name = this.WMV_External_Profile_File_Name;
+                networkWmvEncoder.WMV_Internal_Profile_Name = this.WMV_Internal_Profile_Name;
+                networkWmvEncoder.WMV_Mode = this.WMV_Mode;
+                networkWmvEncoder.WMV_V8_Profile_Name = this.WMV_V8_Profile_Name;
+                networkWmvEncoder.WMVProfile = this.wmvCustomProfile;
+                networkWmvEncoder.WMVInternalProfilesData = this.ProfileDescriptions;
+                networkWmvEncoder.WMVInternalProfilesNames = this.ProfileNames;
+                networkWmvEncoder.WMV8Profiles = this.WmvProfiles;
             }
             else
             {
                 // Without the main settings, the stream uses only the external profile file named
                 // for network streaming, and the custom and internal profile values are left at
                 // the encoder defaults.
-                WMVEncoder.WMV_Mode = VFWMVMode.ExternalProfile;
-                WMVEncoder.WMV_External_Profile_File_Name = this.Network_Streaming_WMV_Profile_FileName;
+                networkWmvEncoder.WMV_Mode = VFWMVMode.ExternalProfile;
+                networkWmvEncoder.WMV_External_Profile_File_Name = this.Network_Streaming_WMV_Profile_FileName;
             }
 
-            WMVEncoder.Network_Streaming_Maximum_Clients = this.Network_Streaming_WMV_Maximum_Clients;
-            WMVEncoder.Network_Streaming_Network_Port = this.Network_Streaming_Network_Port;
+            networkWmvEncoder.Network_Streaming_Maximum_Clients = this.Network_Streaming_WMV_Maximum_Clients;
+            networkWmvEncoder.Network_Streaming_Network_Port = this.Network_Streaming_Network_Port;
 
             // Temporary file for network translation
             string tempFile = Path.GetTempFileName();
@@ -111,31 +111,31 @@ namespace VisioForge.VideoCapture
             // GetTempFileName created, so that file is deleted.
             File.Delete(tempFile);
             tempFile = tempFile + "_netstream";
-            WMVEncoder.Filename = tempFile;
+            networkWmvEncoder.Filename = tempFile;
 
-            WMVEncoder.AudioPresent = this.audioInPin != null && this.Network_Streaming_Audio_Enabled;
+            networkWmvEncoder.AudioPresent = this.audioInPin != null && this.Network_Streaming_Audio_Enabled;
             // Video is left out in the audio-only output modes even when a capture pin exists.
-            WMVEncoder.VideoPresent = this.capturePin != null && this.Mode != VFVideoCaptureMode.X_IAudioOutput && this.Mode != VFVideoCaptureMode.X_IAudioOutputAndSmartTee;
+            networkWmvEncoder.VideoPresent = this.capturePin != null && this.Mode != VFVideoCaptureMode.X_IAudioOutput && this.Mode != VFVideoCaptureMode.X_IAudioOutputAndSmartTee;
 
-            WMVEncoder.InputVideoWidth = this.VideoInWidth;
+            networkWmvEncoder.InputVideoWidth = this.VideoInWidth;
             
-            WMVEncoder.InputVideoHeight = this.VideoInHeight;
+            networkWmvEncoder.InputVideoHeight = this.VideoInHeight;
 
-            if (!WMVEncoder.CreateFilter(this.filterGraph))
+            if (!networkWmvEncoder.CreateFilter(this.filterGraph))
             {
                 return;
             }
 
             // The profile has to be applied before the network sink is set up and before any pins
             // are connected, because the profile defines the encoder's input streams.
-            WMVEncoder.ApplyProfile();
-            WMVEncoder.SetupNetworkSink();
-            WMNSink = WMVEncoder.NetworkSink;
+            networkWmvEncoder.ApplyProfile();
+            networkWmvEncoder.SetupNetworkSink();
+            WMNSink = networkWmvEncoder.NetworkSink;
 
             // Connect the video
-            if (WMVEncoder.VideoPresent)
+            if (networkWmvEncoder.VideoPresent)
             {
-                if (WMVEncoder.ConnectVideoIn(this.filterGraph, this.capturePin) != 0)
+                if (networkWmvEncoder.ConnectVideoIn(this.filterGraph, this.capturePin) != 0)
                 {
                     this.RaiseOnError(Resources.Resources.Unable_to_connect_WMV_Encoder__NS__to_video_source);
                 }
@@ -150,9 +150,9 @@ namespace VisioForge.VideoCapture
             }
 
             // Connect the audio
-            if (WMVEncoder.AudioPresent)
+            if (networkWmvEncoder.AudioPresent)
             {
-                if (WMVEncoder.ConnectAudioIn(this.filterGraph, this.audioInPin) != 0)
+                if (networkWmvEncoder.ConnectAudioIn(this.filterGraph, this.audioInPin) != 0)
                 {
                     this.RaiseOnError(Resources.Resources.Unable_to_connect_WMV_Encoder_to_audio_source);
                 }
@@ -160,7 +160,7 @@ namespace VisioForge.VideoCapture
 
             // The stream address is read from the encoder only after the sink is set up, even when
             // a connect above failed.
-            this.Network_Streaming_URL = WMVEncoder.GetStreamCaption;
+            this.Network_Streaming_URL = networkWmvEncoder.GetStreamCaption;
         }
 
         /// <summary>

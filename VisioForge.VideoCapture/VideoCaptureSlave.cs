@@ -138,7 +138,7 @@ namespace VisioForge.VideoCapture
         private IPin previewPin = null;
         private DSSmartTee videoSmartTee = null;
         private DSWMVEncoder wmvEncoder;
-        private DSWMVEncoder WMVEncoder = null;
+        private DSWMVEncoder networkWmvEncoder = null;
         private DSRTSPStreamer rtspFilter = null;
         private int bufferedFrames = 0;
         /// <summary>

@@ -245,7 +245,7 @@ namespace VisioForge.Tests
                 c.Network_Streaming_WMV_Profile_FileName = profile;
                 c.Start();
                 string second = null, first = Ask(port, "GET / HTTP/1.0\r\n\r\n", () => second = Ask(port, "GET / HTTP/1.0\r\n\r\n"));
-                string temp = ((DSWMVEncoder)typeof(VideoCaptureSlave).GetField("WMVEncoder", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c)).Filename;
+                string temp = ((DSWMVEncoder)typeof(VideoCaptureSlave).GetField("networkWmvEncoder", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c)).Filename;
                 c.Stop();
                 File.Delete(temp);
                 Assert.Equal("http://127.0.0.1:" + port + "/", c.Network_Streaming_URL);
